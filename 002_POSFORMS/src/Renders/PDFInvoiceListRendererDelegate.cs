@@ -1,0 +1,110 @@
+using Acr.UserDialogs;
+using POS_FORMS.ViewModels.Client;
+using POS_FORMS.Views.Client;
+using PdfSharp.Xamarin.Forms.Delegates;
+using PdfSharp.Xamarin.Forms;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Fonts;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+using Xamarin.Forms;
+using System.Reflection;
+
+namespace POS_FORMS.Renders
+{
+    public class PDFInvoiceListRendererDelegate : PdfListViewRendererDelegate
+    {
+        private bool isRenderCells;
+
+        public PDFInvoiceListRendererDelegate()
+        {
+            isRenderCells = false;
+        }
+
+        /// <summary>
+        /// Cells are drawn only until the last row has been handled once; after that every call
+        /// does nothing, so a second render of the same delegate draws no rows.
+        /// </summary>
+        public override void DrawCell(ListView listView, int section, int row, XGraphics page, XRect bounds, double scaleFactor)
+        {
+            if (!isRenderCells)
+            {
+                // Each label gets a quarter of the row width, so at most four labels fit side by
+                // side.
+                var unit = bounds.Width / 4;
+
+                // Throws if ItemsSource is not an ObservableCollection<Historial>.
+                var historial = (listView.ItemsSource as ObservableCollection<Historial>)[row];
+
+                // TemplatedItems is read through reflection to reach the realised cells and their
+                // labels.
+                var temTems = listView.GetType().GetRuntimeProperties().FirstOrDefault(info => info.Name == "TemplatedItems");
+                if (temTems != null)
+                {
+                    var cells = temTems.GetValue(listView) as ITemplatedItemsList<Cell>;
+                    foreach (ViewCell cell in cells)
+                    {
+                        if (cell.BindingContext != null && cell.BindingContext is Historial)
+                        {                           
+                            var labels = (cell.View as Grid).Children.OfType<Label>().ToList();
+                            var i = 0;
+                            foreach (Label odlLabel in labels)
+                            {
+                                if (odlLabel != null)
+                                {
+                                    var hBind = odlLabel.BindingContext as Historial;
+                                    // Only labels bound to this row's item are drawn; i counts the
+                                    // matched labels and picks each one's column.
+                                    if (historial == hBind)
+                                    {
+                                        var font = new XFont(odlLabel.FontFamily ?? GlobalFontSettings.FontResolver.DefaultFontName,
+                                             odlLabel.FontSize * scaleFactor);
+
+                                        // Color.Default is treated as black on the page.
+                                        var color = (odlLabel.TextColor != default(Color)) ? odlLabel.TextColor : Color.Black;
+                                        // Each row is shifted 10 units further down from the cell
+                                        // bounds. For example, row 3 is drawn 30 units below
+                                        // bounds.Y in a 20-unit-high box.
+                                        var y = row * 10;
+                                        var elementBounds = new XRect(bounds.X + (unit * i),
+                                            bounds.Y + y, unit, 20);
+
+                                        page.DrawString(odlLabel.Text, font, color.ToXBrush(),
+                                                            elementBounds,
+                                                            new XStringFormat
+                                                            {
+                                                                Alignment = odlLabel.HorizontalTextAlignment.ToXStringAlignment(),
+                                                                LineAlignment = odlLabel.VerticalTextAlignment.ToXLineAlignment()
+                                                            }
+                                                        );
+
+                                        i++;
+                                    }
+                                 
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // Count-1 is the index of the last row. Reaching it latches isRenderCells.
+                var rown = (listView.ItemsSource as ObservableCollection<Historial>).Count-1;
+                if (rown == row)
+                {
+                    isRenderCells = true;
+                }
+            }
+        }
+
+        public override void DrawFooter(ListView listView, int section, XGraphics page, XRect bounds, double scaleFactor)
+        {
+            base.DrawFooter(listView, section, page, bounds, scaleFactor);
+        }
+
+        public override double GetFooterHeight(ListView listView, int section)
+        {
+            return base.GetFooterHeight(listView, section);
+        }
+    }
+}

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace POS_FORMS.Views.Config
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class UserInfoPage : ContentPage, System.ComponentModel.INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Page for adding or editing one staff account; a null item means add, otherwise the given
+        /// account is edited in place and saved.
+        /// </summary>
+        private Users _user;
+        public Users User
+        {
+            get => _user;
+            set => SetProperty(ref _user, value, nameof(User));
+        }
+
+        public static UserInfoPage window { get; private set; }
+
+        bool isnew;
+
+        public UserInfoPage(Users item)
+        {
+            InitializeComponent();
+
+            User = item;
+            window = this;
+
+            if (User == null)
+            {
+                User = new Users();
+                Title = "Agregar usuario";
+                isnew = true;
+                BtnAction.Text = "Agregar usuario";
+                Content1.IsVisible = false;
+            }
+            else
+            {
+                Title = "Editar usuario";
+                isnew = false;
+                Content1.IsVisible = true;
+            }
+
+            // Bound after the null case is replaced, so the form is never bound to null.
+            BindingContext = User;
+
+        }
+
+        async void onAction(object sender, EventArgs e)
+        {
+            if (string.IsNullOrEmpty(User.Name))
+            {
+                await DisplayAlert("Requerido", "Debes colocar un nombre para el usuario.", "Ok");
+                return;
+            }
+
+            if (string.IsNullOrEmpty(User.User))
+            {
+                await DisplayAlert("Requerido", "Debes colocar un usuario.", "Ok");
+                return;
+            }
+
+            // Accounts with admin access skip both password checks, so their password may be saved
+            // empty or null.
+            if (User.Access != Preferences.AdminAcess)
+            {
+                if (string.IsNullOrEmpty(TxtPassword1.Text) || string.IsNullOrEmpty(TxtPassword2.Text))
+                {
+                    await DisplayAlert("Requerido", "Debes colocar una contraseña.", "Ok");
+                    return;
+                }
+
+                if (TxtPassword1.Text != TxtPassword2.Text)
+                {
+                    await DisplayAlert("Requerido", "La contraseña introducida no coincide.", "Ok");
+                    return;
+                }
+            }
+
+            if (string.IsNullOrEmpty(User.Code))
+            {
+                await DisplayAlert("Requerido", "Debes colocar una código de acceso.", "Ok");
+                return;
+            }
+
+            // With the cap in onCodeChange, a code that passes this check has exactly four
+            // characters.
+            if (User.Code.Length < 4)
+            {
+                await DisplayAlert("Requerido", "El código de acceso debe ser de 4 dígitos.", "Ok");
+                return;
+            }
+
+            // The password is copied only after every check has passed, so a failed save attempt
+            // leaves User.Password as it was.
+            User.Password = TxtPassword1.Text;
+
+            // On failure the page stays open so the user can correct and retry.
+            if (isnew)
+            {
+                if (ManagerDB.AddUser(User))
+                {
+                    await DisplayAlert("Agregado", "Se ha agregado el usuario", "Ok");
+                    await Navigation.PopAsync();
+                }
+                else
+                {
+                    await DisplayAlert("Error", "No fue posible agregar el usuario", "Ok");
+                    return;
+                }
+            }
+            else
+            {
+                if (ManagerDB.UserUpdate(User))
+                {
+                    await DisplayAlert("Actualizado", "Se ha actualizado el usuario", "Ok");
+                    await Navigation.PopAsync();
+                }
+                else
+                {
+                    await DisplayAlert("Error", "No fue posible actualizar el usuario", "Ok");
+                    return;
+                }
+
+            }
+
+
+        }
+
+
+        async void onDelete(object sender, EventArgs e)
+        {
+
+            // IDs 0 and 1 are the built-in accounts and can never be deleted from this page.
+            if (User.ID == 0 || User.ID == 1)
+            {
+                await DisplayAlert("Error", "No puedes eliminar este usuario", "Ok");
+
+            }
+            else
+            {
+
+                if (ManagerDB.DelUser(User.ID))
+                {
+                    await DisplayAlert("Eliminado", "Se ha eliminado el usuario", "Ok");
+                    await Navigation.PopAsync();
+                }
+                else
+                {
+                    await DisplayAlert("Error", "No fue posible eliminar el usuario", "Ok");
+                    return;
+                }
+
+            }
+
+
+        }
+
+        void onCodeChange(object sender, TextChangedEventArgs e)
+        {
+            Entry temp = sender as Entry;
+            // Caps the access code at four characters; setting Text again raises this handler once
+            // more, but then the length is four and it stops.
+            if (e.NewTextValue.Length > 4)
+            {
+                temp.Text = temp.Text.Remove(4);
+            }
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            window = this;
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // Cleared on leave so the static reference points only at a page that is showing;
+            // OnAppearing sets it again on return.
+            window = null;
+        }
+
+        protected bool SetProperty<T>(ref T backingStore, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = "", Action onChanged = null)
+        {
+            // Returns false and raises no change when the value is equal under the default
+            // comparer, so bindings are not refreshed for nothing.
+            if (EqualityComparer<T>.Default.Equals(backingStore, value))
+                return false;
+
+            backingStore = value;
+            onChanged?.Invoke();
+            OnPropertyChanged(propertyName);
+            return true;
+        }
+
+
+
+
+    }
+
+}
