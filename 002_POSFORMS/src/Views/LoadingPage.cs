@@ -1,0 +1,36 @@
+using System.Threading.Tasks;
+using POS_FORMS.Helpers;
+using Xamarin.Forms;
+
+namespace POS_FORMS.Views
+{
+    /// <summary>
+    /// First page: creates the database and its default rows, loads the settings into Globals,
+    /// then hands over to the sign-in page or the menu.
+    /// </summary>
+    public class LoadingPage : ContentPage
+    {
+        public LoadingPage()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+            BackgroundColor = Color.FromHex("#070924");
+            Content = new ActivityIndicator { IsRunning = true, Color = Color.White, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center };
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            await Load();
+        }
+
+        public static async Task Load()
+        {
+            await ManagerDB.DB_Create();
+
+            Globals.Config = ManagerDB.ConfigRead();
+            Globals.Business = ManagerDB.GetBusinessConfig();
+            Globals.Email = ManagerDB.GetEmailConfig();
+            Globals.LoadReports(Globals.Config.ReportPreferences);
+        }
+    }
+}
