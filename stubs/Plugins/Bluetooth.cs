@@ -74,9 +74,10 @@ namespace Plugin.Bluetooth
         public string Address { get; }
         public bool IsConnected { get; private set; }
 
-        /// <summary>The file that receives what is written to this device; the data folder is looked up on each call.</summary>
+        /// <summary>The file that receives what is written to this device; the data folder is looked up on each call
+        /// (created if missing: .NET gives "" for MyDocuments while $HOME/Documents does not exist).</summary>
         public string OutputPath =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "bluetooth",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), "bluetooth",
                 Address.Replace(':', '-') + ".bin");
 
         public Task Connect()

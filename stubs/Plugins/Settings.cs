@@ -28,9 +28,10 @@ namespace Plugin.Settings
         public const string FileName = "settings.properties";
         static readonly object gate = new object();
 
-        // The app's data folder is looked up on each call, so a changed HOME is followed.
+        // The app's data folder is looked up on each call, so a changed HOME is followed. Create: .NET gives ""
+        // for MyDocuments while $HOME/Documents does not exist, where Android always has the app's folder.
         static string FilePath =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), FileName);
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), FileName);
 
         public string GetValueOrDefault(string key, string defaultValue)
         {

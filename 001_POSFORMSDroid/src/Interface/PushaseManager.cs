@@ -1,6 +1,4 @@
-using Android;
 using POS_FORMS.API;
-using POS_FORMS.Data;
 using POS_FORMS.Interface;
 using System;
 using System.IO;
@@ -10,8 +8,6 @@ using POS_FORMS.Models;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Java.Net;
-using Plugin.CurrentActivity;
 
 namespace POS_FORMS.Droid.Interface
 {

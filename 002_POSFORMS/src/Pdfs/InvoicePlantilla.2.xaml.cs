@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using POS_FORMS.DataBase;
-using POS_FORMS.DataBase.Ctls;
 using POS_FORMS.Dictionary;
 using POS_FORMS.Pdfs;
 using POS_FORMS.Renders;

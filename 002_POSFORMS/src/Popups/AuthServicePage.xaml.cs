@@ -7,8 +7,6 @@ using Settings = POS_FORMS.Helpers.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
-using POS_FORMS.Classes;
-using POS_FORMS.Popups.CM;
 using Xamarin.Essentials;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;

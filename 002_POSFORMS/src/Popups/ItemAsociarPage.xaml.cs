@@ -1,4 +1,3 @@
-using POS_CORE.Transaction;
 using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Forms;

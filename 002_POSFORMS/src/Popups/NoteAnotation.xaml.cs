@@ -1,8 +1,6 @@
 using System;
 
 using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Services;
 
 using POS_FORMS.Models;

@@ -1,6 +1,5 @@
 using System;
 using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
 

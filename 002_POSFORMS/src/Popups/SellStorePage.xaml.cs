@@ -1,5 +1,4 @@
 using System;
-using POS_FORMS.Data.Models;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -7,7 +7,6 @@ using POS_FORMS.Bluetooth;
 using POS_FORMS.Handlers;
 using POS_FORMS.Models;
 using POS_FORMS.Pages.Dialogs;
-using Rg.Plugins.Popup.Extensions;
 
 using Xamarin.Forms;
 

@@ -1,5 +1,4 @@
 using POS_FORMS.API;
-using POS_FORMS.DB;
 using POS_FORMS.Models;
 using System;
 using System.ComponentModel;

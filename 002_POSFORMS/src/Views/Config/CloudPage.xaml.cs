@@ -8,7 +8,6 @@ using POS_FORMS.API;
 using POS_FORMS.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Rg.Plugins.Popup.Extensions;
 using POS_FORMS.Popups;
 using Rg.Plugins.Popup.Services;
 

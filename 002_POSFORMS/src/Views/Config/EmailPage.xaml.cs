@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 
-using POS_FORMS.Managers;
 
 namespace POS_FORMS.Views.Config
 {

@@ -1,5 +1,4 @@
 using POS_FORMS.Services;
-using Rg.Plugins.Popup.Extensions;
 using System;
 using System.ComponentModel;
 using Xamarin.Essentials;

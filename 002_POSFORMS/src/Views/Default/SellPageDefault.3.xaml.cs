@@ -1,6 +1,4 @@
-using POS_FORMS.DataManagement;
 using POS_FORMS.Views.Overlays.Alpha_0._9._7._3;
-using PropertyChanged;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -4,10 +4,7 @@ using Xamarin.Forms.Xaml;
 using POS_FORMS.ViewModels;
 using POS_FORMS.Services;
 using POS_FORMS.Dictionary;
-using POS_FORMS.Controller;
 
-using Plugin.Geolocator;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
 namespace POS_FORMS.Views.Default
 {

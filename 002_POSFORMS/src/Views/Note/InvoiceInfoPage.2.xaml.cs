@@ -1,9 +1,7 @@
-using POS_FORMS.Controllers;
 using POS_FORMS.Models;
 using POS_FORMS.Services;
 using POS_FORMS.Services.TransferObject;
 using POS_FORMS.Views;
-using Rg.Plugins.Popup.Extensions;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

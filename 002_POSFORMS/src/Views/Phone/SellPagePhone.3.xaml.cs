@@ -5,7 +5,6 @@ using POS_FORMS.Services.BTPrintingService;
 using POS_FORMS.Services.Printing;
 using POS_FORMS.Util_Classes;
 using POS_FORMS.Views;
-using Rg.Plugins.Popup.Extensions;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using POS_FORMS.Models;
-using POS_FORMS.Models.Database;
 using POS_FORMS.Resources.Dictionary.Language;
 using POS_FORMS.ViewModels;
 using Xamarin.Forms;

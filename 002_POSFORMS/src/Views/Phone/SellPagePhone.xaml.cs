@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using POS_FORMS.Classes;
 using POS_FORMS.Popups;
 using POS_FORMS.Views.Client;
 using POS_FORMS.Views.Menu;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using POS.Clases;
 using POS_FORMS.Assets.Strings;
 using POS_FORMS.Dictionary;
 using POS_FORMS.Interface;

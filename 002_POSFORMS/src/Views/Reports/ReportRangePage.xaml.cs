@@ -1,7 +1,6 @@
 using POS_FORMS.EntitysDB;
 using POS_FORMS.Helpers;
 using POS_FORMS.PopUp;
-using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

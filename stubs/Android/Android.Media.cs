@@ -1,0 +1,32 @@
+// Stand-in for Mono.Android's Android.Media.MediaPlayer: there is no sound device, so playing prints what would sound.
+using System;
+using System.IO;
+
+namespace Android.Media
+{
+    public class MediaPlayer
+    {
+        string source;
+        long length;
+
+        public event EventHandler Prepared;
+
+        public void SetDataSource(Java.IO.FileDescriptor fd, long offset, long length)
+        {
+            source = fd.Path;
+            this.length = length;
+        }
+
+        public void Prepare()
+        {
+            if (source == null)
+                throw new InvalidOperationException("Prepare called before SetDataSource");
+            Prepared?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Start()
+        {
+            Console.WriteLine($"[sound] {Path.GetFileName(source)} ({length} bytes)");
+        }
+    }
+}

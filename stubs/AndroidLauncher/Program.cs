@@ -1,0 +1,12 @@
+// Stand-in for the Android home screen: starts the head's MainLauncher activity, then keeps the app up until standard input closes.
+using System;
+using Android.App;
+
+class Program
+{
+    static void Main()
+    {
+        HomeScreen.Launch(typeof(POS_FORMS.Droid.SplashActivity).Assembly);
+        Console.In.ReadToEnd();
+    }
+}
