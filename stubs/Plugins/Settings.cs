@@ -86,7 +86,6 @@ namespace Plugin.Settings
             var lines = new List<string>();
             foreach (var pair in values)
                 lines.Add(Escape(pair.Key).Replace("=", "\\e") + "=" + Escape(pair.Value));
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllLines(FilePath, lines, new UTF8Encoding(false));
         }
 

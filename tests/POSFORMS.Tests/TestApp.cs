@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using POS_FORMS;
+using POS_FORMS.Droid;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace POSFORMS.Tests
+{
+    /// <summary>
+    /// Starts the app as the launcher does, in one data folder (HOME) per test run.
+    /// </summary>
+    public static class TestApp
+    {
+        public static string Home { get; private set; }
+
+        [ModuleInitializer]
+        internal static void UseOwnHome()
+        {
+            Home = Path.Combine(Path.GetTempPath(), "posforms-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Home);
+        }
+
+        /// <summary>
+        /// SplashActivity → MainActivity → App, then waits until the loading page has loaded
+        /// the settings.
+        /// </summary>
+        public static async Task Start(bool freshDatabase = false)
+        {
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+                await PopupNavigation.Instance.PopAsync();
+            Dialogs.Answers.Clear();
+            if (freshDatabase)
+            {
+                ManagerDB.Close();
+                File.Delete(Preferences.DBFile);
+                ManagerDB.Open();
+            }
+            Globals.Config = null;
+            HomeScreen.Launch(typeof(MainActivity).Assembly);
+            await Until(() => Globals.Config != null);
+        }
+
+        public static async Task Until(Func<bool> condition, int seconds = 10)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("condition not reached");
+                await Task.Delay(20);
+            }
+        }
+
+        /// <summary>
+        /// The buttons of a page or view whose text is the one given, as the screen shows them.
+        /// </summary>
+        public static Button Button(Element root, string text)
+        {
+            return Descendants(root).OfType<Button>().First(b => b.Text == text);
+        }
+
+        public static System.Collections.Generic.IEnumerable<Element> Descendants(Element root)
+        {
+            foreach (var child in ((IElementController)root).LogicalChildren)
+            {
+                yield return child;
+                foreach (var grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
+        public static void Press(Element root, string text)
+        {
+            ((IButtonController)Button(root, text)).SendClicked();
+        }
+    }
+}
