@@ -64,6 +64,8 @@ namespace Android.App
             var type = head.GetTypes().Single(t => typeof(Activity).IsAssignableFrom(t)
                 && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             AssetManager.Folder = Path.Combine(Path.GetDirectoryName(head.Location), "Assets");
+            // An installed app always has its files folder (.NET answers "" for it while $HOME/Documents is missing).
+            Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
             Activity launched = null;
             Start(new Intent(Application.Context, type), a => launched = a);
             return launched;

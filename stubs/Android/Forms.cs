@@ -93,7 +93,7 @@ namespace Xamarin.Forms
         }
 
         public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorageFolder(
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".isolated-storage"));
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), ".isolated-storage"));
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("[open] " + uri);
 

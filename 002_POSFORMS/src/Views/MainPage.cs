@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace POS_FORMS.Views
+{
+    /// <summary>
+    /// Hosts the main menu inside the app's NavigationPage.
+    /// </summary>
+    public class MainPage : ContentPage
+    {
+        public MainPage()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+        }
+    }
+}
