@@ -33,7 +33,9 @@ namespace POS_FORMS
             // connect, then the device read.
             DependencyService.Get<BT>(DependencyFetchTarget.GlobalInstance).Init();
 
-            DependencyService.Get<BT>(DependencyFetchTarget.GlobalInstance).ConnectToDevice(Settings.PrinterUUID);
+            // The printer PrintersPage chose is kept in the Config row; LoadingPage loads
+            // Globals.Config only after this, so the row is read here.
+            DependencyService.Get<BT>(DependencyFetchTarget.GlobalInstance).ConnectToDevice(ManagerDB.ConfigRead().PrinterUUID);
             Globals.device = DependencyService.Get<BT>(DependencyFetchTarget.GlobalInstance).DROID_device;
         }
 

@@ -4,9 +4,7 @@ using System.Data.Common;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using POS_FORMS.Bluetooth;
-using POS_FORMS.Handlers;
 using POS_FORMS.Models;
-using POS_FORMS.Pages.Dialogs;
 
 using Xamarin.Forms;
 
