@@ -141,8 +141,8 @@ namespace POS_FORMS.Print
                             Descuento = Descuento + item.Descuento;
                             // Splits the payment string into the cash, card and transfer fields.
                             // Card and voucher amounts are also summed here from Credit and
-                            // Voucher, but those sums feed the cash-in-box line rather than the
-                            // printed Tarjeta and Transfer lines.
+                            // Voucher, which nothing writes; the cash-in-box line takes the card
+                            // sum from the payments, as the printed Tarjeta line does.
                             GetPayeds(item);
                             tarjeta = tarjeta + item.Credit;
                             vales = vales + item.Voucher;
@@ -258,7 +258,7 @@ namespace POS_FORMS.Print
             {
                 // Cash in box removes card, discounts, expenses and refunds from gross sales: 500
                 // sales, 100 card, 20 discount, 30 expenses and 0 refunds give 350.
-                await Printer.PrintTotal("En caja: ", (ventas - tarjeta - Descuento - Gastos - Reembolso).ToString(), true);
+                await Printer.PrintTotal("En caja: ", (ventas - Totalcard - Descuento - Gastos - Reembolso).ToString(), true);
             }
 
             await Printer.NewLine();

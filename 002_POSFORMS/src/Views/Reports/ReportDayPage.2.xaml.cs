@@ -2,16 +2,11 @@ using System.Collections.Generic;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using POS_FORMS.Assets.Strings;
 using POS_FORMS.Dictionary;
 using POS_FORMS.Interface;
-using POS_FORMS.LocalData;
-using POS_FORMS.Utils;
-using POS_FORMS.ViewModels.Services.Bluetooth;
 
 namespace POS_FORMS.Views.Reports
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportDayPage : ContentPage
     {
 		/// <summary>
@@ -34,7 +29,8 @@ namespace POS_FORMS.Views.Reports
 			Color pageBackground = Color.FromRgb(242, 241, 246);
 			Color titleColor = Color.FromRgb(167, 167, 171);
 
-			OnPlatform<string> CreateFont(string android, string uwp, string ios)
+			// Kept as the platform's string, so the row template's (string) casts of these resources hold.
+			string CreateFont(string android, string uwp, string ios)
 			{
 				var font = new OnPlatform<string>();
 				font.Platforms.Add(new On { Platform = new List<string> { "Android" }, Value = android });
@@ -76,6 +72,10 @@ namespace POS_FORMS.Views.Reports
 			var preferencesItem = new ToolbarItem { Text = "Preferencias", Priority = 2, Order = ToolbarItemOrder.Secondary };
 			preferencesItem.SetBinding(MenuItem.CommandProperty, new Binding("onPreferencesCommand"));
 			ToolbarItems.Add(preferencesItem);
+
+			var expenseItem = new ToolbarItem { Text = "Agregar Gasto", Priority = 3, Order = ToolbarItemOrder.Secondary };
+			expenseItem.SetBinding(MenuItem.CommandProperty, new Binding("onAddGastoCommand"));
+			ToolbarItems.Add(expenseItem);
 
 			Grid CreateIcon(string source)
 			{

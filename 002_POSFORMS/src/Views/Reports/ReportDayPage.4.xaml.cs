@@ -3,6 +3,9 @@ using Xamarin.Forms;
 namespace POS_FORMS.Views.Reports {
     public partial class ReportDayPage : ContentPage {
         private sealed partial class iv {
+            internal ReportDayPage root;
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one report row per item; all values come from bindings on the cell's
             /// BindingContext.

@@ -112,6 +112,27 @@ namespace POS_FORMS.Views.Reports
             var Pagina = new Popups.ReportPreferencesPage();
             await PopupNavigation.Instance.PushAsync(Pagina, true);
         }
+
+        public Command onAddGastoCommand
+        {
+            get
+            {
+                return _onAddGastoCommand ?? (_onAddGastoCommand = new Command(async () => await onAddGasto()));
+            }
+        }
+        Command _onAddGastoCommand;
+
+        /// <summary>
+        /// GastosPage dates the expense today; opened from a day's report it goes on that day,
+        /// and the report reloads when the popup closes.
+        /// </summary>
+        async Task onAddGasto()
+        {
+            var popup = new Popups.GastosPage();
+            popup.Item.Fecha = dateSelect.ToString(Globals.FormatValidDate);
+            popup.Disappearing += (sender, e) => onLoadInvoices();
+            await PopupNavigation.Instance.PushAsync(popup, true);
+        }
         #region Methods
         /// <summary>
         /// Setup only runs when no instance is currently on screen. window is set in OnAppearing

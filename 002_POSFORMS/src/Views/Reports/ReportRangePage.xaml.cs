@@ -1,6 +1,4 @@
-using POS_FORMS.EntitysDB;
 using POS_FORMS.Helpers;
-using POS_FORMS.PopUp;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
