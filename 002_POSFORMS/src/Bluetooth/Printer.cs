@@ -55,11 +55,12 @@ namespace POS_FORMS.Bluetooth
         }
 
         /// <summary>
-        /// Prints the text as one line; true when the printer took it.
+        /// Prints the text as one line; true when the printer took it. The bullet goes out as
+        /// 437's bullet operator: its own 437 place (7) is a control code to the printer.
         /// </summary>
         public static Task<bool> PrintText(string text)
         {
-            return Write(CodePage.GetBytes(text ?? "").Concat(new[] { LF }).ToArray());
+            return Write(CodePage.GetBytes((text ?? "").Replace('•', '∙')).Concat(new[] { LF }).ToArray());
         }
 
         public static Task NewLine()
