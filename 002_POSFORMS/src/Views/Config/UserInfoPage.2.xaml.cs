@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using FFImageLoading.Svg.Forms;
 using POS_FORMS.Models;
 using POS_FORMS.Services;
-using POS_FORMS.ViewModels.Config;
 using Rg.Plugins.Popup.Services;
 using System.ComponentModel;
 using Xamarin.Forms;
@@ -10,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace POS_FORMS.Views.Config
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserInfoPage : ContentPage, INotifyPropertyChanged
     {
         /// <summary>

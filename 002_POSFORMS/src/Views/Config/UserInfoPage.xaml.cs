@@ -95,9 +95,17 @@ namespace POS_FORMS.Views.Config
                 return;
             }
 
+            var owner = ManagerDB.AccessWithCode(User.Code);
+            if (owner != null && owner.ID != User.ID)
+            {
+                await DisplayAlert("Requerido", "El código de acceso ya está en uso.", "Ok");
+                return;
+            }
+
             // The password is copied only after every check has passed, so a failed save attempt
-            // leaves User.Password as it was.
-            User.Password = TxtPassword1.Text;
+            // leaves User.Password as it was; left empty, the old password stays.
+            if (!string.IsNullOrEmpty(TxtPassword1.Text))
+                User.Password = TxtPassword1.Text;
 
             // On failure the page stays open so the user can correct and retry.
             if (isnew)
@@ -135,8 +143,9 @@ namespace POS_FORMS.Views.Config
         async void onDelete(object sender, EventArgs e)
         {
 
-            // IDs 0 and 1 are the built-in accounts and can never be deleted from this page.
-            if (User.ID == 0 || User.ID == 1)
+            // IDs 1 and 2 are the built-in accounts (Admin, Empleado) and can never be deleted
+            // from this page.
+            if (User.ID == 1 || User.ID == 2)
             {
                 await DisplayAlert("Error", "No puedes eliminar este usuario", "Ok");
 
