@@ -1,4 +1,3 @@
-using POS_FORMS.Util;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -306,10 +305,9 @@ namespace POS_FORMS.Views.Inventory
                 {
                     var total = Convert.ToDecimal(TxtVenta.Text) - Convert.ToDecimal(TxtCosto.Text);
                     // Gross margin minus the tax share it contains, rounded to cents. For example,
-                    // with sale 116, cost 100 and TxtIva 16, total is 16, the divisor is 1.016 and
-                    // the factor is 0.016. Both are built by concatenating text, so the result
-                    // depends on how TxtIva is written.
-                    return (total - Math.Round(total / Convert.ToDecimal("1.0" + Convert.ToDecimal(TxtIva.Text)) * Convert.ToDecimal("0.0" + Convert.ToDecimal(TxtIva.Text)), 2));
+                    // with sale 116, cost 100 and TxtIva 16, total is 16, the divisor is 1.16 and
+                    // the factor is 0.16.
+                    return (total - Math.Round(total / (1 + Convert.ToDecimal(TxtIva.Text) / 100) * (Convert.ToDecimal(TxtIva.Text) / 100), 2));
                 }
                 else
                     return 0;

@@ -1,5 +1,7 @@
 using System;
 using System.Windows.Input;
+using POS_FORMS.Popups;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -80,13 +82,17 @@ namespace POS_FORMS.Views.Inventory
             this.FrameColor.BackgroundColor = (Color.FromHex(item.Color));
         }
 
-        void onColorSelect(object sender, EventArgs e)
+        async void onColorSelect(object sender, EventArgs e)
         {
+            var picker = new ColorPickerPage(FrameColor.BackgroundColor);
+            picker.CallBack += onColorBack;
+            await PopupNavigation.Instance.PushAsync(picker);
         }
 
         void onColorBack(object sender, Object e)
         {
             this.item.Color = e.ToString();
+            this.FrameColor.BackgroundColor = Color.FromHex(item.Color);
         }
 
         async void onAction(object sender, EventArgs e)
