@@ -1,11 +1,14 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
+using Plugin.Bluetooth;
 using POS_FORMS;
+using POS_FORMS.Bluetooth;
 using POS_FORMS.Droid;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -29,6 +32,8 @@ namespace POSFORMS.Tests
             Home = Path.Combine(Path.GetTempPath(), "posforms-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", Home);
+            // The app formats in es-MX on its UI thread; tests continue on pool threads.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("es-MX", true);
         }
 
         /// <summary>
@@ -40,6 +45,12 @@ namespace POSFORMS.Tests
             while (PopupNavigation.Instance.PopupStack.Count > 0)
                 await PopupNavigation.Instance.PopAsync();
             Dialogs.Answers.Clear();
+            // A new process: no printer connected until the app reconnects it.
+            if (Xamarin.Forms.Application.Current != null)
+                DependencyService.Get<BT>().DROID_device = null;
+            using (var bluetooth = CrossBluetooth.Current)
+                foreach (var device in await bluetooth.GetPairedDevices())
+                    await device.Disconnect();
             if (freshDatabase)
             {
                 ManagerDB.Close();
