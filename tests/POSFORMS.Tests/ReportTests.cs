@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -162,8 +161,6 @@ namespace POSFORMS.Tests
         public async Task ADayWithSalesListsItsNotesPaymentsAndExpensesWithItsTotals()
         {
             await Start();
-            // The culture the app gives its main thread.
-            CultureInfo.CurrentCulture = new CultureInfo("es-MX", true);
             SalesOnThe15th();
 
             var page = await OpenDay(15);
@@ -185,8 +182,6 @@ namespace POSFORMS.Tests
         public async Task AnExpenseAddedOnTheDayShowsAndChangesItsTotals()
         {
             await Start();
-            // The culture the app gives its main thread.
-            CultureInfo.CurrentCulture = new CultureInfo("es-MX", true);
             SalesOnThe15th();
             var page = await OpenDay(15);
 
@@ -210,8 +205,6 @@ namespace POSFORMS.Tests
         public async Task ADateRangeListsAndSumsThePaidNotesOfThoseDays()
         {
             await Start();
-            // The culture the app gives its main thread.
-            CultureInfo.CurrentCulture = new CultureInfo("es-MX", true);
             Note(Day(13), 1, 10, 0, 0, Cash(10));
             var first = Note(Day(14), 1, 100, 0, 0, Cash(100));
             var second = Note(Day(15), 1, 200, 0, 0, Card(200));
@@ -247,8 +240,6 @@ namespace POSFORMS.Tests
         public async Task AReportFlagTurnedOffLeavesItsLineOutOfThePrintedDayReport()
         {
             await Start();
-            // The culture the app gives its main thread.
-            CultureInfo.CurrentCulture = new CultureInfo("es-MX", true);
             SalesOnThe15th();
             var page = await OpenDay(15);
 
@@ -280,8 +271,6 @@ namespace POSFORMS.Tests
         public async Task TheDayIsExportedToExcelAndMailedAndTheDayAndRangeArePrinted()
         {
             await Start();
-            // The culture the app gives its main thread.
-            CultureInfo.CurrentCulture = new CultureInfo("es-MX", true);
             using var smtp = Configuration.Configure().WithRandomPort().Build();
             Globals.Email = new Email { Server = "127.0.0.1", Port = smtp.Configuration.Port, MailName = "Mi Tienda", Mail = "tienda@example.com", MailPassword = "clave", Security = false };
             Dialogs.Alerts.Clear();
@@ -313,8 +302,7 @@ namespace POSFORMS.Tests
             Tap(page, "Imprimir");
             var day = await Printed(start, Line("Ganancias", "16.00"));
             Assert.Contains("[REPORTE]\n" + Day(15).ToString("dddd, dd MMMM yyyy") + "\n", day);
-            // The bullet goes out as 0x07, its glyph in code page 437.
-            Assert.Contains(Line("[ \a ] 000001", "120"), day);
+            Assert.Contains(Line("[ \u2219 ] 000001", "120"), day);
             Assert.Contains(Line("[ABO] [ABONO]", "50"), day);
             Assert.Contains(Line("T. ventas: ", "250"), day);
             Assert.Contains(Line("Efectivo", "120") + Line("Tarjeta", "80"), day);
@@ -327,7 +315,7 @@ namespace POSFORMS.Tests
             range.ToolbarItems.Single().Command.Execute(null);
             var printed = await Printed(start, Line("Total: ", "700"));
             Assert.Contains("[VENTAS]\n", printed);
-            Assert.Contains(Line("[ \a ] 000004", "500"), printed);
+            Assert.Contains(Line("[ \u2219 ] 000004", "500"), printed);
         }
     }
 }
