@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using POS_FORMS;
+using POS_FORMS.Bluetooth;
 using POS_FORMS.Popups;
 using POS_FORMS.Views;
 using POS_FORMS.Views.Inventory;
@@ -231,6 +234,25 @@ namespace POSFORMS.Tests
             await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
             var linked = Assert.Single(ManagerDB.GetAsociadoItems(group.Id));
             Assert.Equal((demo2.Id, "Articulo demo2", 3m), (linked.item_id, linked.name, linked.units));
+        }
+
+        [Fact]
+        public async Task InventoryIsPrintedByCategoryWithTheStockOfEachArticle()
+        {
+            var categories = await OpenCategories();
+            // The virtual printer, as PrintersPage connects it.
+            await DependencyService.Get<BT>().ConnectToDevice("02:00:00:00:00:01");
+            var ticket = Path.Combine(TestApp.Home, "Documents", "bluetooth", "02-00-00-00-00-01.bin");
+            if (File.Exists(ticket))
+                File.Delete(ticket);
+
+            Activate(categories.ToolbarItems[1]);
+
+            await TestApp.Until(() => File.Exists(ticket) && Encoding.Latin1.GetString(File.ReadAllBytes(ticket)).Contains("Articulo demo7"));
+            var text = Encoding.Latin1.GetString(File.ReadAllBytes(ticket));
+            var order = new[] { "Categoria #1", "x50 Articulo demo1", "x35 Articulo demo2", "Categoria #2", "x50 Articulo demo7" }.Select(t => text.IndexOf(t)).ToList();
+            Assert.DoesNotContain(-1, order);
+            Assert.Equal(order.OrderBy(i => i), order);
         }
     }
 }
