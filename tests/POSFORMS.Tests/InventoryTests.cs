@@ -85,7 +85,7 @@ namespace POSFORMS.Tests
             await InFront<CategoriesPage>();
             var cat = ManagerDB.GetCategorias().Single(c => c.Name == "Bebidas");
             Assert.Matches("^#[0-9A-F]{6}$", cat.Color);
-            Assert.Contains(categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>(), c => c.Id == cat.Id);
+            await TestApp.Until(() => categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>().Any(c => c.Id == cat.Id));
 
             ContextAction(categories, c => ((Categorias)c).Id == cat.Id, "Editar");
             info = await InFront<CategoryInfoPage>();
@@ -113,9 +113,9 @@ namespace POSFORMS.Tests
             var access = PopupNavigation.Instance.PopupStack.Last();
             foreach (var digit in "0000")
                 TestApp.Press(access, digit.ToString());
-            await TestApp.Until(() => ManagerDB.GetCategory(cat.Id) == null);
+            await TestApp.Until(() => !categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>().Any(c => c.Id == cat.Id));
+            Assert.Null(ManagerDB.GetCategory(cat.Id));
             Assert.Null(ManagerDB.GetArticuloByCode("7501"));
-            Assert.DoesNotContain(categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>(), c => c.Id == cat.Id);
         }
 
         [Fact]
@@ -149,7 +149,7 @@ namespace POSFORMS.Tests
             var saved = ManagerDB.GetArticuloByCode("750100");
             Assert.Equal(("Refresco", cat.Id, 116m, 100m, 16m), (saved.Description, saved.Category, saved.Price, saved.PriceUnit, saved.Iva));
             Assert.Equal((1, (int)TypeUnits.Kilos, 24m, true), (saved.TypeImpuesto, saved.TypeUnit, saved.Units, saved.Inventariar));
-            Assert.Contains(inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>(), i => i.Id == saved.Id);
+            await TestApp.Until(() => inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>().Any(i => i.Id == saved.Id));
 
             Tap(inventory, i => ((Inventario)i).Id == saved.Id);
             article = await InFront<ArticlePage>();
@@ -174,7 +174,7 @@ namespace POSFORMS.Tests
             TestApp.Press(article, "Eliminar");
             await InFront<InventoryPage>();
             Assert.Null(ManagerDB.GetArticulo(saved.Id));
-            Assert.DoesNotContain(inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>(), i => i.Id == saved.Id);
+            await TestApp.Until(() => !inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>().Any(i => i.Id == saved.Id));
         }
 
         [Fact]
