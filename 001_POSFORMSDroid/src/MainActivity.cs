@@ -28,6 +28,7 @@ namespace POS_FORMS.Droid
             DependencyService.Register<IAudio, AudioService>();
             DependencyService.Register<IImageLoader, ImageLoader>();
             DependencyService.Register<IPdfSave, PdfSave>();
+            DependencyService.Register<IPurshaseManager, PushaseManager>();
             DependencyService.Register<BT>();
 
             LoadApplication(new App());

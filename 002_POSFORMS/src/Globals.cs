@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Acr.UserDialogs;
 using Plugin.Bluetooth.Abstractions;
+using Plugin.Settings;
 using POS_FORMS.Models;
 using Xamarin.Forms;
 
@@ -155,6 +156,45 @@ namespace POS_FORMS
             if (bytes >= 1024 * 1024)
                 return (bytes / 1024.0 / 1024.0).ToString("0.##") + " Mb";
             return (bytes / 1024.0).ToString("0.##") + " Kb";
+        }
+
+        /// <summary>
+        /// Whether a valid licence is in Preferences.LicenceFile. The licence is made and checked
+        /// with a key that is not part of this program, so none is ever valid: the app runs in
+        /// trial mode.
+        /// </summary>
+        public static bool FullAccess { get; set; }
+
+        /// <summary>
+        /// Reads the licence file; without the key no licence passes.
+        /// </summary>
+        public static bool ReadLicence()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Writes the licence file once the server granted premium; without the key no licence
+        /// is made, and false tells the caller so.
+        /// </summary>
+        public static bool GenerateLicence()
+        {
+            FullAccess = ReadLicence();
+            return FullAccess;
+        }
+
+        /// <summary>
+        /// Sales made without a licence (the trial counter), kept in the settings.
+        /// </summary>
+        public static int ReadSystem()
+        {
+            int.TryParse(CrossSettings.Current.GetValueOrDefault("System", "0"), out int sales);
+            return sales;
+        }
+
+        public static void SaveSystem()
+        {
+            CrossSettings.Current.AddOrUpdateValue("System", (ReadSystem() + 1).ToString());
         }
     }
 }

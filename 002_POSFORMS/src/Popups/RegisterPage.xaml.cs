@@ -123,7 +123,7 @@ namespace POS_FORMS.Popups
 
             // Phone is required only on Android; on other platforms it may be null or empty and is
             // still sent to Register.
-            if (Globals.Platform == PlatformType.Android && string.IsNullOrEmpty(Phone))
+            if (Globals.Platform == PLATFORM.ANDROID && string.IsNullOrEmpty(Phone))
             {
                 await DisplayAlert("Requerido", "Debes colocar un telefono.", "OK");
                 return;

@@ -21,6 +21,18 @@ namespace POS_FORMS.Views
         {
             base.OnAppearing();
             await Load();
+
+            Globals.FullAccess = Globals.ReadLicence();
+            if (!Settings.isLogin)
+            {
+                var login = new ServiceLoginPage();
+                NavigationPage.SetHasNavigationBar(login, false);
+                App.Main.MainPage = new NavigationPage(login);
+                return;
+            }
+            Globals.Info_Email = Settings.Account;
+            Globals.User = Globals.GetUser();
+            App.Main.MainPage = new NavigationPage(new MainPage());
         }
 
         public static async Task Load()

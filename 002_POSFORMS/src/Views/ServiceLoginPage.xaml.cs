@@ -45,7 +45,7 @@ namespace POS_FORMS.Views
         async void onDoneClicked()
         {
             Globals.Config.HideIntro = true;
-            ManagerDB.ConfigSave(Config);
+            ManagerDB.ConfigSave(Globals.Config);
         }
 
         async void onRegister (object sender, EventArgs e)
@@ -85,8 +85,8 @@ namespace POS_FORMS.Views
             }
 
             Globals.Info_Email = Account;
-            if (File.Exists(Globals.Preferences.LicenceFile))
-                File.Delete(Globals.Preferences.LicenceFile);
+            if (File.Exists(Preferences.LicenceFile))
+                File.Delete(Preferences.LicenceFile);
             if (user.premium)
                 Globals.GenerateLicence();
 
