@@ -17,7 +17,7 @@ namespace PdfSharp.Xamarin.Forms
 
         /// <summary>
         /// One page of the given size: the view is laid out at the page's width (1 view unit = 1 point) and its
-        /// natural height; with resizeToFit a view taller than the page is scaled down to fit it. Drawn: background
+        /// natural height, or the page's if that is taller; with resizeToFit a view taller than the page is scaled down to fit it. Drawn: background
         /// colours of views, BoxView colours, Frame borders, Labels, and ListView rows through
         /// PdfRendererAttributes.ListRendererDelegate. Views with ShouldRender false or not visible are left out.
         /// </summary>
@@ -31,6 +31,9 @@ namespace PdfSharp.Xamarin.Forms
 
             var oldBounds = view.Bounds;
             var height = LayOut(view, pageWidth, double.PositiveInfinity);
+            // A view shorter than the page fills it, as on a screen of the page's size: star rows take the rest.
+            if (height < pageHeight)
+                height = LayOut(view, pageWidth, pageHeight);
             var scale = resizeToFit && height > pageHeight ? pageHeight / height : 1;
 
             using (var graphics = XGraphics.FromPdfPage(page))

@@ -12,6 +12,23 @@ namespace POS_FORMS.Pdfs
 {
     public partial class InvoicePlantilla : ContentPage, INotifyPropertyChanged
     {
+        private Grid mainGrid;
+        private ListView Hitems;
+
+        /// <summary>
+        /// Makes the item list's row: the cell of CreateItemTemplate.
+        /// </summary>
+        private sealed class ItemTemplateLoader
+        {
+            internal object[] parentValues;
+            internal InvoicePlantilla root;
+
+            internal object LoadDataTemplate()
+            {
+                return CreateItemTemplate().CreateContent();
+            }
+        }
+
         /// <summary>
         /// Builds the page in code; the send button is excluded from the PDF render and runs
         /// GeneratePDF when clicked.

@@ -67,7 +67,7 @@ namespace POS_FORMS.Pdfs
                 // A missing email stops the send before any PDF is built or saved.
                 if (string.IsNullOrEmpty(Client.Email))
                 {
-                    await DisplayAlert("El cliente que intentas enviar esta nota, no cuenta con un correo.", "Requerido", "OK");
+                    await DisplayAlert("Requerido", "El cliente que intentas enviar esta nota, no cuenta con un correo.", "OK");
                     return;
                 }
 

@@ -1,6 +1,4 @@
 using Acr.UserDialogs;
-using POS_FORMS.ViewModels.Client;
-using POS_FORMS.Views.Client;
 using PdfSharp.Xamarin.Forms.Delegates;
 using PdfSharp.Xamarin.Forms;
 using PdfSharpCore.Drawing;
@@ -63,12 +61,9 @@ namespace POS_FORMS.Renders
 
                                         // Color.Default is treated as black on the page.
                                         var color = (odlLabel.TextColor != default(Color)) ? odlLabel.TextColor : Color.Black;
-                                        // Each row is shifted 10 units further down from the cell
-                                        // bounds. For example, row 3 is drawn 30 units below
-                                        // bounds.Y in a 20-unit-high box.
-                                        var y = row * 10;
+                                        // bounds is already this row's box.
                                         var elementBounds = new XRect(bounds.X + (unit * i),
-                                            bounds.Y + y, unit, 20);
+                                            bounds.Y, unit, 20);
 
                                         page.DrawString(odlLabel.Text, font, color.ToXBrush(),
                                                             elementBounds,

@@ -1,0 +1,80 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using MimeKit;
+using netDumbster.smtp;
+using POS_FORMS;
+using POS_FORMS.Pdfs;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace POSFORMS.Tests
+{
+    public class NoteEmailTests
+    {
+        static SimpleSmtpServer StartMailServer()
+        {
+            var server = Configuration.Configure().WithRandomPort().Build();
+            Globals.Email = new Email { Server = "127.0.0.1", Port = server.Configuration.Port, MailName = "Mi Tienda", Mail = "tienda@example.com", MailPassword = "clave", Security = false };
+            return server;
+        }
+
+        static string PdfText(byte[] pdf)
+        {
+            var file = Path.Combine(TestApp.Home, "mail.pdf");
+            File.WriteAllBytes(file, pdf);
+            var process = Process.Start(new ProcessStartInfo("pdftotext", $"\"{file}\" -") { RedirectStandardOutput = true });
+            var text = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return text;
+        }
+
+        [Fact]
+        public async Task EnviarEmailMailsTheNotePdfToTheClient()
+        {
+            await TestApp.Start();
+            using var smtp = StartMailServer();
+            var client = TestNotes.NewClient("cliente@example.com");
+            var invoice = TestNotes.NewNote(client.ID, 1, ("Cafe americano", 2, 30), ("Pan dulce", 1, 15));
+
+            var page = new InvoicePlantilla(invoice);
+            await Application.Current.MainPage.Navigation.PushAsync(page);
+            TestApp.Press(page, "Enviar Email");
+            await TestApp.Until(() => smtp.ReceivedEmailCount == 1);
+
+            var mail = smtp.ReceivedEmail[0];
+            Assert.Equal("cliente@example.com", mail.ToAddresses.Single().Address);
+            Assert.Contains("Nota: " + invoice.InvoiceCode, mail.Subject);
+            var attachment = (MimePart)MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(mail.Data))).Attachments.Single();
+            Assert.Equal("SinglePage.pdf", attachment.FileName);
+            var pdf = new MemoryStream();
+            attachment.Content.DecodeTo(pdf);
+            var text = PdfText(pdf.ToArray());
+            Assert.Contains(ManagerDB.GetBusiness().Name, text);
+            Assert.Contains("Cafe americano", text);
+            Assert.Contains("Pan dulce", text);
+            Assert.Contains(string.Format("{0:C}", invoice.Total), text);
+        }
+
+        [Fact]
+        public async Task WithoutClientEmailThePageSaysSoAndSendsNothing()
+        {
+            await TestApp.Start();
+            using var smtp = StartMailServer();
+            var invoice = TestNotes.NewNote(TestNotes.NewClient("").ID, 1, ("Cafe americano", 1, 30));
+            Dialogs.Alerts.Clear();
+
+            var page = new InvoicePlantilla(invoice);
+            await Application.Current.MainPage.Navigation.PushAsync(page);
+            TestApp.Press(page, "Enviar Email");
+            await Task.Delay(500);
+
+            Assert.Contains(Dialogs.Alerts, a => a.Message.Contains("no cuenta con un correo"));
+            Assert.Equal(0, smtp.ReceivedEmailCount);
+        }
+    }
+}
