@@ -77,6 +77,18 @@ namespace POS_FORMS.Helpers
         }
 
         /// <summary>
+        /// Base address of the CFDI stamping service.
+        /// </summary>
+        public static string StampAddress
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault("StampAddress", String.Empty);
+            }
+            set { AppSettings.AddOrUpdateValue("StampAddress", value); }
+        }
+
+        /// <summary>
         /// False by default, meaning the narrower paper width unless set.
         /// </summary>
         public static bool Printer80mm
