@@ -137,7 +137,6 @@ namespace POSFORMS.Tests
 
             await TestApp.Start();
 
-            await TestApp.Until(() => !(Front is LoadingPage));
             Assert.IsType<MainPage>(Front);
             Assert.Equal(account, Globals.Info_Email);
             Assert.NotNull(Globals.User);

@@ -33,7 +33,7 @@ namespace POSFORMS.Tests
 
         /// <summary>
         /// SplashActivity → MainActivity → App, then waits until the loading page has loaded
-        /// the settings.
+        /// the settings and handed over to the sign-in page or the menu.
         /// </summary>
         public static async Task Start(bool freshDatabase = false)
         {
@@ -48,7 +48,7 @@ namespace POSFORMS.Tests
             }
             Globals.Config = null;
             HomeScreen.Launch(typeof(MainActivity).Assembly);
-            await Until(() => Globals.Config != null);
+            await Until(() => Globals.Config != null && !(((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage is POS_FORMS.Views.LoadingPage));
         }
 
         public static async Task Until(Func<bool> condition, int seconds = 10)
