@@ -47,7 +47,10 @@ namespace POSFORMS.Tests
             Dialogs.Answers.Clear();
             // A new process: no printer connected until the app reconnects it.
             if (Xamarin.Forms.Application.Current != null)
+            {
+                PageLifecycle.Hide(Xamarin.Forms.Application.Current.MainPage);
                 DependencyService.Get<BT>().DROID_device = null;
+            }
             using (var bluetooth = CrossBluetooth.Current)
                 foreach (var device in await bluetooth.GetPairedDevices())
                     await device.Disconnect();
