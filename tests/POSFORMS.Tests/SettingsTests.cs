@@ -75,18 +75,17 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
-        public async Task AUserIsAddedWithItsCodeEditedKeepingItsPasswordAndDeleted()
+        public async Task AnAdministratorIsAddedWithItsCodeEditedKeepingItsPasswordAndDeleted()
         {
             var config = await OpenConfig();
             var users = await Open<UsersPage>(config, "Usuarios");
-            users.ToolbarItems.Single().Command?.Execute(null);
             ((IMenuItemController)users.ToolbarItems.Single()).Activate();
             await TestApp.Until(() => Navigation.NavigationStack.Last() is UserInfoPage);
             var info = (UserInfoPage)Navigation.NavigationStack.Last();
 
             Dialogs.Alerts.Clear();
             Fill(info, "Cajero", "cajero", null, "secreta", "secreta", "12");
-            info.FindByName<Picker>("PickerLevel").SelectedIndex = (int)UserAccess.Supervisor;
+            TestApp.Descendants(info).OfType<Picker>().Single().SelectedIndex = (int)UserAccess.Administrador;
             TestApp.Press(info, "Agregar usuario");
             await TestApp.Until(() => Dialogs.Alerts.Count == 1);
             Assert.Equal("El código de acceso debe ser de 4 dígitos.", Dialogs.Alerts[0].Message);
@@ -101,10 +100,10 @@ namespace POSFORMS.Tests
             TestApp.Press(info, "Agregar usuario");
             await TestApp.Until(() => Navigation.NavigationStack.Last() is UsersPage);
             var added = ManagerDB.AccessWithCode("4321");
-            Assert.Equal(("Cajero", "secreta", (int)UserAccess.Supervisor), (added.Name, added.Password, added.Access));
+            Assert.Equal(("Cajero", "secreta", (int)UserAccess.Administrador), (added.Name, added.Password, added.Access));
 
             Users granted = null;
-            var access = new AccessPage("Código", UserAccess.Supervisor);
+            var access = new AccessPage("Código", UserAccess.Administrador);
             access.CallBack += (s, e) => granted = e;
             await PopupNavigation.Instance.PushAsync(access);
             foreach (var digit in "4321")
