@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -6,6 +7,10 @@ using Microsoft.AspNetCore.Builder;
 using POS_FORMS;
 using POS_FORMS.Factura;
 using POS_FORMS.Helpers;
+using POS_FORMS.Views.Note;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using StampServer;
 using Xunit;
 
@@ -27,29 +32,62 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
-        public async Task APaidNoteIsStampedWithTheNextFolioAndItsXmlNamesTheClient()
+        public async Task APaidNoteIsStampedFromItsPageAndItsXmlAndPdfAreDownloaded()
         {
             await TestApp.Start();
             await using var server = await StartStampServer();
+            Globals.Config.UseFactura = true;
             Globals.Business.StartFacturas = 7000;
             var client = TestNotes.NewClient("", "GOMA800101AB1", "612", "22800");
             var invoice = TestNotes.NewNote(client.ID, 1, ("Cafe americano", 2, 30));
+            await Application.Current.MainPage.Navigation.PushAsync(new InvoiceInfoPage(invoice));
+            var page = await TestNotes.InFront<InvoiceInfoPage>();
+            Dialogs.Alerts.Clear();
 
-            var result = await Stamp(invoice);
+            TestNotes.Toolbar(page, "Facturar");
+            Assert.Equal(UserAccess.Supervisor, await TestNotes.EnterCode("0001"));
+            await TestApp.Until(() => Dialogs.Alerts.Any(a => a.Title == "Permiso denegado"));
+            Dialogs.Answers.Enqueue(true);
+            Dialogs.Answers.Enqueue("Descargar XML");
+            Dialogs.Answers.Enqueue(true);
+            TestNotes.Toolbar(page, "Facturar");
+            await TestNotes.EnterCode("0000");
+            var folder = Path.Combine(Preferences.AppDocuments, "Facturas");
+            await TestApp.Until(() => File.Exists(Path.Combine(folder, "Factura_007001.xml")));
 
-            Assert.True(result.Success, result.Message);
             var saved = ManagerDB.GetInvoiceByID(invoice.ID);
             Assert.Equal(1, saved.Facturado);
             Assert.Equal("007001", saved.FacturaCode);
-            Assert.Equal(result.Folio, saved.FacturaCode);
-            Assert.Equal(result.Uuid, saved.Uuid);
-            Assert.All(new[] { saved.Factura_id, saved.CdfiDate, saved.CfdiSign, saved.SatCertNumber, saved.SatSign, saved.RfcProvCertif, saved.SatOriginal }, v => Assert.False(string.IsNullOrEmpty(v)));
+            Assert.All(new[] { saved.Factura_id, saved.Uuid, saved.CdfiDate, saved.CfdiSign, saved.SatCertNumber, saved.SatSign, saved.RfcProvCertif, saved.SatOriginal }, v => Assert.False(string.IsNullOrEmpty(v)));
             Assert.Equal(("PUE", "01"), (saved.PaymentMethod, saved.PaymentTerms));
-
-            var xml = Encoding.UTF8.GetString(Convert.FromBase64String((await new FacturAPI().Factura_Download(saved.Factura_id, "XML")).Content));
+            Assert.Contains(Dialogs.Alerts, a => a.Title == "Factura exitosa" && a.Message.Contains("Folio: 007001\nUUID: " + saved.Uuid));
+            var xml = File.ReadAllText(Path.Combine(folder, "Factura_007001.xml"));
             Assert.Contains("Rfc=\"GOMA800101AB1\"", xml);
             Assert.Contains("UUID=\"" + saved.Uuid + "\"", xml);
-            Assert.Equal("007002", (await Stamp(TestNotes.NewNote(client.ID, 1, ("Pan dulce", 1, 15)))).Folio);
+
+            // Stamped already: straight to its options.
+            Dialogs.Answers.Enqueue("Descargar PDF");
+            Dialogs.Answers.Enqueue(true);
+            TestNotes.Toolbar(page, "Facturar");
+            await TestApp.Until(() => File.Exists(Path.Combine(folder, "Factura_007001.pdf")));
+            Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(folder, "Factura_007001.pdf")));
+        }
+
+        [Fact]
+        public async Task APendingNoteIsNotStamped()
+        {
+            await TestApp.Start();
+            Globals.Config.UseFactura = true;
+            var invoice = TestNotes.NewNote(TestNotes.NewClient("", "GOMA800101AB1", "612", "22800").ID, 0, ("Cafe americano", 1, 30));
+            await Application.Current.MainPage.Navigation.PushAsync(new InvoiceInfoPage(invoice));
+            var page = await TestNotes.InFront<InvoiceInfoPage>();
+            Dialogs.Alerts.Clear();
+
+            TestNotes.Toolbar(page, "Facturar");
+
+            await TestApp.Until(() => Dialogs.Alerts.Contains(("Requerido", "Solo se pueden facturar notas de venta pagadas.")));
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Assert.Equal(0, ManagerDB.GetInvoiceByID(invoice.ID).Facturado);
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using MimeKit;
 using netDumbster.smtp;
 using POS_FORMS;
 using POS_FORMS.Pdfs;
+using POS_FORMS.Views.Note;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -33,6 +34,14 @@ namespace POSFORMS.Tests
             return text;
         }
 
+        // The note's "Enviar por Correo".
+        static async Task<InvoicePlantilla> OpenFromTheNote(Invoice invoice)
+        {
+            await Application.Current.MainPage.Navigation.PushAsync(new InvoiceInfoPage(invoice));
+            TestNotes.Toolbar(await TestNotes.InFront<InvoiceInfoPage>(), "Enviar por Correo");
+            return await TestNotes.InFront<InvoicePlantilla>();
+        }
+
         [Fact]
         public async Task EnviarEmailMailsTheNotePdfToTheClient()
         {
@@ -41,8 +50,7 @@ namespace POSFORMS.Tests
             var client = TestNotes.NewClient("cliente@example.com");
             var invoice = TestNotes.NewNote(client.ID, 1, ("Cafe americano", 2, 30), ("Pan dulce", 1, 15));
 
-            var page = new InvoicePlantilla(invoice);
-            await Application.Current.MainPage.Navigation.PushAsync(page);
+            var page = await OpenFromTheNote(invoice);
             TestApp.Press(page, "Enviar Email");
             await TestApp.Until(() => smtp.ReceivedEmailCount == 1);
 
@@ -68,8 +76,7 @@ namespace POSFORMS.Tests
             var invoice = TestNotes.NewNote(TestNotes.NewClient("").ID, 1, ("Cafe americano", 1, 30));
             Dialogs.Alerts.Clear();
 
-            var page = new InvoicePlantilla(invoice);
-            await Application.Current.MainPage.Navigation.PushAsync(page);
+            var page = await OpenFromTheNote(invoice);
             TestApp.Press(page, "Enviar Email");
             await Task.Delay(500);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using POS_FORMS.Models;
-using POS_FORMS.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;

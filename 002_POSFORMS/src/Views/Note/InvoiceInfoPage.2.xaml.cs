@@ -1,6 +1,5 @@
 using POS_FORMS.Models;
 using POS_FORMS.Services;
-using POS_FORMS.Services.TransferObject;
 using POS_FORMS.Views;
 using System.ComponentModel;
 using Xamarin.Forms;
@@ -13,6 +12,9 @@ namespace POS_FORMS.Views.Note
         #region Listview
         private sealed partial class ku
         {
+            internal object[] parentValues;
+            internal InvoiceInfoPage root;
+
             /// <summary>
             /// Builds the row cell for one invoice line. A new cell is built on every call, so rows
             /// share no view instances.

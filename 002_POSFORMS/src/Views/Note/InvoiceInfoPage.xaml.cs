@@ -199,6 +199,7 @@ namespace POS_FORMS.Views.Note
         public InvoiceInfoPage(Invoice item)
         {
             InitializeComponent();
+            Data.ItemTemplate = new DataTemplate(new ku { parentValues = new object[] { Data, this }, root = this }.LoadDataTemplate);
             // The page keeps a static reference to the newest instance.
             window = this;
             invoice = item;
