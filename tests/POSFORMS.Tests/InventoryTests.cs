@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using POS_FORMS;
+using POS_FORMS.Bluetooth;
 using POS_FORMS.Popups;
 using POS_FORMS.Views;
 using POS_FORMS.Views.Inventory;
@@ -82,7 +85,7 @@ namespace POSFORMS.Tests
             await InFront<CategoriesPage>();
             var cat = ManagerDB.GetCategorias().Single(c => c.Name == "Bebidas");
             Assert.Matches("^#[0-9A-F]{6}$", cat.Color);
-            Assert.Contains(categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>(), c => c.Id == cat.Id);
+            await TestApp.Until(() => categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>().Any(c => c.Id == cat.Id));
 
             ContextAction(categories, c => ((Categorias)c).Id == cat.Id, "Editar");
             info = await InFront<CategoryInfoPage>();
@@ -110,9 +113,9 @@ namespace POSFORMS.Tests
             var access = PopupNavigation.Instance.PopupStack.Last();
             foreach (var digit in "0000")
                 TestApp.Press(access, digit.ToString());
-            await TestApp.Until(() => ManagerDB.GetCategory(cat.Id) == null);
+            await TestApp.Until(() => !categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>().Any(c => c.Id == cat.Id));
+            Assert.Null(ManagerDB.GetCategory(cat.Id));
             Assert.Null(ManagerDB.GetArticuloByCode("7501"));
-            Assert.DoesNotContain(categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>(), c => c.Id == cat.Id);
         }
 
         [Fact]
@@ -146,7 +149,7 @@ namespace POSFORMS.Tests
             var saved = ManagerDB.GetArticuloByCode("750100");
             Assert.Equal(("Refresco", cat.Id, 116m, 100m, 16m), (saved.Description, saved.Category, saved.Price, saved.PriceUnit, saved.Iva));
             Assert.Equal((1, (int)TypeUnits.Kilos, 24m, true), (saved.TypeImpuesto, saved.TypeUnit, saved.Units, saved.Inventariar));
-            Assert.Contains(inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>(), i => i.Id == saved.Id);
+            await TestApp.Until(() => inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>().Any(i => i.Id == saved.Id));
 
             Tap(inventory, i => ((Inventario)i).Id == saved.Id);
             article = await InFront<ArticlePage>();
@@ -171,7 +174,7 @@ namespace POSFORMS.Tests
             TestApp.Press(article, "Eliminar");
             await InFront<InventoryPage>();
             Assert.Null(ManagerDB.GetArticulo(saved.Id));
-            Assert.DoesNotContain(inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>(), i => i.Id == saved.Id);
+            await TestApp.Until(() => !inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>().Any(i => i.Id == saved.Id));
         }
 
         [Fact]
@@ -231,6 +234,25 @@ namespace POSFORMS.Tests
             await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
             var linked = Assert.Single(ManagerDB.GetAsociadoItems(group.Id));
             Assert.Equal((demo2.Id, "Articulo demo2", 3m), (linked.item_id, linked.name, linked.units));
+        }
+
+        [Fact]
+        public async Task InventoryIsPrintedByCategoryWithTheStockOfEachArticle()
+        {
+            var categories = await OpenCategories();
+            // The virtual printer, as PrintersPage connects it.
+            await DependencyService.Get<BT>().ConnectToDevice("02:00:00:00:00:01");
+            var ticket = Path.Combine(TestApp.Home, "Documents", "bluetooth", "02-00-00-00-00-01.bin");
+            if (File.Exists(ticket))
+                File.Delete(ticket);
+
+            Activate(categories.ToolbarItems[1]);
+
+            await TestApp.Until(() => File.Exists(ticket) && Encoding.Latin1.GetString(File.ReadAllBytes(ticket)).Contains("Articulo demo7"));
+            var text = Encoding.Latin1.GetString(File.ReadAllBytes(ticket));
+            var order = new[] { "Categoria #1", "x50 Articulo demo1", "x35 Articulo demo2", "Categoria #2", "x50 Articulo demo7" }.Select(t => text.IndexOf(t)).ToList();
+            Assert.DoesNotContain(-1, order);
+            Assert.Equal(order.OrderBy(i => i), order);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace POSFORMS.Tests
 
         /// <summary>
         /// SplashActivity → MainActivity → App, then waits until the loading page has loaded
-        /// the settings.
+        /// the settings and handed over to the sign-in page or the menu.
         /// </summary>
         public static async Task Start(bool freshDatabase = false)
         {
@@ -47,7 +47,10 @@ namespace POSFORMS.Tests
             Dialogs.Answers.Clear();
             // A new process: no printer connected until the app reconnects it.
             if (Xamarin.Forms.Application.Current != null)
+            {
+                PageLifecycle.Hide(Xamarin.Forms.Application.Current.MainPage);
                 DependencyService.Get<BT>().DROID_device = null;
+            }
             using (var bluetooth = CrossBluetooth.Current)
                 foreach (var device in await bluetooth.GetPairedDevices())
                     await device.Disconnect();
@@ -59,7 +62,7 @@ namespace POSFORMS.Tests
             }
             Globals.Config = null;
             HomeScreen.Launch(typeof(MainActivity).Assembly);
-            await Until(() => Globals.Config != null);
+            await Until(() => Globals.Config != null && !(((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage is POS_FORMS.Views.LoadingPage));
         }
 
         public static async Task Until(Func<bool> condition, int seconds = 10)
