@@ -10,6 +10,8 @@ namespace POS_FORMS.Views
         public MainPage()
         {
             NavigationPage.SetHasNavigationBar(this, false);
+            // SellPage hosts the phone sale screen on Android and iOS, and the menu goes with it.
+            Content = Globals.isPhone() ? (View)new PhoneMainMenu() : new DefaultMainMenu();
         }
     }
 }
