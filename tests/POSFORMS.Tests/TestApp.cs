@@ -84,5 +84,47 @@ namespace POSFORMS.Tests
         {
             ((IButtonController)Button(root, text)).SendClicked();
         }
+
+        /// <summary>
+        /// The page in front of the app's navigation.
+        /// </summary>
+        public static Page Front => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage;
+
+        /// <summary>
+        /// A tap on the row of a list that shows the item, as the screen reports it (the row's
+        /// cell is built from the list's template).
+        /// </summary>
+        public static void Tap(ListView list, object item)
+        {
+            list.NotifyRowTapped(list.ItemsSource.Cast<object>().ToList().IndexOf(item), null);
+        }
+
+        /// <summary>
+        /// A tap on a view that answers to a tap gesture.
+        /// </summary>
+        public static void Tap(View view)
+        {
+            foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                tap.SendTapped(view);
+        }
+
+        /// <summary>
+        /// Chooses a row's context action (swipe or long press) by its text.
+        /// </summary>
+        public static void ContextAction(ListView list, object item, string text)
+        {
+            var cell = list.TemplatedItems[list.ItemsSource.Cast<object>().ToList().IndexOf(item)];
+            ((IMenuItemController)cell.ContextActions.First(m => m.Text == text)).Activate();
+        }
+
+        /// <summary>
+        /// Types a search and presses the keyboard's search key.
+        /// </summary>
+        public static void Search(Element root, string text)
+        {
+            var bar = Descendants(root).OfType<SearchBar>().First();
+            bar.Text = text;
+            ((ISearchBarController)bar).OnSearchButtonPressed();
+        }
     }
 }

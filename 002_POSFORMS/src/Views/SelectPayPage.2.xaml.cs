@@ -1,8 +1,6 @@
 using Acr.UserDialogs;
 using FFImageLoading.Svg.Forms;
 using POS_FORMS.Dictionary;
-using POS_FORMS.Implementations;
-using POS_FORMS.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -11,6 +9,10 @@ using Xamarin.Forms.Xaml;
 
 namespace POS_FORMS.Views {
     public partial class SelectPayPage : ContentPage, INotifyPropertyChanged {
+
+        ListView Data;
+        Frame barEfectivo, barTarjeta;
+        Label labelEfectivo, labelTarjeta;
 
         #region Methods
 
@@ -149,6 +151,7 @@ namespace POS_FORMS.Views {
                 SeparatorColor = Color.FromHex("#D0D3D9"),
                 SelectionMode = ListViewSelectionMode.None
             };
+            Data.ItemTemplate = CreatePayTemplate();
 
             listGrid.Children.Add(Data);
 

@@ -29,7 +29,7 @@ namespace POS_FORMS.Views
                 FontSize = 18,
                 LineBreakMode = LineBreakMode.TailTruncation,
                 TextColor = Color.Black,
-                FontFamily = (string)FindResource("RegularFont")
+                FontFamily = (OnPlatform<string>)FindResource("RegularFont")
             };
             Grid.SetRow(typeLabel, 0);
             typeLabel.SetBinding(Label.TextProperty,
@@ -62,7 +62,7 @@ namespace POS_FORMS.Views
                 FontSize = 16,
                 LineBreakMode = LineBreakMode.WordWrap,
                 TextColor = Color.Black,
-                FontFamily = (string)FindResource("BoldFont")
+                FontFamily = (OnPlatform<string>)FindResource("BoldFont")
             };
             // "C" formats with the current culture, so 12.5 shows as "$12.50" under en-US.
             totalLabel.SetBinding(Label.TextProperty, new Binding("Total", stringFormat: "{0:C}"));

@@ -5,31 +5,18 @@ using System.IO;
 
 using Xamarin.Forms;
 
-using POS_FORMS.ViewModels;
 using POS_FORMS.Models;
 using POS_FORMS.Views;
-using Quadanix.Printer.Test;
 
-using Quadanix.Printer;
 using Acr.UserDialogs;
 
-using NETCore.Excel;
-using NETCore.Excel.Enums;
 using Xamarin.Essentials;
-using POS_FORMS.Presenter;
-using POS_FORMS.Database;
 using FFImageLoading.Svg.Forms;
 
 namespace POS_FORMS.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SellOkPage : ContentPage
     {
-        public SellOkPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// This builds the page in code. The Auto rows hold the cards, and the two Star rows share
         /// the leftover height. WaitPage is added last so it spans all six rows above the rest.
@@ -286,158 +273,5 @@ namespace POS_FORMS.Views
             button.Clicked += clicked;
             return button;
         }
-
-
-        public void onNewSell(object sender, System.EventArgs e)
-        {
-            // Returns to the root page to start a new sale. The pop is not awaited.
-            Navigation.PopToRootAsync();
-        }
-
-
-        /// <summary>
-        /// Runs when the "Ver Nota" toolbar item fires; it reopens an earlier receipt for payment
-        /// by its last digits.
-        /// </summary>
-        async void onMenu1Command(object sender, EventArgs args)
-        {
-            string  tag = Guid.Empty.ToString();
-            var action = await DisplayActionSheet(I18N.Instance.OpcionBuscar, I18N.Instance.OpcionCancel, null, I18N.Instance.Invoice, I18N.Instance.InvoiceOprtn, I18N.Instance.Cancel, I18N.Instance.MenuDevolver);
-            // Only the "Nota de Venta" choice does anything. Cancel and the other sheet options
-            // fall through with no action.
-            switch (action)
-            {
-                case "Nota de Venta":
-                    tag = await DisplayPromptAsync(I18N.Instance.OpcionBuscar, "Ultimos 6 dígitos de la nota");
-
-                    // A cancelled prompt or empty text skips the search and asks for the 6 digits.
-                    if (!string.IsNullOrEmpty(tag))
-                    {
-                        // The typed digits are unmasked before any lookup, so both FindByTag calls
-                        // get the same normalised tag.
-                        tag = General.Unmask(tag);
-                        // Finished invoices are checked first. An unpaid operation is looked up
-                        // only when no invoice has this tag.
-                        var inv = Database.Invoice.FindByTag(tag);
-                        if (inv != null)
-                        {
-                            await Navigation.PushAsync(new InvoicePage(Database.Invoice.ToDTO(inv)));
-                            return;
-                        }
-                        else
-                        {
-                            var opr = Database.InvoiceOperation.FindByTag(tag);
-                            if (opr != null)
-                            {
-                                InvoiceOperation ?otr;
-                                var _oper = InvoiceOperation_.GetDTO(opr);
-                                var _notes = InvoiceOperation.GetNotes();
-                                // With no notes, owner and secuense keep the values copied from
-                                // the found operation. With one note, only the owner changes.
-                                if (_notes.Count > 0) {
-                                    _oper.Operation.owner = _notes[0].OwnerId;
-                                    if (_notes.Count > 1)
-                                    {
-                                        // This builds a lookup key only: the zeros fill
-                                        // InvoiceId.Width, then '2' is added. With the second
-                                        // note's owner, NextSecuense finds that owner's last
-                                        // sequence, and the copy takes the next one.
-                                        otr = new InvoiceOperation() { InvoiceId = new string('0', InvoiceId.Width) + '2', Owner = _notes[1].OwnerId };
-                                        _oper.Operation.secuense = InvoiceOperation.NextSecuense(false, otr) + 1;
-                                    }
-                                }
-                                // This is set before the Insert calls below. Changing the order
-                                // could make the migrated operation use a different counter path.
-                                Settings.INVENTORY = "dev/Contadores1";
-                                // The copy starts with dev and cut at zero, whatever the source
-                                // operation held.
-                                _oper.Operation.dev = 0;
-                                _oper.Operation.cut = 0;
-                                // NotDeliver "0" clears tot2 and "1" clears tot1 on the copied
-                                // header. Any other value leaves both totals as they are. The item
-                                // loops below must use the same rule, or the header and detail
-                                // totals will disagree.
-                                if (opr.NotDeliver == "0") _oper.Operation.tot2 = 0; else if (opr.NotDeliver == "1") _oper.Operation.tot1 = 0;
-                                // The header is inserted first and the items only after it
-                                // succeeds. If the item insert fails, the header stays inserted
-                                // and only a toast is shown.
-                                if (InvoiceOperation.InvoiceOperation_.Insert(_oper.Operation))
-                                {
-                                    // Items are cleared the same way as the header. Setting
-                                    // MappedFrom to null cuts each copied item's link to its
-                                    // source before the items are inserted.
-                                    if (opr.NotDeliver == "0")
-                                    {
-                                        foreach (var it in _oper.Items)
-                                        {
-                                            it.tot2 = 0;
-                                            it.MappedFrom = null;
-                                        }
-                                    }
-                                    else if (opr.NotDeliver == "1")
-                                    {
-                                        foreach (var it in _oper.Items)
-                                        {
-                                            it.tot1 = 0;
-                                            it.MappedFrom = null;
-                                        }
-                                    }
-                                    // PayPage opens only when both inserts succeed. Any failure
-                                    // keeps the cashier on this page.
-                                    if (InvoiceOperation.ItemOperation_.Insert(_oper.Items))
-                                    {
-                                        await Navigation.PushAsync(new PayPage(_oper.Operation));
-                                        return;
-                                    }
-                                    else UserDialogs.Instance.Toast("Error migrando el detalle de la operación " + tag);
-                                }
-                                else UserDialogs.Instance.Toast("Error migrando la operación");
-                            }
-                            else
-                            {
-                                UserDialogs.Instance.Toast("No se puede encontrar nota identificada con la ultima secuencia " + tag);
-                                tag = Guid.Empty.ToString();
-                                return;
-                            }
-
-                        }
-                    }
-                    else
-                        UserDialogs.Instance.Toast("Se requiere las 6 ultimos dígitos de la nota");
-                    break;
-            }
-        }
-
-
-        async void onMenu2Command(object sender, System.EventArgs e)
-        {
-            await Navigation.PushAsync(new SetupPrinterPage());
-        }
-
-
-        async void onEmail(object sender, System.EventArgs e)
-        {
-                var orderPDF = PdfExport.Export();
-
-                // The file name has a second-resolution timestamp, e.g. order_20240105_093012. Two
-                // exports in the same second get the same name.
-                string path = PdfExport.Export(orderPDF, "order_" + DateTime.Now.ToString("yyyyMMdd_HHmmss"));
-
-                await Share.RequestAsync(new ShareFileRequest
-                {
-                    Title = "Sharing PDF",
-                    File = new ShareFile(path)
-                });
-        }
-        #region print
-        async void onPrint(object sender, System.EventArgs e)
-        {
-
-            // BindingContext must be a non-empty List<InvoiceEntity>. Only its first entry is
-            // printed.
-            var show = (List<InvoiceEntity>)BindingContext;
-            await FileIO.printInvoice(show[0], I18N.Instance.Webprinting, this);
-        }
-        #endregion
     }
 }

@@ -5,6 +5,9 @@ using Xamarin.Forms;
 
 namespace POS_FORMS.Views.Client {
     public partial class ClientInfoPage : ContentPage {
+        Picker PickerUsoCFDI, PickerRegimen;
+        Button BtnAction;
+
         /// <summary>
         /// Builds the page in code: fonts and converters go into Resources first, because every
         /// later FontResource and CreateEntry call reads them by key and would throw
@@ -24,7 +27,7 @@ namespace POS_FORMS.Views.Client {
             Resources.Add("NoteStatusColorConverter", new NoteStatusColorConverter());
             Resources.Add("cnvInvert", new StringToNullableIntConverter());
 
-            SetBinding(TitleProperty, "client.Name");
+            this.SetBinding(TitleProperty, "client.Name");
 
             var toolbarItem = new ToolbarItem {
                 Priority = 0,

@@ -1,10 +1,7 @@
 using Plugin.Settings;
 
-using POS_FORMS.Callbacks;
-using POS_FORMS.CustomControls;
 using POS_FORMS.Dictionary;
 using POS_FORMS.Models;
-using POS_FORMS.Printer;
 using POS_FORMS.Services;
 
 using System.Collections.Generic;

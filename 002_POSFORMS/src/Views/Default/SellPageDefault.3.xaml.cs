@@ -1,4 +1,3 @@
-using POS_FORMS.Views.Overlays.Alpha_0._9._7._3;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

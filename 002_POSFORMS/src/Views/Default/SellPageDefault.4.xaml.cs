@@ -1,21 +1,14 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using POS_FORMS.ViewModels;
 using POS_FORMS.Services;
 using POS_FORMS.Dictionary;
 
 
 namespace POS_FORMS.Views.Default
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SellPageDefault : ContentView
     {
-        public SellPageDefault()
-        {
-            InitializeComponent();
-        }
-
         // Builds the cell used for each line of the current sale.
         private object LoadItemTemplate()
         {

@@ -1,11 +1,6 @@
 using Acr.UserDialogs;
 using FFImageLoading.Svg.Forms;
 using POS_FORMS.Dictionary;
-using POS_FORMS.Model;
-using POS_FORMS.Model.DataBase;
-using POS_FORMS.Model.Printer;
-using POS_FORMS.ViewModels;
-using POS_FORMS.ViewModels.Page;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Xamarin.Forms;

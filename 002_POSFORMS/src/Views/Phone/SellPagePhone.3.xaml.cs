@@ -1,9 +1,5 @@
 using Acr.UserDialogs;
 using POS_FORMS;
-using POS_FORMS.CustomForms;
-using POS_FORMS.Services.BTPrintingService;
-using POS_FORMS.Services.Printing;
-using POS_FORMS.Util_Classes;
 using POS_FORMS.Views;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
@@ -11,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace POS_FORMS.Views.Phone
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SellPagePhone : ContentView
     {
         /// <summary>

@@ -1,6 +1,4 @@
 using POS_FORMS.Models;
-using POS_FORMS.ViewModels;
-using POS_FORMS.Views.Printer;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.ComponentModel;
@@ -11,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace POS_FORMS.Views.Phone
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SellPagePhone : ContentView, INotifyPropertyChanged
 	{
 		public DataTemplate LoadDataTemplate()
@@ -102,7 +99,7 @@ namespace POS_FORMS.Views.Phone
 					HorizontalOptions = LayoutOptions.Start,
 					FontSize = 15,
 					TextColor = Color.Black,
-					FontFamily = (string)(App.Current.Resources["RegularFont"]),
+					FontFamily = (OnPlatform<string>)FindResource("RegularFont"),
 					VerticalOptions = LayoutOptions.Center
 				};
 				
@@ -125,7 +122,7 @@ namespace POS_FORMS.Views.Phone
 					HorizontalOptions = LayoutOptions.FillAndExpand,
 					HorizontalTextAlignment = TextAlignment.Start,
 					FontSize = 16,
-					FontFamily = (string)(App.Current.Resources["SemiboldFont"]),
+					FontFamily = (OnPlatform<string>)FindResource("SemiboldFont"),
 					LineBreakMode = LineBreakMode.NoWrap,
 					VerticalOptions = LayoutOptions.Start,
 					TextColor = Color.Black
@@ -143,16 +140,15 @@ namespace POS_FORMS.Views.Phone
 					HorizontalOptions = LayoutOptions.End,
 					HorizontalTextAlignment = TextAlignment.Center,
 					VerticalOptions = LayoutOptions.End,
-					FontFamily = (string)(App.Current.Resources["BoldFont"]),
+					FontFamily = (OnPlatform<string>)FindResource("BoldFont"),
 					TextColor = Color.FromRgb(255, 59, 48),
 				};
 
-				// The shown total is computed from Price and Descuento by the converter in App
-				// resources; a missing or differently typed resource fails the cast when a cell is
-				// built.
+				// The shown total is computed from Price and Descuento by the converter in the view's
+				// resources.
 				var totalBinding = new MultiBinding()
 				{
-					Converter = (IMultiValueConverter)(App.Current.Resources["ItemPriceWithDiscountConvert"]),
+					Converter = (IMultiValueConverter)FindResource("ItemPriceWithDiscountConvert"),
 					Bindings =
 					{
 						new Binding("Price"),

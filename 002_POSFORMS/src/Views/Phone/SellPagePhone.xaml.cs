@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using POS_FORMS.Popups;
 using POS_FORMS.Views.Client;
-using POS_FORMS.Views.Menu;
 using POS_FORMS.Views.Reports;
 using Rg.Plugins.Popup.Services;
 using POS_FORMS.Controls;
@@ -209,12 +208,6 @@ namespace POS_FORMS.Views.Phone
 
 
 
-        /// <summary>
-        /// Static lists, shared by every instance of this page and visible to other pages.
-        /// </summary>
-        public static ObservableCollection<Inventario> Items;
-        public static ObservableCollection<Inventario> SellItems;
-
         private List<Categorias> Cats = new List<Categorias>();
 
         string PromoCode = string.Empty;
@@ -322,6 +315,11 @@ namespace POS_FORMS.Views.Phone
 
                     //Total update
                     TotalUpdate();
+                }
+                else
+                {
+                    // A free table starts with an empty cart, not the one the last table left.
+                    SellItems.Clear();
                 }
             }
         }
