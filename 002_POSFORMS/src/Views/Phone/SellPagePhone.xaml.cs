@@ -259,7 +259,7 @@ namespace POS_FORMS.Views.Phone
                 switch (Num)
                 {
                     case 400: Trial = true; break;
-                    case 910: Trial = true; break;
+                    case 410: Trial = true; break;
                     case 420: Trial = true; break;
                     case 430: Trial = true; break;
                     case 440: Trial = true; break;
