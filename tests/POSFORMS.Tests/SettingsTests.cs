@@ -22,9 +22,9 @@ namespace POSFORMS.Tests
         /// <summary>
         /// As the Configuración tile does: the Administrador code, then ConfigPage.
         /// </summary>
-        static async Task<ConfigPage> OpenConfig()
+        static async Task<ConfigPage> OpenConfig(bool freshDatabase = false)
         {
-            await TestApp.Start();
+            await TestApp.Start(freshDatabase);
             var access = new AccessPage("Código de acceso", UserAccess.Administrador);
             access.CallBack += async (s, e) => await Navigation.PushAsync(new ConfigPage(), true);
             await PopupNavigation.Instance.PushAsync(access, true);
@@ -166,7 +166,7 @@ namespace POSFORMS.Tests
         [Fact]
         public async Task AStartingNoteNumberLowerThanTheCurrentOneIsRefused()
         {
-            var config = await OpenConfig();
+            var config = await OpenConfig(freshDatabase: true);
             var business = await Open<BusinessPage>(config, "Información de Negocio");
             var start = business.FindByName<Entry>("TxtStartNotes");
             start.Text = "100";
@@ -182,6 +182,52 @@ namespace POSFORMS.Tests
             await TestApp.Until(() => Dialogs.Alerts.Count == 1);
             Assert.Equal("No puedes colocar un valor iniciar de notas menor al actual", Dialogs.Alerts[0].Message);
             Assert.Equal(100, ManagerDB.GetBusinessConfig().StartNotes);
+        }
+
+        [Fact]
+        public async Task TheBusinessDataAndStartingNoteNumberShowOnTheNextTickets()
+        {
+            var config = await OpenConfig(freshDatabase: true);
+            var business = await Open<BusinessPage>(config, "Información de Negocio");
+            Fill(business, "Tacos El Güero");
+            business.FindByName<Entry>("TxtStartNotes").Text = "500";
+            Dialogs.Answers.Enqueue(true);
+            TestApp.Press(business, "Guardar");
+            await TestApp.Until(() => ManagerDB.GetBusinessConfig().StartNotes == 500);
+
+            await TestApp.Start();
+            await DependencyService.Get<POS_FORMS.Bluetooth.BT>().ConnectToDevice("02:00:00:00:00:01");
+            var printer = Path.Combine(TestApp.Home, "Documents", "bluetooth", "02-00-00-00-00-01.bin");
+            var start = File.Exists(printer) ? new FileInfo(printer).Length : 0;
+            string Ticket() => File.Exists(printer) ? System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(printer).Skip((int)start).ToArray()) : "";
+            foreach (var code in new[] { "000501", "000502" })
+            {
+                var sale = await Shop.OpenSale();
+                await Shop.AddArticle(sale, Shop.Demo(1));
+                Shop.Pay(await Shop.Charge(sale), "100");
+                await Shop.Done();
+                Assert.Equal(code, ManagerDB.GetInvoiceLast().InvoiceCode);
+            }
+            await TestApp.Until(() => Ticket().Contains("000502"));
+            Assert.Contains("Tacos El G", Ticket());
+        }
+
+        [Fact]
+        public async Task TheTaxSavedIsTheOneASaleAdds()
+        {
+            var config = await OpenConfig(freshDatabase: true);
+            var taxes = await Open<TaxesPage>(config, "Impuestos / Moneda");
+            Fill(taxes, "16");
+            TestApp.Press(taxes, "Guardar Configuración");
+            await TestApp.Until(() => ManagerDB.ConfigRead().Impuesto == 16);
+
+            await TestApp.Start();
+            var sale = await Shop.OpenSale();
+            await Shop.AddArticle(sale, Shop.Demo(1));
+            var pay = await Shop.Charge(sale);
+            ((IMenuItemController)pay.ToolbarItems.Single()).Activate();
+            await Task.Delay(200);
+            Assert.Equal(Shop.Demo(1).Price * 1.16m, pay.CurrentTotal);
         }
 
         [Fact]

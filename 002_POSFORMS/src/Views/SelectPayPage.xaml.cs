@@ -442,8 +442,8 @@ namespace POS_FORMS.Views
                 if (invoiceStatus != 4 && invoiceStatus != 5)
                 {
                     // With StartNotes at 0, the code continues from the highest stored invoice
-                    // number. Otherwise it is always StartNotes + 1, whatever invoices already
-                    // exist; for example StartNotes 500 gives 501.
+                    // number. Otherwise numbering starts after StartNotes and then continues from
+                    // the highest stored number; for example StartNotes 500 gives 501, then 502.
                     if (Globals.Business.StartNotes == 0)
                     {
                         invoiceCode = ManagerDB.GetInvoiceNumber() + 1;
@@ -451,7 +451,7 @@ namespace POS_FORMS.Views
                     }
                     else
                     {
-                        invoiceCode = Globals.Business.StartNotes + 1;
+                        invoiceCode = Math.Max(Globals.Business.StartNotes, ManagerDB.GetInvoiceNumber()) + 1;
                         invoiceID = ManagerDB.GetInvoiceLastID() + 1;
                     }
 
