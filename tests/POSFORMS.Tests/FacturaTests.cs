@@ -32,6 +32,34 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
+        public async Task AfterAPaidSaleSellOkPageStampsItForAnAdministradorAndRefusesAUser()
+        {
+            await TestApp.Start(freshDatabase: true);
+            await using var server = await StartStampServer();
+            Globals.Config.UseFactura = true;
+            Globals.Config.isAutoPrint = false;
+            Dialogs.Alerts.Clear();
+
+            foreach (var code in new[] { "0001", "0000" })
+            {
+                Dialogs.Answers.Enqueue(true);
+                var sale = await Shop.OpenSale();
+                await Shop.AddArticle(sale, Shop.Demo(1));
+                Shop.Pay(await Shop.Charge(sale), "100");
+                await Shop.Done();
+                Assert.Equal(UserAccess.Supervisor, await TestNotes.EnterCode(code));
+            }
+
+            await TestApp.Until(() => Dialogs.Alerts.Any(a => a.Title == "Factura exitosa"));
+            Assert.Contains(Dialogs.Alerts, a => a.Title == "Permiso denegado");
+            var notes = ManagerDB.GetInvoicesByClientID(1).OrderBy(i => i.ID).ToList();
+            Assert.Equal(0, notes[0].Facturado);
+            Assert.Equal(1, notes[1].Facturado);
+            Assert.Contains(Dialogs.Alerts, a => a.Message.Contains("UUID: " + notes[1].Uuid));
+            Assert.Equal(2, Dialogs.Alerts.Count(a => a.Message == "¿Deseas facturar esta venta?"));
+        }
+
+        [Fact]
         public async Task APaidNoteIsStampedFromItsPageAndItsXmlAndPdfAreDownloaded()
         {
             await TestApp.Start();
