@@ -115,7 +115,7 @@ namespace POSFORMS.Tests
                 TestApp.Press(access, digit.ToString());
             await TestApp.Until(() => !categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>().Any(c => c.Id == cat.Id));
             Assert.Null(ManagerDB.GetCategory(cat.Id));
-            Assert.Null(ManagerDB.GetArticuloByCode("7501"));
+            await TestApp.Until(() => ManagerDB.GetArticuloByCode("7501") == null);
         }
 
         [Fact]
