@@ -213,27 +213,9 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
-        public async Task TheTaxSavedIsTheOneASaleAdds()
+        public async Task TaxAndExchangeRateAreSavedAndTheSaleAddsThatTax()
         {
             var config = await OpenConfig(freshDatabase: true);
-            var taxes = await Open<TaxesPage>(config, "Impuestos / Moneda");
-            Fill(taxes, "16");
-            TestApp.Press(taxes, "Guardar Configuración");
-            await TestApp.Until(() => ManagerDB.ConfigRead().Impuesto == 16);
-
-            await TestApp.Start();
-            var sale = await Shop.OpenSale();
-            await Shop.AddArticle(sale, Shop.Demo(1));
-            var pay = await Shop.Charge(sale);
-            ((IMenuItemController)pay.ToolbarItems.Single()).Activate();
-            await Task.Delay(200);
-            Assert.Equal(Shop.Demo(1).Price * 1.16m, pay.CurrentTotal);
-        }
-
-        [Fact]
-        public async Task TaxAndExchangeRateAreSaved()
-        {
-            var config = await OpenConfig();
             var taxes = await Open<TaxesPage>(config, "Impuestos / Moneda");
             Fill(taxes, "16", "18.5");
             TestApp.Press(taxes, "Guardar Configuración");
@@ -241,6 +223,12 @@ namespace POSFORMS.Tests
 
             await TestApp.Start();
             Assert.Equal((16, 18.5m), (Globals.Config.Impuesto, Globals.Config.TypeChange));
+            var sale = await Shop.OpenSale();
+            await Shop.AddArticle(sale, Shop.Demo(1));
+            var pay = await Shop.Charge(sale);
+            ((IMenuItemController)pay.ToolbarItems.Single()).Activate();
+            await Task.Delay(200);
+            Assert.Equal(Shop.Demo(1).Price * 1.16m, pay.CurrentTotal);
         }
 
         [Fact]
