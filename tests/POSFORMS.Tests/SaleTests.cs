@@ -317,6 +317,7 @@ namespace POSFORMS.Tests
             await TestApp.Start(freshDatabase: true);
             var page = await Shop.OpenSale();
             await Shop.AddArticle(page, Shop.Demo(1));
+            var sales = Globals.ReadSystem();
             Shop.Pay(await Shop.Charge(page), "50");
             var done = await Shop.Done();
 
@@ -327,6 +328,8 @@ namespace POSFORMS.Tests
                 await done.Navigation.PopAsync();
                 await TestApp.Until(() => TestApp.Front == done);
             }
+            // The trial counts the sale once, however often its page comes back.
+            Assert.Equal(sales + 1, Globals.ReadSystem());
         }
 
         [Fact]

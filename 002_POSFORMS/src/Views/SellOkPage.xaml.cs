@@ -84,12 +84,14 @@ namespace POS_FORMS.Views
             }
 
             LOG.Write("Nota " + invoice.InvoiceCode + " venta: " + string.Format("{0:C}", invoice.Total), "");
+
+            // Counted once per sale, not again each time the page comes back to the front.
+            onSellScreen();
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            onSellScreen();
             AskFactura();
         }
 
