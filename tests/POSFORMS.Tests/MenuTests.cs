@@ -8,6 +8,7 @@ using POS_FORMS.Views;
 using POS_FORMS.Views.Reports;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace POSFORMS.Tests
@@ -79,6 +80,22 @@ namespace POSFORMS.Tests
                 Assert.IsType<MainPage>(TestApp.Front);
                 await PopupNavigation.Instance.PopAsync();
             }
+        }
+
+        [Fact]
+        public async Task LeavingTheSaleFromTheClientScannerReturnsToAWorkingMenu()
+        {
+            await StartAtTheMenu();
+            var page = await Shop.OpenSale();
+            Globals.Config.UseScanClients = true;
+            Shop.Sale(page).UserSearchCommand.Execute(null);
+            await TestApp.Until(() => page.Navigation.ModalStack.LastOrDefault() is ScanClientPage);
+
+            Dialogs.Answers.Enqueue(true);
+            TestApp.Press(page.Navigation.ModalStack.Last(), "Regresar");
+            await TestApp.Until(() => Application.Current.MainPage is NavigationPage && TestApp.Front is MainPage);
+            await Tile((PhoneMainMenu)((MainPage)TestApp.Front).Content, "Clientes");
+            await TestApp.Until(() => TestApp.Front is ClientsPage);
         }
 
         [Fact]

@@ -151,8 +151,9 @@ namespace POS_FORMS.Views
                             }
                         }
                         // The sale is cleared and MainPage replaced before the modal is popped, so
-                        // the pop runs against the new root without animation.
-                        App.Main.MainPage = new MainPage();
+                        // the pop runs against the new root without animation. The menu pushes its
+                        // areas, so it goes back inside a NavigationPage.
+                        App.Main.MainPage = new NavigationPage(new MainPage());
 
                         await Navigation.PopModalAsync(false);
 
