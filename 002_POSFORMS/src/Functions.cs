@@ -58,7 +58,8 @@ namespace POS_FORMS
 
         /// <summary>
         /// Writes the invoice's lines, one per cart line (Price there is the line total), and
-        /// takes the sold units out of the stock of articles whose stock is counted.
+        /// takes the sold units out of the stock of articles whose stock is counted. The invoice
+        /// keeps what the lines cost (PriceUnit is a line's unit cost) and what they earned over it.
         /// </summary>
         public static void CreateHistorial(Invoice invoice, List<Inventario> items, bool isCredit, bool isReturn, string note)
         {
@@ -85,6 +86,9 @@ namespace POS_FORMS
                     ManagerDB.UpdateArticulo(article);
                 }
             }
+            invoice.PriceUnit = items.Sum(x => x.PriceUnit * x.Units);
+            invoice.Ganancia = items.Sum(x => x.Price - x.PriceUnit * x.Units);
+            ManagerDB.InvoiceUpdate(invoice);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace POSFORMS.Tests
             return page;
         }
 
-        static async Task<ReportDayPage> OpenDay(int day)
+        internal static async Task<ReportDayPage> OpenDay(int day)
         {
             var calendar = (await OpenCalendar()).FindByName<Xamarin.Plugin.Calendar.Controls.Calendar>("calendar");
             var button = ((Grid)calendar.Content).Children.OfType<Button>().First(b => b.Text == day.ToString());
@@ -115,7 +115,7 @@ namespace POSFORMS.Tests
             return (ReportRangePage)Front;
         }
 
-        static void Tap(Page page, string toolbarItem)
+        internal static void Tap(Page page, string toolbarItem)
         {
             page.ToolbarItems.Single(t => t.Text == toolbarItem).Command.Execute(null);
         }
@@ -123,7 +123,7 @@ namespace POSFORMS.Tests
         /// <summary>
         /// The amount beside a title, as the day page's cards and the range page's total show it.
         /// </summary>
-        static string Shown(Page page, string title)
+        internal static string Shown(Page page, string title)
         {
             var label = TestApp.Descendants(page).OfType<Label>().First(l => l.Text == title);
             return ((Grid)label.Parent).Children.OfType<Label>().Last(l => l != label).Text;
@@ -137,12 +137,12 @@ namespace POSFORMS.Tests
                 .ToList();
         }
 
-        static long PrinterLength() => File.Exists(PrinterFile) ? new FileInfo(PrinterFile).Length : 0;
+        internal static long PrinterLength() => File.Exists(PrinterFile) ? new FileInfo(PrinterFile).Length : 0;
 
         /// <summary>
         /// What the printer received since start, once it ends with the last line and the paper feed.
         /// </summary>
-        static async Task<string> Printed(long start, string lastLine)
+        internal static async Task<string> Printed(long start, string lastLine)
         {
             string text = "";
             try
@@ -155,7 +155,7 @@ namespace POSFORMS.Tests
         }
 
         /// <summary>A total line of a 58 mm ticket: the value ends at column 32.</summary>
-        static string Line(string title, string value) => title.PadRight(32 - value.Length) + value + "\n";
+        internal static string Line(string title, string value) => title.PadRight(32 - value.Length) + value + "\n";
 
         [Fact]
         public async Task ADayWithSalesListsItsNotesPaymentsAndExpensesWithItsTotals()

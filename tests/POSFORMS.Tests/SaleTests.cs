@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using POS_FORMS;
+using POS_FORMS.Bluetooth;
 using POS_FORMS.Models;
 using POS_FORMS.Popups;
 using POS_FORMS.Pdfs;
@@ -333,7 +334,7 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
-        public async Task ASaleIsPaidByCardOrPartlyInCashAndPartlyByCard()
+        public async Task ASaleIsPaidByCardOrPartlyInCashAndPartlyByCardAndTheDayReportCountsWhatItEarned()
         {
             await TestApp.Start(freshDatabase: true);
             var page = await Shop.OpenSale();
@@ -358,6 +359,21 @@ namespace POSFORMS.Tests
             Assert.Equal("000002", invoice.InvoiceCode);
             Assert.Equal((1, 100m, 0m), (invoice.Paid, invoice.Payed, invoice.Change));
             Assert.Equal(new[] { (PayType.Money, 30m), (PayType.CreditCard, 70m) }, Functions.GetMoneys(invoice.Moneys).Select(m => (m.Type, m.Total)));
+
+            // The day report counts what the sales cost (15 + 50) and earned over it (35 + 50).
+            await DependencyService.Get<BT>().ConnectToDevice("02:00:00:00:00:01");
+            var report = await ReportTests.OpenDay(System.DateTime.Today.Day);
+            Assert.Equal("$85.00", ReportTests.Shown(report, "Ganancias"));
+            var start = ReportTests.PrinterLength();
+            ReportTests.Tap(report, "Imprimir");
+            // Printed, taxes (6.90 + 13.79) come off the profit.
+            await ReportTests.Printed(start, ReportTests.Line("P. unit:", "65") + ReportTests.Line("Ganancias", "64.31"));
+            Dialogs.Alerts.Clear();
+            ReportTests.Tap(report, "Generar Reporte");
+            await TestApp.Until(() => Dialogs.Alerts.Count == 1);
+            using var xlsx = System.IO.File.OpenRead(System.IO.Path.Combine(Preferences.RootPath, "reporte.xlsx"));
+            var sheet = new NPOI.XSSF.UserModel.XSSFWorkbook(xlsx).GetSheetAt(0);
+            Assert.Equal(new[] { "$15.00", "$50.00", "$65.00" }, Enumerable.Range(2, 3).Select(r => sheet.GetRow(r).GetCell(1).StringCellValue));
         }
 
         [Fact]
