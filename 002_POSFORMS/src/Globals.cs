@@ -38,10 +38,20 @@ namespace POS_FORMS
     {
         public GeoPosition position { get; private set; } = new GeoPosition();
 
-        public void Init()
+        /// <summary>
+        /// Asks the device for its position; with no fix (or no permission) it stays at (0, 0).
+        /// </summary>
+        public async void Init()
         {
-            if (position == null)
+            try
+            {
+                var location = await Xamarin.Essentials.Geolocation.GetLocationAsync();
+                position = location == null ? new GeoPosition() : new GeoPosition { Latitude = location.Latitude, Longitude = location.Longitude };
+            }
+            catch (Exception)
+            {
                 position = new GeoPosition();
+            }
         }
     }
 

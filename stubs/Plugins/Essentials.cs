@@ -1,5 +1,7 @@
 // Stand-in for Xamarin.Essentials Launcher and Share (the served build throws off-device): each prints what would open and reports success.
+// Geolocation stands in for the device's location sensor: its fix is DEVICE_LOCATION ("latitude,longitude"), or none.
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -47,5 +49,29 @@ namespace Xamarin.Essentials
         }
 
         public string FullPath { get; }
+    }
+
+    public static class Geolocation
+    {
+        public static Task<Location> GetLocationAsync()
+        {
+            var fix = Environment.GetEnvironmentVariable("DEVICE_LOCATION");
+            if (string.IsNullOrEmpty(fix))
+                return Task.FromResult<Location>(null);
+            var parts = fix.Split(',');
+            return Task.FromResult(new Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture)));
+        }
+    }
+
+    public class Location
+    {
+        public Location(double latitude, double longitude)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+        }
+
+        public double Latitude { get; }
+        public double Longitude { get; }
     }
 }

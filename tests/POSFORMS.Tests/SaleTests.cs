@@ -377,6 +377,30 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
+        public async Task ASaleKeepsWhereTheDeviceWasAndItsNotesMapShowsItOrZeroWithNoFix()
+        {
+            System.Environment.SetEnvironmentVariable("DEVICE_LOCATION", "31.8667,-116.5964");
+            try { await TestApp.Start(freshDatabase: true); }
+            finally { System.Environment.SetEnvironmentVariable("DEVICE_LOCATION", null); }
+            var page = await Shop.OpenSale();
+            await Shop.AddArticle(page, Shop.Demo(1));
+            Shop.Pay(await Shop.Charge(page), "50");
+            var done = await Shop.Done();
+            Assert.Equal((31.8667, -116.5964), (ManagerDB.GetInvoiceLast().Latitude, ManagerDB.GetInvoiceLast().Longitude));
+            TestNotes.Toolbar(done, "Ver Nota");
+            TestNotes.Toolbar(await TestNotes.InFront<InvoiceInfoPage>(), "Ubicación");
+            var pin = (await TestNotes.InFront<POS_FORMS.Views.Maps.InvoiceMap>()).FindByName<Xamarin.Forms.Maps.Map>("customMap").Pins.Single();
+            Assert.Equal((31.8667, -116.5964), (pin.Position.Latitude, pin.Position.Longitude));
+
+            await TestApp.Start();
+            page = await Shop.OpenSale();
+            await Shop.AddArticle(page, Shop.Demo(1));
+            Shop.Pay(await Shop.Charge(page), "50");
+            await Shop.Done();
+            Assert.Equal((0d, 0d), (ManagerDB.GetInvoiceLast().Latitude, ManagerDB.GetInvoiceLast().Longitude));
+        }
+
+        [Fact]
         public async Task APaymentInTheListIsRemovedByItsDeleteAction()
         {
             await TestApp.Start(freshDatabase: true);
