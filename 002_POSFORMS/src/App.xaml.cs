@@ -29,13 +29,11 @@ namespace POS_FORMS
         {
             Globals.DeviceId = CrossDeviceInfo.Current.Id;
             Globals.Location.Init();
-            // All three calls fetch the same global BT instance, so Init runs first, then the
-            // connect, then the device read.
+            // Both calls fetch the same global BT instance, so Init runs before the device read.
             DependencyService.Get<BT>(DependencyFetchTarget.GlobalInstance).Init();
 
-            // The printer PrintersPage chose is kept in the Config row; LoadingPage loads
-            // Globals.Config only after this, so the row is read here.
-            DependencyService.Get<BT>(DependencyFetchTarget.GlobalInstance).ConnectToDevice(ManagerDB.ConfigRead().PrinterUUID);
+            // The printer PrintersPage chose is kept in the Config row, which exists only once
+            // LoadingPage has created the database: LoadingPage.Load connects it.
             Globals.device = DependencyService.Get<BT>(DependencyFetchTarget.GlobalInstance).DROID_device;
         }
 

@@ -120,6 +120,24 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
+        public async Task TheComandaOfASalePrintsTheDateAndTheEmployeeOnLinesOfTheirOwn()
+        {
+            await TestApp.Start(freshDatabase: true);
+            await DependencyService.Get<BT>().ConnectToDevice(Address);
+            var page = await Shop.OpenSale();
+            await Shop.AddArticle(page, Shop.Demo(1));
+            Shop.Pay(await Shop.Charge(page), "50");
+            var done = await Shop.Done();
+            var start = PrinterLength();
+
+            TestApp.Press(done, "Comanda");
+
+            string text = "";
+            await TestApp.Until(() => (text = Encoding.GetEncoding(437).GetString(PrintedSince(start))).Contains("Nombre: "));
+            Assert.Contains("Fecha: " + done.invoice.Date + ", " + done.invoice.Time + "\nEmpleado: Empleado\n", text);
+        }
+
+        [Fact]
         public async Task PrintInvoiceWithALogoPrintsItsRaster()
         {
             await TestApp.Start(freshDatabase: true);

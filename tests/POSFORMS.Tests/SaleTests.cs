@@ -437,17 +437,27 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
-        public async Task AParkedCartIsResumedAfterAnotherSaleIsStarted()
+        public async Task AParkedCartIsResumedWithItsNoteAfterAnotherSaleIsCharged()
         {
             await TestApp.Start(freshDatabase: true);
             var page = await Shop.OpenSale();
             await Shop.AddArticle(page, Shop.Demo(1));
+            Shop.Sale(page).NoteCommand.Execute(null);
+            var note = Assert.IsType<NotePage>(PopupNavigation.Instance.PopupStack.Last());
+            TestApp.Descendants(note).OfType<Editor>().Single().Text = "Pasa a recoger a las 18:00";
+            TestApp.Press(note, "Cerrar");
 
             Dialogs.Answers.Enqueue(true);
             page.onSetPendingCommand.Execute(null);
             await TestApp.Until(() => SellPagePhone.SellItems.Count == 0);
             var parked = Assert.Single(Globals.SellPendings);
             await Shop.AddArticle(page, Shop.Demo(2));
+            Shop.Pay(await Shop.Charge(page), "100");
+            var done = await Shop.Done();
+            Assert.Equal("", ManagerDB.GetInvoiceByID(done.invoice.ID).Description);
+            TestApp.Press(done, "Nueva Venta");
+            await TestApp.Until(() => TestApp.Front is SellPage);
+            page = (SellPage)TestApp.Front;
             page.onSellPendingCommand.Execute(null);
             var store = Assert.IsType<SellStorePage>(PopupNavigation.Instance.PopupStack.Last());
             TestApp.Tap(TestApp.Descendants(store).OfType<ListView>().First(), parked);
@@ -455,6 +465,7 @@ namespace POSFORMS.Tests
             Assert.Equal(new[] { "Articulo demo1" }, SellPagePhone.SellItems.Select(i => i.Description));
             Assert.Equal(50m, Shop.Sale(page).CurrentTotal);
             Assert.Equal(parked.venta_code, Shop.Sale(page).VentaCode);
+            Assert.Equal("Pasa a recoger a las 18:00", Shop.Sale(page).Anotacion);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
         }
 

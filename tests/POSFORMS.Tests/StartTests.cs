@@ -10,7 +10,13 @@ namespace POSFORMS.Tests
         [Fact]
         public async Task FirstStartCreatesTheDatabaseWithItsDefaultRowsAndLoadsTheSettings()
         {
-            await TestApp.Start(freshDatabase: true);
+            var console = System.Console.Out;
+            var output = new System.IO.StringWriter();
+            System.Console.SetOut(output);
+            try { await TestApp.Start(freshDatabase: true); }
+            finally { System.Console.SetOut(console); }
+
+            Assert.DoesNotContain("Exception", output.ToString());
 
             Assert.Equal("TeltelinPOS", ManagerDB.GetBusinessConfig().Name);
             var users = ManagerDB.GetUsers();

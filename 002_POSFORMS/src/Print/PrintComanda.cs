@@ -53,11 +53,11 @@ namespace POS_FORMS.Print
 
           
             var employe = "";
-            // A null Employee passes this check and adds "Empleado: " with nothing after it. The
-            // employee text also follows the time without a separator.
+            // A null Employee passes this check and adds "Empleado: " with nothing after it, on
+            // the line after the date.
             if (invoice.Employee != "")
             {
-                employe = "Empleado: " + invoice.Employee;
+                employe = "\nEmpleado: " + invoice.Employee;
             }
 
             await Printer.PrintText(

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using POS_FORMS.Bluetooth;
 using POS_FORMS.Helpers;
 using Xamarin.Forms;
 
@@ -40,6 +41,7 @@ namespace POS_FORMS.Views
             await ManagerDB.DB_Create();
 
             Globals.Config = ManagerDB.ConfigRead();
+            _ = DependencyService.Get<BT>(DependencyFetchTarget.GlobalInstance).ConnectToDevice(Globals.Config.PrinterUUID);
             Globals.Business = ManagerDB.GetBusinessConfig();
             Globals.Email = ManagerDB.GetEmailConfig();
             Globals.LoadReports(Globals.Config.ReportPreferences);

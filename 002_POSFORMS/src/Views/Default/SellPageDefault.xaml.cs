@@ -653,6 +653,7 @@ namespace POS_FORMS.Views.Default
         public void ClearVenta()
         {
             VentaCode = string.Empty;
+            Anotacion = string.Empty;
             Items.Clear();
             SellItems.Clear();
             // With the cart empty, this resets the total to zero through the normal calculation.

@@ -860,6 +860,7 @@ namespace POS_FORMS.Views.Phone
         {
             // Resets the sale to empty with the default client and returns to the category view.
             VentaCode = string.Empty;
+            Anotacion = string.Empty;
             Items.Clear();
             SellItems.Clear();
             CurrentTotal = Total();
