@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using POS_FORMS;
 using POS_FORMS.API;
@@ -75,11 +74,6 @@ namespace POSFORMS.Tests
             await TestApp.Until(() => Front is MainPage);
         }
 
-        static void Handler(Page page, string name)
-        {
-            page.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { null, EventArgs.Empty });
-        }
-
         [Fact]
         public async Task FirstStartShowsTheSignInPageAndRegisteringSignsInAndGoesOn()
         {
@@ -143,10 +137,11 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
-        public async Task CloudBackupIsUploadedAndRestoredAfterThePasswordIsEnteredAgain()
+        public async Task CloudBackupAndRestoreAreRefusedToAnAccountWithoutPremium()
         {
             var account = await NewAccount();
             await SignIn(account);
+            var backupDate = Globals.Config.BackupDate;
             var cloud = new CloudPage();
             await Front.Navigation.PushAsync(cloud);
 
@@ -156,28 +151,16 @@ namespace POSFORMS.Tests
             Assert.False(cloud.FindByName<Button>("TxtRespaldar").IsEnabled);
             Assert.False(cloud.FindByName<Button>("TxtRestaurar").IsEnabled);
 
-            var client = ManagerDB.GetClientByID(1);
-            var name = client.Name;
             Dialogs.Answers.Enqueue(true);
-            Handler(cloud, "onRespaldar");
-            await TestApp.Until(() => Dialogs.Alerts.Count == 3);
-            Assert.Equal(("Respaldo", "Respaldo guardado en la nube."), Dialogs.Alerts[2]);
-            Assert.Equal(Globals.Config.BackupDate, cloud.Date);
-
-            client.Name = "Cambiado";
-            ManagerDB.ClientUpdate(client);
-
             Dialogs.Answers.Enqueue(true);
-            Handler(cloud, "onRestaurar");
-            await TestApp.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is AuthServicePage);
-            var auth = (AuthServicePage)PopupNavigation.Instance.PopupStack.Last();
-            Assert.Equal(account, auth.Account);
-            auth.FindByName<Entry>("TxtPassword").Text = Password;
-            TestApp.Press(auth, "Identificarme");
+            TestApp.Press(cloud, "Respaldar");
+            TestApp.Press(cloud, "Restaurar");
+            await Task.Delay(300);
 
-            await TestApp.Until(() => Dialogs.Alerts.Count == 5);
-            Assert.Equal("Restauracion", Dialogs.Alerts[4].Title);
-            Assert.Equal(name, ManagerDB.GetClientByID(1).Name);
+            Assert.Single(Dialogs.Alerts);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Assert.Equal(backupDate, Globals.Config.BackupDate);
+            Assert.Same(cloud, Front);
         }
 
         [Fact]
