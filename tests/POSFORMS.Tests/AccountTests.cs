@@ -39,8 +39,6 @@ namespace POSFORMS.Tests
             Dialogs.Alerts.Clear();
         }
 
-        static Page Front => ((NavigationPage)Application.Current.MainPage).CurrentPage;
-
         static async Task<string> NewAccount()
         {
             var account = "cuenta" + ++accounts + "@tienda.mx";
@@ -62,8 +60,8 @@ namespace POSFORMS.Tests
         {
             Settings.isLogin = false;
             await TestApp.Start();
-            await TestApp.Until(() => Front is ServiceLoginPage);
-            return (ServiceLoginPage)Front;
+            await TestApp.Until(() => TestApp.Front is ServiceLoginPage);
+            return (ServiceLoginPage)TestApp.Front;
         }
 
         static async Task SignIn(string account)
@@ -71,7 +69,7 @@ namespace POSFORMS.Tests
             var login = await StartSignedOut();
             Type(login, account, Password);
             TestApp.Press(login, "Iniciar Sesión");
-            await TestApp.Until(() => Front is MainPage);
+            await TestApp.Until(() => TestApp.Front is MainPage);
         }
 
         [Fact]
@@ -86,7 +84,7 @@ namespace POSFORMS.Tests
             TestApp.Descendants(register).OfType<CheckBox>().Single().IsChecked = true;
             TestApp.Press(register, "Registrarme");
 
-            await TestApp.Until(() => Front is MainPage);
+            await TestApp.Until(() => TestApp.Front is MainPage);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
             Assert.True(Settings.isLogin);
             Assert.Equal("nueva@tienda.mx", Settings.Account);
@@ -111,12 +109,12 @@ namespace POSFORMS.Tests
             TestApp.Press(login, "Iniciar Sesión");
             await TestApp.Until(() => Dialogs.Alerts.Count == 2);
             Assert.Equal(("Inicio de sesión", "Correo o contraseña incorrectos."), Dialogs.Alerts[1]);
-            Assert.Same(login, Front);
+            Assert.Same(login, TestApp.Front);
             Assert.False(Settings.isLogin);
 
             Type(login, account, Password);
             TestApp.Press(login, "Iniciar Sesión");
-            await TestApp.Until(() => Front is MainPage);
+            await TestApp.Until(() => TestApp.Front is MainPage);
             Assert.True(Settings.isLogin);
             Assert.Equal(account, Settings.Account);
         }
@@ -131,7 +129,7 @@ namespace POSFORMS.Tests
 
             await TestApp.Start();
 
-            Assert.IsType<MainPage>(Front);
+            Assert.IsType<MainPage>(TestApp.Front);
             Assert.Equal(account, Globals.Info_Email);
             Assert.NotNull(Globals.User);
         }
@@ -143,7 +141,7 @@ namespace POSFORMS.Tests
             await SignIn(account);
             var backupDate = Globals.Config.BackupDate;
             var cloud = new CloudPage();
-            await Front.Navigation.PushAsync(cloud);
+            await TestApp.Front.Navigation.PushAsync(cloud);
 
             // The server never answers premium: the page refuses its buttons.
             await TestApp.Until(() => Dialogs.Alerts.Count == 1);
@@ -160,7 +158,7 @@ namespace POSFORMS.Tests
             Assert.Single(Dialogs.Alerts);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
             Assert.Equal(backupDate, Globals.Config.BackupDate);
-            Assert.Same(cloud, Front);
+            Assert.Same(cloud, TestApp.Front);
         }
 
         [Fact]
@@ -170,7 +168,7 @@ namespace POSFORMS.Tests
             await SignIn(account);
             File.WriteAllText(Preferences.LicenceFile, "");
             var store = new StorePage();
-            await Front.Navigation.PushAsync(store);
+            await TestApp.Front.Navigation.PushAsync(store);
             Assert.True(store.FindByName<Grid>("gridDroid").IsVisible);
 
             ((IButtonController)store.FindByName<Button>("BtnDROIDRestore")).SendClicked();

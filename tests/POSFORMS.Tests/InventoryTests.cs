@@ -17,8 +17,6 @@ namespace POSFORMS.Tests
 {
     public class InventoryTests
     {
-        static Page Front => ((NavigationPage)Application.Current.MainPage).CurrentPage;
-
         /// <summary>
         /// The Inventario tile of the menu, once the Administrador code is given: CategoriesPage
         /// pushed on the app's navigation, with the account's user signed in.
@@ -31,12 +29,6 @@ namespace POSFORMS.Tests
             var page = new CategoriesPage();
             await Application.Current.MainPage.Navigation.PushAsync(page);
             return page;
-        }
-
-        static async Task<T> InFront<T>() where T : Page
-        {
-            await TestApp.Until(() => Front is T);
-            return (T)Front;
         }
 
         static Entry Entry(Element root, string placeholder)
@@ -78,17 +70,17 @@ namespace POSFORMS.Tests
             var categories = await OpenCategories();
 
             Activate(categories.ToolbarItems[0]);
-            var info = await InFront<CategoryInfoPage>();
+            var info = await TestNotes.InFront<CategoryInfoPage>();
             Entry(info, "Nombre de la categoría").Text = "Bebidas";
             Dialogs.Answers.Enqueue(true);
             TestApp.Press(info, "Agregar");
-            await InFront<CategoriesPage>();
+            await TestNotes.InFront<CategoriesPage>();
             var cat = ManagerDB.GetCategorias().Single(c => c.Name == "Bebidas");
             Assert.Matches("^#[0-9A-F]{6}$", cat.Color);
             await TestApp.Until(() => categories.FindByName<ListView>("Data").ItemsSource.Cast<Categorias>().Any(c => c.Id == cat.Id));
 
             ContextAction(categories, c => ((Categorias)c).Id == cat.Id, "Editar");
-            info = await InFront<CategoryInfoPage>();
+            info = await TestNotes.InFront<CategoryInfoPage>();
             Entry(info, "Nombre de la categoría").Text = "Refrescos";
             TestApp.Press(info, "Otro color");
             var picker = (ColorPickerPage)PopupNavigation.Instance.PopupStack.Last();
@@ -99,7 +91,7 @@ namespace POSFORMS.Tests
             Assert.Equal(Color.FromHex("#FF8000"), info.FindByName<Frame>("FrameColor").BackgroundColor);
             Dialogs.Answers.Enqueue(true);
             TestApp.Press(info, "Actualizar");
-            await InFront<CategoriesPage>();
+            await TestNotes.InFront<CategoriesPage>();
             Assert.Equal("Refrescos", ManagerDB.GetCategory(cat.Id).Name);
             Assert.Equal("#FF8000", ManagerDB.GetCategory(cat.Id).Color);
             var logs = ManagerDB.LogsRead().Select(l => l.Description).ToList();
@@ -125,9 +117,9 @@ namespace POSFORMS.Tests
             var cat = ManagerDB.GetCategorias().First();
 
             Tap(categories, c => ((Categorias)c).Id == cat.Id);
-            var inventory = await InFront<InventoryPage>();
+            var inventory = await TestNotes.InFront<InventoryPage>();
             Activate(inventory.ToolbarItems[0]);
-            var article = await InFront<ArticlePage>();
+            var article = await TestNotes.InFront<ArticlePage>();
             Entry(article, "Código").Text = "750100";
             Entry(article, "IVA %").Text = "16";
             Entry(article, "Precio de venta").Text = "116";
@@ -139,31 +131,31 @@ namespace POSFORMS.Tests
 
             TestApp.Press(article, "Agregar");
             await TestApp.Until(() => Dialogs.Alerts.Contains(("Atención", "Debes colocar una descripción del artículo")));
-            Assert.Same(article, Front);
+            Assert.Same(article, TestApp.Front);
             Assert.Null(ManagerDB.GetArticuloByCode("750100"));
 
             Entry(article, "Descripción").Text = "Refresco";
             Dialogs.Answers.Enqueue(true);
             TestApp.Press(article, "Agregar");
-            await InFront<InventoryPage>();
+            await TestNotes.InFront<InventoryPage>();
             var saved = ManagerDB.GetArticuloByCode("750100");
             Assert.Equal(("Refresco", cat.Id, 116m, 100m, 16m), (saved.Description, saved.Category, saved.Price, saved.PriceUnit, saved.Iva));
             Assert.Equal((1, (int)TypeUnits.Kilos, 24m, true), (saved.TypeImpuesto, saved.TypeUnit, saved.Units, saved.Inventariar));
             await TestApp.Until(() => inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>().Any(i => i.Id == saved.Id));
 
             Tap(inventory, i => ((Inventario)i).Id == saved.Id);
-            article = await InFront<ArticlePage>();
+            article = await TestNotes.InFront<ArticlePage>();
             Entry(article, "Precio de venta").Text = "120";
             Entry(article, "Existencia").Text = "30";
             Dialogs.Answers.Enqueue(true);
             TestApp.Press(article, "Actualizar");
-            await InFront<InventoryPage>();
+            await TestNotes.InFront<InventoryPage>();
             saved = ManagerDB.GetArticuloByCode("750100");
             Assert.Equal((120m, 30m), (saved.Price, saved.Units));
             Assert.Contains("Se actualizó artículo: Refresco", ManagerDB.LogsRead().Select(l => l.Description));
 
             Tap(inventory, i => ((Inventario)i).Id == saved.Id);
-            article = await InFront<ArticlePage>();
+            article = await TestNotes.InFront<ArticlePage>();
             Entry(article, "Código").Text = "00000001";
             Dialogs.Answers.Enqueue(true);
             TestApp.Press(article, "Actualizar");
@@ -172,7 +164,7 @@ namespace POSFORMS.Tests
 
             Dialogs.Answers.Enqueue(true);
             TestApp.Press(article, "Eliminar");
-            await InFront<InventoryPage>();
+            await TestNotes.InFront<InventoryPage>();
             Assert.Null(ManagerDB.GetArticulo(saved.Id));
             await TestApp.Until(() => !inventory.FindByName<ListView>("Data").ItemsSource.Cast<Inventario>().Any(i => i.Id == saved.Id));
         }
@@ -185,22 +177,22 @@ namespace POSFORMS.Tests
             var demo2 = ManagerDB.GetArticuloByCode("00000002");
 
             Tap(categories, c => ((Categorias)c).Id == cat.Id);
-            var inventory = await InFront<InventoryPage>();
+            var inventory = await TestNotes.InFront<InventoryPage>();
             Activate(inventory.ToolbarItems[0]);
-            var article = await InFront<ArticlePage>();
+            var article = await TestNotes.InFront<ArticlePage>();
             Entry(article, "Código").Text = "900";
             Entry(article, "Descripción").Text = "Combo";
             Picker(article, "Tipo de unidad").SelectedIndex = (int)TypeUnits.Grupo;
             Dialogs.Answers.Enqueue(true);
             TestApp.Press(article, "Agregar");
-            await InFront<InventoryPage>();
+            await TestNotes.InFront<InventoryPage>();
             var group = ManagerDB.GetArticuloByCode("900");
 
             Tap(inventory, i => ((Inventario)i).Id == group.Id);
-            article = await InFront<ArticlePage>();
+            article = await TestNotes.InFront<ArticlePage>();
             Assert.True(article.FindByName<StackLayout>("ItemContent").IsVisible);
             TestApp.Press(article, "Sub artículos");
-            var subs = await InFront<ArticlesSubPage>();
+            var subs = await TestNotes.InFront<ArticlesSubPage>();
             Activate(subs.ToolbarItems[0]);
             await TestApp.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is ArticleSubPage);
             var sub = PopupNavigation.Instance.PopupStack.Last();
@@ -215,7 +207,7 @@ namespace POSFORMS.Tests
 
             await subs.Navigation.PopAsync();
             TestApp.Press(article, "Artículos asociados");
-            var asociate = await InFront<ArticleAsociate>();
+            var asociate = await TestNotes.InFront<ArticleAsociate>();
             TestApp.Press(asociate, "Agregar");
             await TestApp.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is ItemAsociarPage);
             var search = PopupNavigation.Instance.PopupStack.Last();

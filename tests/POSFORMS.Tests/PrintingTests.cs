@@ -20,11 +20,11 @@ namespace POSFORMS.Tests
     public class PrintingTests
     {
         const string Address = "02:00:00:00:00:01";
-        static string PrinterFile => Path.Combine(TestApp.Home, "Documents", "bluetooth", "02-00-00-00-00-01.bin");
+        internal static string PrinterFile => Path.Combine(TestApp.Home, "Documents", "bluetooth", "02-00-00-00-00-01.bin");
 
-        static long PrinterLength() => File.Exists(PrinterFile) ? new FileInfo(PrinterFile).Length : 0;
+        internal static long PrinterLength() => File.Exists(PrinterFile) ? new FileInfo(PrinterFile).Length : 0;
 
-        static byte[] PrintedSince(long start) => File.ReadAllBytes(PrinterFile).Skip((int)start).ToArray();
+        internal static byte[] PrintedSince(long start) => File.ReadAllBytes(PrinterFile).Skip((int)start).ToArray();
 
         /// <summary>
         /// What the end of the app's process does, which a start in this one test process does

@@ -21,8 +21,6 @@ namespace POSFORMS.Tests
 {
     public class ReportTests
     {
-        static string PrinterFile => Path.Combine(TestApp.Home, "Documents", "bluetooth", "02-00-00-00-00-01.bin");
-
         static DateTime Day(int day) => new DateTime(DateTime.Today.Year, DateTime.Today.Month, day);
 
         static MoneyItem Cash(decimal amount) => new MoneyItem { Currency = "MXN", Type = PayType.Money, Total = amount };
@@ -71,8 +69,6 @@ namespace POSFORMS.Tests
             await DependencyService.Get<BT>().ConnectToDevice("02:00:00:00:00:01");
         }
 
-        static Page Front => ((NavigationPage)Application.Current.MainPage).CurrentPage;
-
         /// <summary>
         /// The Reportes tile's page; a tap on the day opens its report.
         /// </summary>
@@ -88,8 +84,8 @@ namespace POSFORMS.Tests
             var calendar = (await OpenCalendar()).FindByName<Xamarin.Plugin.Calendar.Controls.Calendar>("calendar");
             var button = ((Grid)calendar.Content).Children.OfType<Button>().First(b => b.Text == day.ToString());
             ((IButtonController)button).SendClicked();
-            await TestApp.Until(() => Front is ReportDayPage);
-            return (ReportDayPage)Front;
+            await TestApp.Until(() => TestApp.Front is ReportDayPage);
+            return (ReportDayPage)TestApp.Front;
         }
 
         /// <summary>
@@ -111,13 +107,8 @@ namespace POSFORMS.Tests
         static async Task<ReportRangePage> OpenRange(int from, int to)
         {
             await AskRange(from, to);
-            await TestApp.Until(() => Front is ReportRangePage && PopupNavigation.Instance.PopupStack.Count == 0);
-            return (ReportRangePage)Front;
-        }
-
-        internal static void Tap(Page page, string toolbarItem)
-        {
-            page.ToolbarItems.Single(t => t.Text == toolbarItem).Command.Execute(null);
+            await TestApp.Until(() => TestApp.Front is ReportRangePage && PopupNavigation.Instance.PopupStack.Count == 0);
+            return (ReportRangePage)TestApp.Front;
         }
 
         /// <summary>
@@ -137,8 +128,6 @@ namespace POSFORMS.Tests
                 .ToList();
         }
 
-        internal static long PrinterLength() => File.Exists(PrinterFile) ? new FileInfo(PrinterFile).Length : 0;
-
         /// <summary>
         /// What the printer received since start, once it ends with the last line and the paper feed.
         /// </summary>
@@ -147,7 +136,7 @@ namespace POSFORMS.Tests
             string text = "";
             try
             {
-                await TestApp.Until(() => (text = Encoding.GetEncoding(437).GetString(File.ReadAllBytes(PrinterFile).Skip((int)start).ToArray())).EndsWith(lastLine + "\n\n\n\n"));
+                await TestApp.Until(() => (text = Encoding.GetEncoding(437).GetString(PrintingTests.PrintedSince(start))).EndsWith(lastLine + "\n\n\n\n"));
             }
             catch (TimeoutException) { }
             Assert.EndsWith(lastLine + "\n\n\n\n", text);
@@ -185,7 +174,7 @@ namespace POSFORMS.Tests
             SalesOnThe15th();
             var page = await OpenDay(15);
 
-            Tap(page, "Agregar Gasto");
+            TestNotes.Toolbar(page, "Agregar Gasto");
             var popup = (GastosPage)PopupNavigation.Instance.PopupStack.Single();
             var entries = TestApp.Descendants(popup).OfType<Entry>().ToList();
             entries[0].Text = "Sueldo de Ana";
@@ -232,7 +221,7 @@ namespace POSFORMS.Tests
             await TestApp.Until(() => Dialogs.Alerts.Count == 1);
 
             Assert.Equal(("Atención", "La fecha final no puede ser menor a la fecha de inicio."), Dialogs.Alerts.Single());
-            Assert.IsType<CalendarPage>(Front);
+            Assert.IsType<CalendarPage>(TestApp.Front);
             Assert.IsType<ReportCalendarPage>(PopupNavigation.Instance.PopupStack.Single());
         }
 
@@ -243,7 +232,7 @@ namespace POSFORMS.Tests
             SalesOnThe15th();
             var page = await OpenDay(15);
 
-            Tap(page, "Preferencias");
+            TestNotes.Toolbar(page, "Preferencias");
             var popup = (ReportPreferencesPage)PopupNavigation.Instance.PopupStack.Single();
             var list = popup.FindByName<ListView>("Data");
             var card = TestApp.Descendants(((ViewCell)list.TemplatedItems[2]).View).ToList();
@@ -253,8 +242,8 @@ namespace POSFORMS.Tests
             await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
             Assert.Equal("1,1,0,1,1,1,1,1,1,1,1,1,", ManagerDB.ConfigRead().ReportPreferences);
 
-            var start = PrinterLength();
-            Tap(page, "Imprimir");
+            var start = PrintingTests.PrinterLength();
+            TestNotes.Toolbar(page, "Imprimir");
             var text = await Printed(start, Line("Ganancias", "16.00"));
 
             Assert.Contains(Line("Efectivo", "120"), text);
@@ -277,7 +266,7 @@ namespace POSFORMS.Tests
             SalesOnThe15th();
             var page = await OpenDay(15);
 
-            Tap(page, "Generar Reporte");
+            TestNotes.Toolbar(page, "Generar Reporte");
             await TestApp.Until(() => smtp.ReceivedEmailCount == 1 && Dialogs.Alerts.Count == 1);
 
             var mail = smtp.ReceivedEmail[0];
@@ -298,8 +287,8 @@ namespace POSFORMS.Tests
             Assert.Equal(new[] { "[ABONO]", "$45.00", "$5.00", "$0.00", "$50.00" }, Cells(6));
             Assert.Equal(new[] { "", "$221.00", "$29.00", "$0.00", "$280.00" }, Cells(7));
 
-            var start = PrinterLength();
-            Tap(page, "Imprimir");
+            var start = PrintingTests.PrinterLength();
+            TestNotes.Toolbar(page, "Imprimir");
             var day = await Printed(start, Line("Ganancias", "16.00"));
             Assert.Contains("[REPORTE]\n" + Day(15).ToString("dddd, dd MMMM yyyy") + "\n", day);
             Assert.Contains(Line("[ \u2219 ] 000001", "120"), day);
@@ -311,7 +300,7 @@ namespace POSFORMS.Tests
 
             await Application.Current.MainPage.Navigation.PopToRootAsync();
             var range = await OpenRange(15, 16);
-            start = PrinterLength();
+            start = PrintingTests.PrinterLength();
             range.ToolbarItems.Single().Command.Execute(null);
             var printed = await Printed(start, Line("Total: ", "700"));
             Assert.Contains("[VENTAS]\n", printed);

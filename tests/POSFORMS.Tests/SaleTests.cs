@@ -364,12 +364,12 @@ namespace POSFORMS.Tests
             await DependencyService.Get<BT>().ConnectToDevice("02:00:00:00:00:01");
             var report = await ReportTests.OpenDay(System.DateTime.Today.Day);
             Assert.Equal("$85.00", ReportTests.Shown(report, "Ganancias"));
-            var start = ReportTests.PrinterLength();
-            ReportTests.Tap(report, "Imprimir");
+            var start = PrintingTests.PrinterLength();
+            TestNotes.Toolbar(report, "Imprimir");
             // Printed, taxes (6.90 + 13.79) come off the profit.
             await ReportTests.Printed(start, ReportTests.Line("P. unit:", "65") + ReportTests.Line("Ganancias", "64.31"));
             Dialogs.Alerts.Clear();
-            ReportTests.Tap(report, "Generar Reporte");
+            TestNotes.Toolbar(report, "Generar Reporte");
             await TestApp.Until(() => Dialogs.Alerts.Count == 1);
             using var xlsx = System.IO.File.OpenRead(System.IO.Path.Combine(Preferences.RootPath, "reporte.xlsx"));
             var sheet = new NPOI.XSSF.UserModel.XSSFWorkbook(xlsx).GetSheetAt(0);

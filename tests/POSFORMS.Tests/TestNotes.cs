@@ -45,12 +45,10 @@ namespace POSFORMS.Tests
             return invoice;
         }
 
-        public static Page Front => ((NavigationPage)Application.Current.MainPage).CurrentPage;
-
         public static async Task<T> InFront<T>() where T : Page
         {
-            await TestApp.Until(() => Front is T);
-            return (T)Front;
+            await TestApp.Until(() => TestApp.Front is T);
+            return (T)TestApp.Front;
         }
 
         public static void Toolbar(Page page, string text)
