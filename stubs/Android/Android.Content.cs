@@ -91,6 +91,11 @@ namespace Android.Content.Res
         public Java.IO.FileDescriptor FileDescriptor { get; }
         public long StartOffset { get; }
         public long Length { get; }
+
+        /// <summary>Nothing is held open here: the descriptor only names the asset's file.</summary>
+        public void Close()
+        {
+        }
     }
 }
 

@@ -10,6 +10,7 @@ namespace Android.Media
         long length;
 
         public event EventHandler Prepared;
+        public event EventHandler Completion;
 
         public void SetDataSource(Java.IO.FileDescriptor fd, long offset, long length)
         {
@@ -27,6 +28,13 @@ namespace Android.Media
         public void Start()
         {
             Console.WriteLine($"[sound] {Path.GetFileName(source)} ({length} bytes)");
+            // No sound device: the sound has played as soon as it starts.
+            Completion?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Release()
+        {
+            Console.WriteLine($"[sound] player released");
         }
     }
 }

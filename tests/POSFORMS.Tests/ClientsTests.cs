@@ -138,10 +138,19 @@ namespace POSFORMS.Tests
             page.onScanItemCommand.Execute(null);
             await TestApp.Until(() => page.Navigation.ModalStack.LastOrDefault() is ScannerPage);
             var scanner = (ScannerPage)page.Navigation.ModalStack.Last();
-            scanner.FindByName<ZXing.Net.Mobile.Forms.ZXingScannerView>("_scanView").RaiseScanResult(new ZXing.Result("C1234567", null, null, ZXing.BarcodeFormat.CODE_128));
+            var console = System.Console.Out;
+            var output = new System.IO.StringWriter();
+            System.Console.SetOut(output);
+            try
+            {
+                scanner.FindByName<ZXing.Net.Mobile.Forms.ZXingScannerView>("_scanView").RaiseScanResult(new ZXing.Result("C1234567", null, null, ZXing.BarcodeFormat.CODE_128));
+                await TestApp.Until(() => Shop.Sale(page).Client.Name == "Juan Perez");
+            }
+            finally { System.Console.SetOut(console); }
 
-            await TestApp.Until(() => Shop.Sale(page).Client.Name == "Juan Perez");
             Assert.True(Shop.Shows(page, "Juan Perez"));
+            // The beep plays, and its player is released once it has played.
+            Assert.Matches(@"\[sound\] beep\.wav .*\r?\n\[sound\] player released", output.ToString());
         }
 
         [Fact]

@@ -156,6 +156,20 @@ namespace POSFORMS.Tests
             var ticket = PrintedSince(start);
             Assert.Equal(new byte[] { 0x1B, 0x61, 0, 0x1D, 0x76, 0x30, 0, 3, 0, 10, 0 }, ticket.Take(11));
             Assert.Equal(Enumerable.Repeat(new byte[] { 0xFF, 0xFF, 0xF0 }, 10).SelectMany(r => r), ticket.Skip(11).Take(30));
+
+            // A logo on a transparent background: only its opaque left half prints dark.
+            using (var logo = new Image<Rgba32>(20, 10, new Rgba32(0, 0, 0, 0)))
+            using (var png = new MemoryStream())
+            {
+                for (int y = 0; y < 10; y++)
+                    for (int x = 0; x < 10; x++)
+                        logo[x, y] = new Rgba32(0, 0, 0);
+                logo.SaveAsPng(png);
+                Globals.Business.Logo = Convert.ToBase64String(png.ToArray());
+            }
+            start = PrinterLength();
+            await new PrintInvoice(SaveTwoItemNote()).Print(false);
+            Assert.Equal(Enumerable.Repeat(new byte[] { 0xFF, 0xC0, 0x00 }, 10).SelectMany(r => r), PrintedSince(start).Skip(11).Take(30));
         }
 
         [Fact]

@@ -12,9 +12,9 @@ namespace POS_FORMS.Droid.Interface
 
         public void PlayAudioFile(string fileName)
         {
+            MediaPlayer player = new MediaPlayer();
             try
             {
-                MediaPlayer player = new MediaPlayer();
                 // The file name is resolved inside the bundled assets, not on the device file
                 // system.
                 var afd = global::Android.App.Application.Context.Assets.OpenFd(fileName);
@@ -24,12 +24,16 @@ namespace POS_FORMS.Droid.Interface
                 {
                     player.Start();
                 };
+                // The native player is released once the sound has played.
+                player.Completion += (s, e) => player.Release();
                 player.SetDataSource(afd.FileDescriptor, afd.StartOffset, afd.Length);
+                // The player holds its own copy of the data, so the asset's descriptor closes here.
+                afd.Close();
                 player.Prepare();
             }
             catch
             {
-
+                player.Release();
             }
         }
     }

@@ -37,8 +37,9 @@ namespace POS_FORMS.Droid.Interface
                 for (int j = 0; j < width; j++)
                 {
                     int clr = pixels[width * i + j];
-                    // Alpha is ignored, so transparent pixels are judged by their RGB values
-                    // alone.
+                    // A mostly transparent pixel shows the paper, whatever its RGB values.
+                    if (((clr >> 24) & 0xff) < 128)
+                        continue;
                     int red = (clr & 0x00ff0000) >> 16;
                     int green = (clr & 0x0000ff00) >> 8;
                     int blue = (clr & 0x000000ff);
