@@ -88,6 +88,32 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
+        public async Task DeletingTheAmountThatPaidTheNoteLeavesItPendingAgain()
+        {
+            await TestApp.Start();
+            var invoice = NewNote(NewClient("").ID, 0, ("Cafe americano", 2, 30), ("Pan dulce", 1, 15));
+            var page = await OpenNote(invoice);
+
+            TestApp.Press(page, "Abonar");
+            await EnterCode("0001");
+            var abonos = await InFront<AbonosPage>();
+            Tap(abonos.FindByName<Frame>("barEfectivo"));
+            var pad = await Popup<NumberPadPage>();
+            foreach (var digit in "75")
+                TestApp.Press(pad, digit.ToString());
+            pad.onAcceptCommand.Execute(null);
+            await TestApp.Until(() => ManagerDB.GetInvoiceByID(invoice.ID).Paid == 1);
+
+            var list = abonos.FindByName<ListView>("Data");
+            TestApp.ContextAction(list, list.ItemsSource.Cast<MoneyItem>().Single(), "Eliminar");
+            await EnterCode("0001");
+            await TestApp.Until(() => abonos.Faltante == 75m);
+            Assert.Equal((0, ""), (ManagerDB.GetInvoiceByID(invoice.ID).Paid, ManagerDB.GetInvoiceByID(invoice.ID).Moneys));
+            Assert.Equal("Pendiente", StatusShown(page));
+            Assert.Equal("Abonar", page.FindByName<Button>("BtnAction").Text);
+        }
+
+        [Fact]
         public async Task APaidNoteIsReopenedWithTheAdministradorCodeThenRefundedAndCancelled()
         {
             await TestApp.Start();

@@ -127,11 +127,15 @@ namespace POS_FORMS.Views
             string newMoneyString = Functions.MoneytoString(Items.ToList());
             this.Invoice.Moneys = newMoneyString;
 
-            // Paid is only ever set to 1 here and never reset, so deleting an amount after full
-            // payment leaves the note marked paid.
+            // Paid is set to 1 once the amounts cover the total, and back to 0 when deleting an
+            // amount leaves a balance owed.
             if (Recibido >= CurrentTotal)
             {
                 this.Invoice.Paid = 1;
+            }
+            else if (this.Invoice.Paid == 1)
+            {
+                this.Invoice.Paid = 0;
             }
 
             // Faltante and the open note view refresh only when the database update succeeds. On
@@ -178,6 +182,10 @@ namespace POS_FORMS.Views
                 {
                     cantidad = Faltante;
                 }
+
+                // Nothing is owed, so no payment row is added, saved or printed.
+                if (cantidad <= 0)
+                    return;
 
                 AddMoney(cantidad);
                 // Recibido must be refreshed before onChangeMoney, which compares it against
@@ -272,6 +280,10 @@ namespace POS_FORMS.Views
                 {
                     cantidad = Faltante;
                 }
+
+                // Nothing is owed, so no payment row is added, saved or printed.
+                if (cantidad <= 0)
+                    return;
 
                 AddMoney(cantidad, type: PayType.CreditCard);
                 this.Recibido = GetRecidido();
