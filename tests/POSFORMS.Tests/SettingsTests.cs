@@ -164,7 +164,7 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
-        public async Task AStartingNoteNumberLowerThanTheCurrentOneIsRefused()
+        public async Task AStartingNoteNumberLowerThanTheCurrentOneOrNotAWholeNumberIsRefused()
         {
             var config = await OpenConfig(freshDatabase: true);
             var business = await Open<BusinessPage>(config, "Información de Negocio");
@@ -181,6 +181,12 @@ namespace POSFORMS.Tests
             TestApp.Press(business, "Guardar");
             await TestApp.Until(() => Dialogs.Alerts.Count == 1);
             Assert.Equal("No puedes colocar un valor iniciar de notas menor al actual", Dialogs.Alerts[0].Message);
+            Assert.Equal(100, ManagerDB.GetBusinessConfig().StartNotes);
+
+            business.FindByName<Entry>("TxtStartNotes").Text = "150.5";
+            TestApp.Press(business, "Guardar");
+            await TestApp.Until(() => Dialogs.Alerts.Count == 2);
+            Assert.Equal("Debes colocar un valor iniciar valido para las notas.", Dialogs.Alerts[1].Message);
             Assert.Equal(100, ManagerDB.GetBusinessConfig().StartNotes);
         }
 

@@ -35,18 +35,18 @@ namespace POS_FORMS.Views.Config {
         /// is saved.
         /// </summary>
         async void onSave(object sender, EventArgs e) {
-            if (string.IsNullOrEmpty(TxtStartNotes.Text)) {
+            if (!int.TryParse(TxtStartNotes.Text, out int notes)) {
                 await DisplayAlert("Requerido", "Debes colocar un valor iniciar valido para las notas.", "Ok");
                 return;
-            } else if (Convert.ToInt32(TxtStartNotes.Text) < startNotes) {
+            } else if (notes < startNotes) {
                 await DisplayAlert("Requerido", "No puedes colocar un valor iniciar de notas menor al actual", "Ok");
                 return;
             }
 
-            if (string.IsNullOrEmpty(TxtStartFacturas.Text)) {
+            if (!int.TryParse(TxtStartFacturas.Text, out int facturas)) {
                 await DisplayAlert("Requerido", "Debes colocar un valor iniciar valido para las facturas.", "Ok");
                 return;
-            } else if (Convert.ToInt32(TxtStartFacturas.Text) < startFacturas) {
+            } else if (facturas < startFacturas) {
                 await DisplayAlert("Requerido", "No puedes colocar un valor iniciar de facturas menor al actual", "Ok");
                 return;
             }
@@ -57,6 +57,9 @@ namespace POS_FORMS.Views.Config {
         }
 
         async void onUseFactura(object sender, ToggledEventArgs e) {
+            // The constructor shows the stored value; only a change by the user is saved.
+            if (e.Value == Globals.Config.UseFactura)
+                return;
             // Applied to the shared config before saving, so it stays changed in memory even if
             // the save fails.
             Globals.Config.UseFactura = e.Value;
