@@ -50,13 +50,13 @@ namespace POS_FORMS.Models
             Globals.Dialog.ShowLoading("Cargando Categorias...");
             await Task.Delay(100);
 
-            // EditCommand is null until this runs, so bindings read before the delay see no
-            // command.
-            _editCommand = new Command(() =>
+            // EditCommand is null until this runs; setting it notifies the bindings that read it
+            // before the delay.
+            SetProperty(ref _editCommand, new Command(() =>
             {
                 AllowOrdering = !AllowOrdering;
 
-            });
+            }), nameof(EditCommand));
 
             Items = new ObservableListCollection<Categorias>(ManagerDB.GetCategorias());
             // On every reorder, positions are renumbered from 1 in list order and each category is
@@ -75,15 +75,17 @@ namespace POS_FORMS.Models
 
         public void Reload()
         {
-            // Update is not awaited; Items may be replaced after Reload returns.
+            // Update is not awaited; Items may be refilled after Reload returns.
             Update().ConfigureAwait(false);
         }
 
         private async Task Update()
         {
-            // The new collection has no OrderChanged handler, so reordering after a reload is not
-            // saved.
-            Items = new ObservableListCollection<Categorias>(ManagerDB.GetCategorias());
+            // The collection is refilled, not replaced, so it keeps its OrderChanged handler and
+            // reordering after a reload is still saved.
+            Items.Clear();
+            foreach (var item in ManagerDB.GetCategorias())
+                Items.Add(item);
         }
     }
 
