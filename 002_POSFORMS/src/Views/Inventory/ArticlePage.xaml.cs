@@ -260,7 +260,7 @@ namespace POS_FORMS.Views.Inventory
             }
             catch (Exception)
             {
-                await Application.Current.MainPage.DisplayAlert("Error", "Artículo agregado correctamente..", "Continuar");
+                await Application.Current.MainPage.DisplayAlert("Error", "No fue posible agregar el artículo.", "Continuar");
             }
         }
 
