@@ -89,9 +89,13 @@ namespace POS_FORMS.Views
                         ManagerDB.DelArticulo(ar.Id);
                     }
                 }
+                else
+                {
+                    await DisplayAlert("Categoría", "No fue posible eliminar la categoría.", "Ok");
+                    return;
+                }
 
-                // The row leaves the list even when the database delete failed, so the list can
-                // differ from the database until the page appears again.
+                // The row leaves the list only once the database delete succeeded.
                 var cate = Items.Where(x => x.Id == itemSelect.Id).FirstOrDefault();
                 if (cate != null)
                     Items.Remove(cate);

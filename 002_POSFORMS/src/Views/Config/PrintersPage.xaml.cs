@@ -217,6 +217,7 @@ namespace POS_FORMS.Views.Config
 					{
 						Globals.Dialog.HideLoading();
 						await DisplayAlert("Error", "No fue posible conectarse.", "Ok");
+						return;
 					}
 				} else {
 					DependencyService.Get<BT>().DROID_device = e.Item as Plugin.Bluetooth.Abstractions.IBluetoothDevice;
@@ -245,6 +246,7 @@ namespace POS_FORMS.Views.Config
 					{
 						Globals.Dialog.HideLoading();
 						await DisplayAlert("Error", "No fue posible conectarse.", "Ok");
+						return;
 					}
 				}
 			}
@@ -255,8 +257,8 @@ namespace POS_FORMS.Views.Config
 				return;
 			}
 
-			// This runs even when the connection check failed, so the identifier is saved and a
-			// test line attempted regardless.
+			// Reached only once the device is connected: its identifier is saved and a test line
+			// printed.
 			try
 			{
 				Globals.Dialog.HideLoading();
@@ -280,6 +282,7 @@ namespace POS_FORMS.Views.Config
 			catch {
 				
 				Globals.Dialog.HideLoading();
+				await DisplayAlert("Error", "No fue posible configurar la impresora.", "Ok");
 			}
             
         }

@@ -296,9 +296,11 @@ namespace POS_FORMS.Views.Note
                 return;
             }
             // Going back to pending also clears the recorded payments.
+            var paid = invoice.Paid;
+            var moneys = invoice.Moneys;
             invoice.Paid = 0;
             invoice.Moneys = string.Empty;
-            onSaveNote();
+            onSaveNote(paid, moneys);
         }
 
         async void onBackAcessAction(object sender, Users e)
@@ -317,8 +319,9 @@ namespace POS_FORMS.Views.Note
             {
                 return;
             }
+            var paid = invoice.Paid;
             invoice.Paid = 3;
-            onSaveNote();
+            onSaveNote(paid, invoice.Moneys);
         }
         
         async void onCancel(object sender, System.EventArgs e)
@@ -327,16 +330,24 @@ namespace POS_FORMS.Views.Note
             {
                 return;
             }
+            var paid = invoice.Paid;
             invoice.Paid = 2;
-            onSaveNote();
+            onSaveNote(paid, invoice.Moneys);
         }
 
-        async void onSaveNote()
+        async void onSaveNote(int paid, string moneys)
         {
-            // The button is refreshed only when the database update succeeds.
+            // The button is refreshed only when the database update succeeds; on failure the note
+            // gets back the state it had before.
             if(ManagerDB.InvoiceUpdate(invoice))
             {
                 NotaStatus();
+            }
+            else
+            {
+                invoice.Paid = paid;
+                invoice.Moneys = moneys;
+                await DisplayAlert("Error", "No fue posible guardar la nota.", "Ok");
             }
         }
 
