@@ -163,6 +163,12 @@ namespace POSFORMS.Tests
             Assert.Equal(1500m, line.Units);
             Assert.Equal(150m, line.Price);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
+
+            // The units popup keeps the weighed line's price.
+            TestApp.Tap(Shop.Carrito(page), line);
+            TestApp.Press(Assert.IsType<ItemUnitsPage>(PopupNavigation.Instance.PopupStack.Last()), "Guardar y Cerrar");
+            await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Assert.Equal((150m, 150m), (line.Price, Shop.Sale(page).CurrentTotal));
         }
 
         [Fact]
@@ -250,6 +256,25 @@ namespace POSFORMS.Tests
             Assert.Equal(100m, line.Price);
             Assert.Equal(10m, line.Descuento);
             Assert.Equal(90m, Shop.Sale(page).CurrentTotal);
+        }
+
+        [Fact]
+        public async Task StepsInTheUnitsPopupLowerTheListedStockOnce()
+        {
+            await TestApp.Start(freshDatabase: true);
+            var pan = Shop.Article(1, "Pan", 10m, stock: 10);
+            var page = await Shop.OpenSale();
+            await Shop.AddArticle(page, pan);
+
+            TestApp.Tap(Shop.Carrito(page), SellPagePhone.SellItems[0]);
+            var units = Assert.IsType<ItemUnitsPage>(PopupNavigation.Instance.PopupStack.Last());
+            TestApp.Press(units, "+");
+            TestApp.Press(units, "+");
+            TestApp.Press(units, "Guardar y Cerrar");
+            await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+
+            Assert.Equal(3, SellPagePhone.SellItems[0].Units);
+            Assert.Equal(7, SellPagePhone.Items.Single(i => i.Id == pan.Id).Units);
         }
 
         [Fact]

@@ -16,9 +16,11 @@ namespace POS_FORMS.Popups
         {
             InitializeComponent();
             Item = _item;
-            // Fresh copy from the database: its Price is the unit price and its Units the stock
-            // limit for tracked items.
+            // Fresh copy from the database: its Units is the stock limit for tracked items. Its
+            // Price becomes the line's own unit price, since the line's Price covers its units
+            // (a weighed line of 1500 g priced 150 gives 0.10 a gram).
             real = ManagerDB.GetArticulo(Item.Id);
+            if (Item.Units != 0) real.Price = Item.Price / Item.Units;
             // Binding to the caller's object lets the entry and buttons write to it directly.
             BindingContext = Item;
         }
@@ -27,14 +29,15 @@ namespace POS_FORMS.Popups
         {
             Inventario InventoryItem = null;
             // On-screen stock lives in a static list on the phone or default sell page, chosen by
-            // device type. If no entry matches, stock is left as is.
+            // device type. If no entry matches, stock is left as is. The steps have already moved
+            // it, so it is recomputed from the cart rather than lowered by the line's units again.
             if (Globals.isPhone())
                 InventoryItem = Views.Phone.SellPagePhone.Items.Where(x => x.Id == Item.Id).FirstOrDefault();
             else
                 InventoryItem = Views.Default.SellPageDefault.Items.Find(x => x.Id == Item.Id);
 
             if (InventoryItem != null)
-                InventoryItem.Units -= Item.Units;
+                InventoryItem.Units = Functions.GetRealCurrentCount(Globals.isPhone() ? Views.Phone.SellPagePhone.SellItems : Views.Default.SellPageDefault.SellItems, Item, Item, true);
 
             if (ResultReturn != null)
                 ResultReturn(null, Item);
