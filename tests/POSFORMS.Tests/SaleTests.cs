@@ -31,9 +31,9 @@ namespace POSFORMS.Tests
         /// <summary>
         /// An article; its stock is counted when a stock is given.
         /// </summary>
-        public static Inventario Article(int category, string description, decimal price, decimal? stock = null, TypeUnits unit = TypeUnits.Default, string code = null, int child = 0)
+        public static Inventario Article(int category, string description, decimal price, decimal? stock = null, TypeUnits unit = TypeUnits.Default, string code = null, int child = 0, decimal iva = 0)
         {
-            var item = new Inventario { Category = category, Child = child, Description = description, Price = price, Units = stock ?? 0, Inventariar = stock.HasValue, TypeUnit = (int)unit, Codigo = code };
+            var item = new Inventario { Category = category, Child = child, Description = description, Price = price, Units = stock ?? 0, Inventariar = stock.HasValue, TypeUnit = (int)unit, Codigo = code, Iva = iva };
             ManagerDB.ArticuloADD(item);
             return item;
         }
@@ -275,6 +275,31 @@ namespace POSFORMS.Tests
 
             Assert.Equal(3, SellPagePhone.SellItems[0].Units);
             Assert.Equal(7, SellPagePhone.Items.Single(i => i.Id == pan.Id).Units);
+        }
+
+        [Fact]
+        public async Task IncludedTaxWithADecimalRateAndAMoneyDiscountReachThePayment()
+        {
+            await TestApp.Start(freshDatabase: true);
+            var vino = Shop.Article(1, "Vino", 108.5m, iva: 8.5m);
+            var queso = Shop.Article(1, "Queso", 116m, iva: 16m);
+            var page = await Shop.OpenSale();
+            await Shop.AddArticle(page, vino);
+            await Shop.AddArticle(page, queso);
+
+            TestApp.Tap(Shop.Carrito(page), SellPagePhone.SellItems[1]);
+            var units = Assert.IsType<ItemUnitsPage>(PopupNavigation.Instance.PopupStack.Last());
+            ((IButtonController)TestApp.Descendants(units).OfType<Button>().Single(b => b.Text.EndsWith("0.00"))).SendClicked();
+            var pad = Assert.IsType<NumberPadPage>(PopupNavigation.Instance.PopupStack.Last());
+            TestApp.Press(pad, "1");
+            TestApp.Press(pad, "0");
+            pad.onAcceptCommand.Execute(null);
+            TestApp.Press(units, "Guardar y Cerrar");
+            await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            var pay = await Shop.Charge(page);
+
+            // 8.50 + 16.00 included, less the tax within the 10 off the 116 line (10 * 16 / 116).
+            Assert.Equal((214.5m, 200m, 23.12m), (pay.CurrentTotal, pay.SubTotal, System.Math.Round(pay.TaxWithDescuento, 2)));
         }
 
         [Fact]

@@ -492,14 +492,14 @@ namespace POS_FORMS.Views.Default
                     // so the tax is taken back out of it.
                     if (item.TypeImpuesto == 0 && item.Iva > decimal.Zero)
                     {
-                        // Iva is a whole percent turned into a rate by string building: 5 gives a
-                        // divisor of 1.05 and a rate of 0.05, and 16 gives 1.16 and 0.16. With a
+                        // Iva is a percent turned into a rate: 5 gives a divisor of 1.05 and a rate
+                        // of 0.05, 16 gives 1.16 and 0.16, and 8.5 gives 1.085 and 0.085. With a
                         // price of 105 at 5, this adds 105 / 1.05 * 0.05 = 5. Each item's share is
                         // rounded to 2 decimals before it is summed.
                         if (item.Iva.ToString().Length == 1)
-                            tax = tax + Math.Round((item.Price / Convert.ToDecimal("1.0" + item.Iva.ToString())) * Convert.ToDecimal("0.0" + item.Iva), 2);
+                            tax = tax + Math.Round((item.Price / (1 + item.Iva / 100)) * (item.Iva / 100), 2);
                         else
-                            tax = tax + Math.Round((item.Price / Convert.ToDecimal("1." + item.Iva.ToString())) * Convert.ToDecimal("0." + item.Iva), 2);
+                            tax = tax + Math.Round((item.Price / (1 + item.Iva / 100)) * (item.Iva / 100), 2);
                     }
                 }
             }
@@ -541,9 +541,9 @@ namespace POS_FORMS.Views.Default
                 var tax = TaxIncluido() + TaxAgregado();
                 if (Descuento() > decimal.Zero)
                 {
-                    // The discount sum is applied as a percent of the tax: a tax of 20 with a
-                    // discount of 10 gives 20 - 2 = 18.
-                    tax = tax - Convert.ToDecimal((tax / 100) * Descuento());
+                    // Each line's discount is money taken off a price that holds its tax, so the
+                    // tax within it comes off: 10 off a line at 16 takes 10 * 16 / 116 = 1.38.
+                    tax = tax - SellItems.Where(x => (x.TypeImpuesto == 0 || x.TypeImpuesto == 1) && x.Iva > decimal.Zero).Sum(x => x.Descuento * x.Iva / (100 + x.Iva));
                     return tax;
                 }
                 else

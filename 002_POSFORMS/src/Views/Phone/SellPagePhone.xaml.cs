@@ -711,16 +711,16 @@ namespace POS_FORMS.Views.Phone
                         if (impuesto.ToString().Length == 1)
                         {
                             // Included tax is taken back out of a price that already contains it.
-                            // The rate digits are turned into a factor: Iva 5 gives 1.05 and 0.05,
+                            // The percent is turned into a factor: Iva 5 gives 1.05 and 0.05,
                             // so a price of 105 yields 105 / 1.05 * 0.05 = 5.00. Each line is
                             // rounded to 2 decimals before summing.
-                            value = value + Math.Round(item.Price / Convert.ToDecimal("1.0" + impuesto.ToString()) * Convert.ToDecimal("0.0" + impuesto.ToString()), 2);
+                            value = value + Math.Round(item.Price / (1 + impuesto / 100) * (impuesto / 100), 2);
                         }
                         else
                         {
                             // With two or more digits, Iva 16 gives 1.16 and 0.16, so a price of
-                            // 116 yields 16.00.
-                            value = value + Math.Round(item.Price / Convert.ToDecimal("1." + impuesto.ToString()) * Convert.ToDecimal("0." + impuesto.ToString()), 2);
+                            // 116 yields 16.00, and Iva 8.5 gives 1.085 and 0.085.
+                            value = value + Math.Round(item.Price / (1 + impuesto / 100) * (impuesto / 100), 2);
                         }
                     }
                 }
@@ -761,11 +761,11 @@ namespace POS_FORMS.Views.Phone
             try
             {
                 decimal value = TaxIncluido() + TaxAgregado();
-                // The summed discount amount is applied as a percentage of the tax. Tax 20 with a
-                // discount of 10 gives 20 - 20 / 100 * 10 = 18.
+                // Each line's discount is money taken off a price that holds its tax, so the tax
+                // within it comes off: 10 off a line at 16 takes 10 * 16 / 116 = 1.38.
                 if (Descuento() > decimal.Zero)
                 {
-                    value = value - Convert.ToDecimal((value / 100) * Descuento());
+                    value = value - SellItems.Where(x => (x.TypeImpuesto == 0 || x.TypeImpuesto == 1) && x.Iva > decimal.Zero).Sum(x => x.Descuento * x.Iva / (100 + x.Iva));
                     return value;
                 }
                 else
