@@ -386,11 +386,11 @@ namespace POS_FORMS.Views.Default
                         var finded = SellItems.Where(x => x.Id == _item.Id).FirstOrDefault();
                         if (finded != null)
                         {
-                            // A repeated article is merged into one cart line. Price becomes unit
-                            // price times the combined units, so 2 units at 10 plus 1 more gives 3
-                            // units priced 30.
+                            // A repeated article is merged into one cart line. Both prices already
+                            // cover their own units, so they are added: 2 units at 10 plus 1 more
+                            // gives 3 units priced 30, and two weighings keep their weighed prices.
                             _item.Units = _item.Units + finded.Units;
-                            _item.Price = _item.Price * _item.Units;
+                            _item.Price = _item.Price + finded.Price;
                             SellItems.Remove(finded);
                         }
                     }
@@ -414,7 +414,7 @@ namespace POS_FORMS.Views.Default
                     if (finded != null)
                     {
                         _item.Units = _item.Units + finded.Units;
-                        _item.Price = _item.Price * _item.Units;
+                        _item.Price = _item.Price + finded.Price;
                         SellItems.Remove(finded);
                     }
                 }
@@ -596,13 +596,14 @@ namespace POS_FORMS.Views.Default
                                         {
                                             if (Convert.ToInt32(item2) == item.ItemID)
                                             {
-                                                // promo.Total is a whole percent built into a rate
-                                                // the same way as Iva: 5 gives 0.05 and 25 gives
-                                                // 0.25. A price of 10 with 3 units at 25 adds 7.5.
+                                                // promo.Total is a whole percent built into a rate:
+                                                // 5 gives 0.05 and 25 gives 0.25. Price already
+                                                // covers the line's units, so 3 units at 10 (a price
+                                                // of 30) at 25 adds 7.5.
                                                 if (promo.Total.ToString().Length == 1)
-                                                    prom = prom + Convert.ToDecimal(item.Price * item.Units * Convert.ToDecimal("0.0" + promo.Total.ToString()));
+                                                    prom = prom + Convert.ToDecimal(item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString()));
                                                 else
-                                                    prom = prom + Convert.ToDecimal(item.Price * item.Units * Convert.ToDecimal("0." + promo.Total.ToString()));
+                                                    prom = prom + Convert.ToDecimal(item.Price * Convert.ToDecimal("0." + promo.Total.ToString()));
                                                 // Stops after the first matching ID, so a listed ID
                                                 // counts once per cart line.
                                                 break;

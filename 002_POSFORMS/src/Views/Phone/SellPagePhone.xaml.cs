@@ -814,16 +814,16 @@ namespace POS_FORMS.Views.Phone
                                     if (Str != "" && Convert.ToInt32(Str) == item.ItemID)
                                     {
                                         // A one-digit Total is read as single-digit percent: 5
-                                        // gives 0.05, and 15 gives 0.15. The rate applies to Price
-                                        // times Units. Each line counts once, because of the break
-                                        // after the first matching id.
+                                        // gives 0.05, and 15 gives 0.15. The rate applies to Price,
+                                        // which already covers the line's units. Each line counts
+                                        // once, because of the break after the first matching id.
                                         if (promo.Total.ToString().Length == 1)
                                         {
-                                            count += Convert.ToDecimal((item.Price * item.Units) * Convert.ToDecimal("0.0" + promo.Total.ToString()));
+                                            count += Convert.ToDecimal(item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString()));
                                         }
                                         else
                                         {
-                                            count += Convert.ToDecimal((item.Price * item.Units) * Convert.ToDecimal("0." + promo.Total.ToString()));
+                                            count += Convert.ToDecimal(item.Price * Convert.ToDecimal("0." + promo.Total.ToString()));
                                         }
                                         break;
                                     }
