@@ -54,6 +54,8 @@ namespace POSFORMS.Tests
             done.onExitCommand.Execute(null);
             await TestApp.Until(() => TestApp.Front is MainPage);
             Assert.IsType<PhoneMainMenu>(((MainPage)TestApp.Front).Content);
+            // Back to the menu the sale left, not a new one on top of the sale's pages.
+            Assert.Single(TestApp.Front.Navigation.NavigationStack);
         }
 
         [Theory]

@@ -59,7 +59,7 @@ namespace POS_FORMS.Views
 
         private async Task onExit()
         {
-            await Navigation.PushAsync(new MainPage());
+            await Navigation.PopToRootAsync();
         }
         #endregion
 
