@@ -300,7 +300,7 @@ namespace POS_FORMS.Views
                 // charges 70 on the reader.
                 decimal Faltante = CurrentTotal - Recibido;
                 
-                if (Faltante <= CurrentTotal)
+                if (Faltante > 0)
                 {
                     DependencyService.Get<Services.iZettle>().Charge(SellPage.window, (double)Faltante, onCallbackTarjeta);
 
@@ -428,8 +428,9 @@ namespace POS_FORMS.Views
 
         /// <summary>
         /// Returns true only after the invoice is stored and its history is written. Status values
-        /// 4 and 5 skip all of this and return true without saving anything. An exception returns
-        /// false, so CreateSell neither frees the table nor opens the confirmation page.
+        /// 4 and 5 skip all of this and return true without saving anything. An exception is shown
+        /// and returns whether the invoice was already stored, so a stored sale still frees the
+        /// table and opens the confirmation page instead of being charged again.
         /// </summary>
         async Task<bool> CreateInvoice(int invoiceStatus, int payType, decimal recibido, decimal cambio)
         {
@@ -465,8 +466,8 @@ namespace POS_FORMS.Views
                     #endregion
 
                     // The flag is set before the insert, so a repeat call skips building a second
-                    // invoice while it is still set. It is cleared only at the end of the success
-                    // path or in the catch block.
+                    // invoice while it is still set. It is cleared at the end of the success path,
+                    // when the insert fails, or in the catch block.
                     if (!InvoiceCreate)
                     {
                         InvoiceCreate = true;
@@ -576,6 +577,7 @@ namespace POS_FORMS.Views
 
                         return true;
                     }
+                    InvoiceCreate = false;
                     return false;
                 }
                 else
@@ -583,10 +585,11 @@ namespace POS_FORMS.Views
                     return true;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 InvoiceCreate = false;
-                return false;
+                await DisplayAlert("Error", "No se pudo completar la venta: " + e.Message, "Aceptar");
+                return status;
             }
             #endregion
         }
