@@ -534,6 +534,8 @@ namespace POS_FORMS.Views
                                 }
                             }
                         }
+                        else
+                            InvoiceCreate = false;
 
                     }
 
@@ -577,7 +579,6 @@ namespace POS_FORMS.Views
 
                         return true;
                     }
-                    InvoiceCreate = false;
                     return false;
                 }
                 else
