@@ -27,6 +27,8 @@ namespace POSFORMS.Tests
 
         static MoneyItem Card(decimal amount) => new MoneyItem { Currency = "MXN", Type = PayType.CreditCard, Total = amount };
 
+        static MoneyItem Transfer(decimal amount) => new MoneyItem { Currency = "MXN", Type = PayType.Voucher, Total = amount };
+
         /// <summary>
         /// A note as a finished sale leaves it; a paid one gives back the change of what was paid.
         /// </summary>
@@ -254,6 +256,24 @@ namespace POSFORMS.Tests
             await TestApp.Start();
             Assert.False(Globals.Reports[2]);
             Assert.True(Globals.Reports[11]);
+        }
+
+        [Fact]
+        public async Task ThePrintedDayTakesTheChangeOnceFromCashAndKeepsCardAndTransferOutOfTheBox()
+        {
+            await Start();
+            Note(Day(15), 1, 120, 0, 0, Cash(100), Cash(50));
+            Note(Day(15), 1, 80, 0, 0, Cash(50), Card(50));
+            Note(Day(15), 1, 60, 0, 0, Transfer(60));
+            var page = await OpenDay(15);
+
+            var start = PrintingTests.PrinterLength();
+            TestNotes.Toolbar(page, "Imprimir");
+            var text = await Printed(start, Line("Ganancias", "0"));
+
+            Assert.Contains(Line("T. ventas: ", "260"), text);
+            Assert.Contains(Line("Efectivo", "150") + Line("Tarjeta", "50") + Line("Transfer", "60"), text);
+            Assert.Contains(Line("En caja: ", "150"), text);
         }
 
         [Fact]

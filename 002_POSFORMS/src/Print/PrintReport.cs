@@ -9,8 +9,7 @@ namespace POS_FORMS.Print
 {
     /// <summary>
     /// Prints one day's report: a line per invoice, then totals selected by the Globals.Reports
-    /// flags. The payment totals are fields that GetPayeds adds to, so a second Print call on the
-    /// same instance adds onto the sums from the first.
+    /// flags. The payment totals are fields that GetPayeds adds to; each Print starts them at zero.
     /// </summary>
     public class PrintReport
     {
@@ -40,6 +39,7 @@ namespace POS_FORMS.Print
         {
             decimal ventas = 0, Total = 0, Ganancia = 0, Impuesto = 0, Gastos = 0, Reembolso = 0, Punit = 0, Promocion = 0, Descuento = 0, Pendiente = 0;
             decimal efectivo = 0, tarjeta = 0, vales = 0, cambio = 0;
+            Totalmoney = 0; Totalcard = 0; Totalvales = 0;
 
             if (Globals.Platform == PLATFORM.IOS)
             {
@@ -256,9 +256,9 @@ namespace POS_FORMS.Print
             }
             if (Globals.Reports[7])
             {
-                // Cash in box removes card, discounts, expenses and refunds from gross sales: 500
-                // sales, 100 card, 20 discount, 30 expenses and 0 refunds give 350.
-                await Printer.PrintTotal("En caja: ", (ventas - Totalcard - Descuento - Gastos - Reembolso).ToString(), true);
+                // Cash in box removes card, transfer, discounts, expenses and refunds from gross
+                // sales: 500 sales, 100 card, 0 transfer, 20 discount, 30 expenses and 0 refunds give 350.
+                await Printer.PrintTotal("En caja: ", (ventas - Totalcard - Totalvales - Descuento - Gastos - Reembolso).ToString(), true);
             }
 
             await Printer.NewLine();
@@ -296,6 +296,8 @@ namespace POS_FORMS.Print
             {
                 Console.WriteLine("Money: " + invoice.Moneys);
                 string[] paids = invoice.Moneys.Split('|');
+                // The change is given back in cash, once per invoice.
+                Totalmoney -= invoice.Change;
                 for (int i = 0; i < paids.Length; i++)
                 {
                     try
@@ -308,23 +310,17 @@ namespace POS_FORMS.Print
                         switch (money.Type)
                         {
                             case PayType.Money:
-                                // The invoice's change is subtracted once per payment entry, so an
-                                // invoice paid in two entries has its change taken off twice.
                                 Totalmoney += money.Total;
-                                Totalmoney -= invoice.Change;
                                 break;
                             case PayType.CreditCard:
                                 Totalcard += money.Total;
-                                Totalcard -= invoice.Change;
                                 break;
                             case PayType.Voucher:
                                 Totalvales += money.Total;
-                                Totalvales -= invoice.Change;
                                 break;
                             // Unknown pay types are counted as cash.
                             default:
                                 Totalmoney += money.Total;
-                                Totalmoney -= invoice.Change;
                                 break;
                         }
                     }

@@ -283,6 +283,8 @@ namespace POS_FORMS.Views.Reports
                 // catch logs that segment and skips it, and the remaining segments are still
                 // counted.
                 var strs = invoice.Moneys.Split('|');
+                // The change is given back in cash, once per note.
+                Totalmoney -= invoice.Change;
 
                 for (int i = 0; i < strs.Length; i++)
                 {
@@ -299,9 +301,6 @@ namespace POS_FORMS.Views.Reports
                         {
                             case PayType.Money:
                                 Totalmoney += money.Total;
-                                // The change given back is subtracted once per cash segment, so a
-                                // note paid with two cash entries has its change taken off twice.
-                                Totalmoney -= invoice.Change;
                                 break;
                             case PayType.CreditCard:
                                 Totalcard += money.Total;
@@ -311,7 +310,6 @@ namespace POS_FORMS.Views.Reports
                                 break;
                             default:
                                 Totalmoney += money.Total;
-                                Totalmoney -= invoice.Change;
                                 break;
                         }
                     }
