@@ -138,6 +138,25 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
+        public async Task AStampedNotePrintsTheLastEightCharactersOfItsSealInTheVerificationQr()
+        {
+            await TestApp.Start(freshDatabase: true);
+            await DependencyService.Get<BT>().ConnectToDevice(Address);
+            var invoice = SaveTwoItemNote();
+            invoice.Facturado = 1;
+            invoice.Uuid = "5FB2822E-396D-4725-8521-CDC4BDD20CCF";
+            invoice.SatSign = "aB3dE5fG7hJ9kL1mN3pQ5rS7tU9vW1xY3zA5bC7dE9f+G1hJ3kL5mN7pQ9rS1t==";
+            Assert.True(ManagerDB.InvoiceUpdate(invoice));
+            var start = PrinterLength();
+
+            await new PrintInvoice(invoice).Print(false);
+
+            var text = Encoding.GetEncoding(437).GetString(PrintedSince(start));
+            Assert.Contains("?id=5FB2822E-396D-4725-8521-CDC4BDD20CCF&", text);
+            Assert.Contains("&fe=Q9rS1t==", text);
+        }
+
+        [Fact]
         public async Task PrintInvoiceWithALogoPrintsItsRaster()
         {
             await TestApp.Start(freshDatabase: true);

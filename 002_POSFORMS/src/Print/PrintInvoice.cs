@@ -355,11 +355,11 @@ namespace POS_FORMS.Print
                     }
                     string SatSing = "";
 
-                    // This takes the last-8 field from the first 8 characters of the signature. A
-                    // null or shorter signature falls back to zeros.
+                    // The fe field is the last 8 characters of the signature. A null or shorter
+                    // signature falls back to zeros.
                     try
                     {
-                        SatSing = invoice.SatSign.Substring(0, 8);
+                        SatSing = invoice.SatSign.Substring(invoice.SatSign.Length - 8);
                     }
                     catch(Exception)
                     {
@@ -597,7 +597,7 @@ namespace POS_FORMS.Print
             }
 
 
-            for (int i = 0; i < Total.Length; i++)
+            for (int i = 0; i < Precio.Length; i++)
             {
                 vSpace3 += " ";
             }
