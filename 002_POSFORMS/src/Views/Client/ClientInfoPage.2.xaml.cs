@@ -15,7 +15,7 @@ namespace POS_FORMS.Views.Client {
         /// </summary>
         private void InitializeComponent() {
             Resources = new ResourceDictionary();
-            Resources.Add("BlackFont", CreatePlatformFont("SFProDisplay-Black.ttf", "/Assets/SFProDisplay-Black#SF Pro Display", "SFProDisplay-Black"));
+            Resources.Add("BlackFont", CreatePlatformFont("SFProDisplay-Black.ttf", "/Assets/SFProDisplay-Black.ttf#SF Pro Display", "SFProDisplay-Black"));
             Resources.Add("HeavyFont", CreatePlatformFont("SFProDisplay-Heavy.ttf", "/Assets/SFProDisplay-Heavy.ttf#SF Pro Display", "SFProDisplay-Heavy"));
             Resources.Add("BoldFont", CreatePlatformFont("SFProDisplay-Bold.ttf", "/Assets/SFProDisplay-Bold.ttf#SF Pro Display", "SFProDisplay-Bold"));
             Resources.Add("MediumFont", CreatePlatformFont("SFProDisplay-Medium.ttf", "/Assets/SFProDisplay-Medium.ttf#SF Pro Display", "SFProDisplay-Medium"));

@@ -39,7 +39,7 @@ namespace POS_FORMS.Views.Reports
 				return font;
 			}
 
-			var blackFont = CreateFont("SFProDisplay-Black.ttf", "/Assets/SFProDisplay-Black#SF Pro Display", "SFProDisplay-Black");
+			var blackFont = CreateFont("SFProDisplay-Black.ttf", "/Assets/SFProDisplay-Black.ttf#SF Pro Display", "SFProDisplay-Black");
 			var heavyFont = CreateFont("SFProDisplay-Heavy.ttf", "/Assets/SFProDisplay-Heavy.ttf#SF Pro Display", "SFProDisplay-Heavy");
 			var boldFont = CreateFont("SFProDisplay-Bold.ttf", "/Assets/SFProDisplay-Bold.ttf#SF Pro Display", "SFProDisplay-Bold");
 			var mediumFont = CreateFont("SFProDisplay-Medium.ttf", "/Assets/SFProDisplay-Medium.ttf#SF Pro Display", "SFProDisplay-Medium");
@@ -161,12 +161,12 @@ namespace POS_FORMS.Views.Reports
 			profitTitle.HorizontalOptions = LayoutOptions.FillAndExpand;
 			profitTitle.LineBreakMode = LineBreakMode.NoWrap;
 			var profitCard = CreateCard(1, 0, 1, 5f,
-				CreateIcon("images/svg/svg_gastos_rep.svg"),
+				CreateIcon("images/svg/svg_ganancia_rep.svg"),
 				profitTitle,
 				CreateAmount("Ganancia", Color.FromRgb(48, 208, 88)));
 
 			var expensesCard = CreateCard(0, 1, 3, 8f,
-				CreateIcon("images/svg/svg_ganancia_rep.svg"),
+				CreateIcon("images/svg/svg_gastos_rep.svg"),
 				CreateTitle("Gastos", 14),
 				CreateAmount("Gastos", Color.FromRgb(255, 59, 48)));
 
@@ -226,11 +226,9 @@ namespace POS_FORMS.Views.Reports
 				SeparatorColor = Color.Transparent,
 				SelectionMode = ListViewSelectionMode.None
 			};
-			Grid.SetRow(Notas, 1);
+			// The list scrolls itself; a ScrollView around it would take its scrolling and virtualization.
+			Grid.SetRow(Notas, 2);
 			Notas.ItemTapped += onItemCommand;
-
-			var notesScroll = new ScrollView { Content = Notas };
-			Grid.SetRow(notesScroll, 2);
 
 			var mainGrid = new Grid { BackgroundColor = pageBackground };
 			mainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
@@ -238,11 +236,11 @@ namespace POS_FORMS.Views.Reports
 			mainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
 			mainGrid.Children.Add(summary);
 			mainGrid.Children.Add(headerGrid);
-			mainGrid.Children.Add(notesScroll);
+			mainGrid.Children.Add(Notas);
 
 			var noteTemplateLoader = new iv { root = this };
 			var noteTemplate = new DataTemplate(noteTemplateLoader.LoadDataTemplate);
-			noteTemplateLoader.parentValues = new object[] { noteTemplate, Notas, notesScroll, mainGrid, this };
+			noteTemplateLoader.parentValues = new object[] { noteTemplate, Notas, mainGrid, this };
 			Notas.ItemTemplate = noteTemplate;
 
 			Content = mainGrid;
