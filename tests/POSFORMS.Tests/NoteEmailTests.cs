@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using MimeKit;
 using netDumbster.smtp;
@@ -24,11 +26,11 @@ namespace POSFORMS.Tests
             return server;
         }
 
-        static string PdfText(byte[] pdf)
+        static string PdfText(byte[] pdf, string options = "")
         {
             var file = Path.Combine(TestApp.Home, "mail.pdf");
             File.WriteAllBytes(file, pdf);
-            var process = Process.Start(new ProcessStartInfo("pdftotext", $"\"{file}\" -") { RedirectStandardOutput = true });
+            var process = Process.Start(new ProcessStartInfo("pdftotext", $"{options} \"{file}\" -") { RedirectStandardOutput = true });
             var text = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
             return text;
@@ -66,6 +68,10 @@ namespace POSFORMS.Tests
             Assert.Contains("Cafe americano", text);
             Assert.Contains("Pan dulce", text);
             Assert.Contains(string.Format("{0:C}", invoice.Total), text);
+            // Each item on its own row of the list, 20 points below the one before.
+            var words = PdfText(pdf.ToArray(), "-bbox");
+            double Top(string word) => double.Parse(Regex.Match(words, "yMin=\"([0-9.]+)\"[^>]*>" + word + "<").Groups[1].Value, CultureInfo.InvariantCulture);
+            Assert.Equal(20, Top("Pan") - Top("Cafe"), 1);
         }
 
         [Fact]
