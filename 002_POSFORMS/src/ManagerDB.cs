@@ -167,7 +167,7 @@ namespace POS_FORMS
                     user.Access = Preferences.AdminAcess;
                     user.Code = "0000";
                     user.Email = "correo_de_recuperacion@gmail.com";
-                    user.Password = "admin";
+                    user.Password = HashPassword("admin");
 
                     //Insert default user
                     conn.Insert(user);
@@ -633,7 +633,7 @@ namespace POS_FORMS
                 if (user != null)
                 {
 
-                    if (pass == user.Password)
+                    if (CheckPassword(pass, user.Password))
                     {
                         Globals.Employer = user;
                         return true;
@@ -646,6 +646,42 @@ namespace POS_FORMS
             }
 
             return false;
+        }
+
+        const int PasswordIterations = 100000;
+
+        /// <summary>
+        /// What is stored instead of a password: "PBKDF2$iterations$salt$hash", salt and hash in
+        /// base64, so reading the database does not give the password.
+        /// </summary>
+        public static string HashPassword(string password)
+        {
+            var salt = new byte[16];
+            using (var random = System.Security.Cryptography.RandomNumberGenerator.Create())
+                random.GetBytes(salt);
+            using (var pbkdf2 = new System.Security.Cryptography.Rfc2898DeriveBytes(password, salt, PasswordIterations))
+                return "PBKDF2$" + PasswordIterations + "$" + Convert.ToBase64String(salt) + "$" + Convert.ToBase64String(pbkdf2.GetBytes(32));
+        }
+
+        /// <summary>
+        /// True when pass is the password of the stored value. A value not in HashPassword's form
+        /// (a database or backup from before) is the password itself and is compared as it is.
+        /// </summary>
+        public static bool CheckPassword(string pass, string stored)
+        {
+            var parts = (stored ?? "").Split('$');
+            if (parts.Length != 4 || parts[0] != "PBKDF2")
+                return pass == stored;
+
+            var hash = Convert.FromBase64String(parts[3]);
+            using (var pbkdf2 = new System.Security.Cryptography.Rfc2898DeriveBytes(pass ?? "", Convert.FromBase64String(parts[2]), int.Parse(parts[1])))
+            {
+                var given = pbkdf2.GetBytes(hash.Length);
+                int diff = 0;
+                for (int i = 0; i < hash.Length; i++)
+                    diff |= hash[i] ^ given[i];
+                return diff == 0;
+            }
         }
 
         public static string GetLastKey()
@@ -666,7 +702,7 @@ namespace POS_FORMS
                 if (user != null)
                 {
 
-                    if (pass == user.Password && user.Remote == true)
+                    if (CheckPassword(pass, user.Password) && user.Remote == true)
                     {
                         return user;
                     }

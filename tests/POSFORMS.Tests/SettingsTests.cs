@@ -100,7 +100,12 @@ namespace POSFORMS.Tests
             TestApp.Press(info, "Agregar usuario");
             await TestApp.Until(() => Navigation.NavigationStack.Last() is UsersPage);
             var added = ManagerDB.AccessWithCode("4321");
-            Assert.Equal(("Cajero", "secreta", (int)UserAccess.Administrador), (added.Name, added.Password, added.Access));
+            Assert.Equal(("Cajero", (int)UserAccess.Administrador), (added.Name, added.Access));
+            // The database keeps a hash, not the password, and the password still opens the account.
+            Assert.StartsWith("PBKDF2$", added.Password);
+            Assert.DoesNotContain("secreta", added.Password);
+            Assert.True(ManagerDB.DB_Login("cajero", "secreta"));
+            Assert.False(ManagerDB.DB_Login("cajero", "secreto"));
 
             Users granted = null;
             var access = new AccessPage("Código", UserAccess.Administrador);
@@ -117,13 +122,46 @@ namespace POSFORMS.Tests
             Fill(info, "Cajera");
             TestApp.Press(info, "Actualizar");
             await TestApp.Until(() => Navigation.NavigationStack.Last() is UsersPage);
-            Assert.Equal(("Cajera", "secreta"), (ManagerDB.GetUserByID(added.ID).Name, ManagerDB.GetUserByID(added.ID).Password));
+            Assert.Equal(("Cajera", added.Password), (ManagerDB.GetUserByID(added.ID).Name, ManagerDB.GetUserByID(added.ID).Password));
+            Assert.True(ManagerDB.DB_Login("cajero", "secreta"));
 
             users.FindByName<ListView>("Data").NotifyRowTapped(ManagerDB.GetUsers().FindIndex(u => u.ID == added.ID), null);
             await TestApp.Until(() => Navigation.NavigationStack.Last() is UserInfoPage);
             Dialogs.Answers.Enqueue(true);
             TestApp.Press(Navigation.NavigationStack.Last(), "Borrar Usuario");
             await TestApp.Until(() => ManagerDB.GetUserByID(added.ID) == null);
+        }
+
+        [Fact]
+        public async Task AnAdministratorIsNeverSavedWithoutAPasswordAndTheBuiltInOnesKeepTheirs()
+        {
+            var config = await OpenConfig(freshDatabase: true);
+            var users = await Open<UsersPage>(config, "Usuarios");
+            Assert.NotEqual("admin", ManagerDB.GetUserByID(1).Password);
+            Assert.True(ManagerDB.DB_Login("Admin", "admin"));
+            Assert.True(ManagerDB.DB_Login("Empleado", ""));
+
+            // A new administrator with both password fields empty.
+            ((IMenuItemController)users.ToolbarItems.Single()).Activate();
+            await TestApp.Until(() => Navigation.NavigationStack.Last() is UserInfoPage);
+            var info = (UserInfoPage)Navigation.NavigationStack.Last();
+            Dialogs.Alerts.Clear();
+            Fill(info, "Cajero", "cajero", null, null, null, "4321");
+            TestApp.Descendants(info).OfType<Picker>().Single().SelectedIndex = (int)UserAccess.Administrador;
+            TestApp.Press(info, "Agregar usuario");
+            await TestApp.Until(() => Dialogs.Alerts.Count == 1);
+            Assert.Equal("Debes colocar una contraseña.", Dialogs.Alerts[0].Message);
+            Assert.Null(ManagerDB.AccessWithCode("4321"));
+            await Navigation.PopAsync();
+
+            // Empleado, who has no password, made an administrator with both fields empty.
+            await Navigation.PushAsync(new UserInfoPage(ManagerDB.GetUserByID(2)));
+            info = (UserInfoPage)Navigation.NavigationStack.Last();
+            TestApp.Descendants(info).OfType<Picker>().Single().SelectedIndex = (int)UserAccess.Administrador;
+            TestApp.Press(info, "Actualizar");
+            await TestApp.Until(() => Dialogs.Alerts.Count == 2);
+            Assert.Equal("Debes colocar una contraseña.", Dialogs.Alerts[1].Message);
+            Assert.Equal((int)UserAccess.Usuario, ManagerDB.GetUserByID(2).Access);
         }
 
         [Fact]

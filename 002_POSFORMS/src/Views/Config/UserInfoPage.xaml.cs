@@ -64,9 +64,10 @@ namespace POS_FORMS.Views.Config
                 return;
             }
 
-            // Accounts with admin access skip both password checks, so their password may be saved
-            // empty or null.
-            if (User.Access != Preferences.AdminAcess)
+            // Only an admin account that already has a password may leave both fields empty; it
+            // then keeps that password.
+            if (User.Access != Preferences.AdminAcess || string.IsNullOrEmpty(User.Password)
+                || !string.IsNullOrEmpty(TxtPassword1.Text) || !string.IsNullOrEmpty(TxtPassword2.Text))
             {
                 if (string.IsNullOrEmpty(TxtPassword1.Text) || string.IsNullOrEmpty(TxtPassword2.Text))
                 {
@@ -102,10 +103,10 @@ namespace POS_FORMS.Views.Config
                 return;
             }
 
-            // The password is copied only after every check has passed, so a failed save attempt
-            // leaves User.Password as it was; left empty, the old password stays.
+            // The password's hash is stored only after every check has passed, so a failed save
+            // attempt leaves User.Password as it was; left empty, the old password stays.
             if (!string.IsNullOrEmpty(TxtPassword1.Text))
-                User.Password = TxtPassword1.Text;
+                User.Password = ManagerDB.HashPassword(TxtPassword1.Text);
 
             // On failure the page stays open so the user can correct and retry.
             if (isnew)
