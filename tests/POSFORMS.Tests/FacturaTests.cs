@@ -60,6 +60,39 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
+        public async Task ADiscountedSaleIsStampedForWhatWasCharged()
+        {
+            await TestApp.Start(freshDatabase: true);
+            await using var server = await StartStampServer();
+            Globals.Config.UseFactura = true;
+            Globals.Config.isAutoPrint = false;
+            Dialogs.Alerts.Clear();
+            Dialogs.Answers.Enqueue(true);
+            var sale = await Shop.OpenSale();
+            await Shop.AddArticle(sale, Shop.Demo(1));
+
+            // Two units at 50.00 (VAT included) and 10.00 off the line: 90.00 charged.
+            TestApp.Tap(Shop.Carrito(sale), POS_FORMS.Views.Phone.SellPagePhone.SellItems[0]);
+            var units = Assert.IsType<POS_FORMS.Popups.ItemUnitsPage>(PopupNavigation.Instance.PopupStack.Last());
+            TestApp.Press(units, "+");
+            ((IButtonController)TestApp.Descendants(units).OfType<Button>().Single(b => b.Text.EndsWith("0.00"))).SendClicked();
+            var pad = Assert.IsType<POS_FORMS.Popups.NumberPadPage>(PopupNavigation.Instance.PopupStack.Last());
+            TestApp.Press(pad, "1");
+            TestApp.Press(pad, "0");
+            pad.onAcceptCommand.Execute(null);
+            TestApp.Press(units, "Guardar y Cerrar");
+            await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Shop.Pay(await Shop.Charge(sale), "90");
+            var note = (await Shop.Done()).invoice;
+            await TestNotes.EnterCode("0000");
+            await TestApp.Until(() => Dialogs.Alerts.Any(a => a.Title == "Factura exitosa"));
+
+            Assert.Equal(90m, note.Total);
+            var xml = Encoding.UTF8.GetString(Convert.FromBase64String((await new FacturAPI().Factura_Download(ManagerDB.GetInvoiceByID(note.ID).Factura_id, "XML")).Content));
+            Assert.Contains(" SubTotal=\"86.21\" Total=\"90.00\"", xml);
+        }
+
+        [Fact]
         public async Task APaidNoteIsStampedFromItsPageAndItsXmlAndPdfAreDownloaded()
         {
             await TestApp.Start();

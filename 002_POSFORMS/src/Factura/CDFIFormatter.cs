@@ -142,7 +142,10 @@ namespace POS_FORMS.Factura
                 // Iva is read as a whole percent padded to two digits: 16 becomes 0.16 and 8
                 // becomes 0.08. Zero or below means no VAT line is added.
                 var ivaRate = i.Iva > 0 ? Convert.ToDecimal("0." + i.Iva.ToString().PadLeft(2, '0')) : 0;
-                var discount = Math.Round(i.Descuento, 2);
+                // The discount, like Total, includes VAT and is backed out the same way, so the
+                // line still comes to what was charged: 100.00 at 16% less 10.00 gives Importe
+                // 86.21, Descuento 8.62, a VAT base of 77.59, VAT 12.41 and 90.00.
+                var discount = Math.Round(i.Descuento / (1 + ivaRate), 2);
 
                 //Valor base (sin IVA)
                 var totalValue = i.Total > 0 ? Math.Round(i.Total / (1 + ivaRate), 2) : 0;
@@ -158,6 +161,7 @@ namespace POS_FORMS.Factura
                 {
                     decimal _coutaISR = 0.0125m; // Base considerando la retención ISR (1.25%)
                     totalValue = i.Total > 0 ? Math.Round(i.Total / (1 + ivaRate - _coutaISR), 2) : 0;
+                    discount = Math.Round(i.Descuento / (1 + ivaRate - _coutaISR), 2);
                 }
 
                 // UnitPrice keeps six decimals so that price × quantity stays close to the
@@ -180,15 +184,15 @@ namespace POS_FORMS.Factura
                 // 🔹 ISR solo si el régimen fiscal del cliente admite retención
                 if (_fiscalSelected?.PuedeTenerISR == true)
                 {
-                    // ISR is withheld on the same base as VAT. isrRate must match _coutaISR above,
-                    // or the line total drifts from the stored sale total.
-                    var isrAmount = Math.Round(totalValue * isrRate, 2);
+                    // ISR is withheld on the same base as VAT (Importe − Descuento). isrRate must
+                    // match _coutaISR above, or the line total drifts from the stored sale total.
+                    var isrAmount = Math.Round((totalValue - discount) * isrRate, 2);
                     items.Taxes.Add(new Tax
                     {
                         Name = "ISR",
                         IsRetention = true,
                         Rate = isrRate.ToString("0.000000"),
-                        Base = totalValue.ToString("0.00"),
+                        Base = (totalValue - discount).ToString("0.00"),
                         Total = isrAmount.ToString("0.00")
                     });
                 }
@@ -197,26 +201,26 @@ namespace POS_FORMS.Factura
                 if (ivaRate > 0)
                 {
                     
-                    var ivaAmount = Math.Round(totalValue * ivaRate, 2);
+                    var ivaAmount = Math.Round((totalValue - discount) * ivaRate, 2);
                     items.Taxes.Add(new Tax
                     {
                         Name = "IVA",
                         IsRetention = false,
                         Rate = ivaRate.ToString("0.000000"),
-                        Base = totalValue.ToString("0.00"),
+                        Base = (totalValue - discount).ToString("0.00"),
                         Total = ivaAmount.ToString("0.00")
                     });
 
                 }
 
-                // 🔹 Total final del concepto (Subtotal - ISR + IVA)
+                // 🔹 Total final del concepto (Subtotal - Descuento - ISR + IVA)
                 var totalRetenciones = items.Taxes.Where(t => t.IsRetention).Sum(t => Convert.ToDecimal(t.Total));
                 // Sums the formatted tax strings, so the line total uses exactly the cent values
                 // sent in each tax.
                 var totalTraslados = items.Taxes.Where(t => !t.IsRetention).Sum(t => Convert.ToDecimal(t.Total));
                 
 
-                decimal totalConceptoCalc = items.Subtotal + totalTraslados - totalRetenciones;
+                decimal totalConceptoCalc = items.Subtotal - items.Discount + totalTraslados - totalRetenciones;
                 
                 // Retentions subtract and transfers add. The result is sent as a fixed two-decimal
                 // string.
