@@ -69,6 +69,21 @@ namespace POSFORMS.Tests
         }
 
         [Fact]
+        public async Task WhenTheMailServerCannotBeReachedThePageSaysTheNoteWasNotSent()
+        {
+            await TestApp.Start();
+            StartMailServer().Dispose();
+            var invoice = TestNotes.NewNote(TestNotes.NewClient("cliente@example.com").ID, 1, ("Cafe americano", 1, 30));
+            Dialogs.Alerts.Clear();
+
+            var page = await OpenFromTheNote(invoice);
+            TestApp.Press(page, "Enviar Email");
+
+            await TestApp.Until(() => Dialogs.Alerts.Contains(("Error", "No fue posible enviar la nota por correo.")));
+            Assert.False(Globals.Dialog.IsLoading);
+        }
+
+        [Fact]
         public async Task WithoutClientEmailThePageSaysSoAndSendsNothing()
         {
             await TestApp.Start();

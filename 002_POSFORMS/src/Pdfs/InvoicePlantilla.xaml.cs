@@ -77,7 +77,7 @@ namespace POS_FORMS.Pdfs
 
                 string filePath = DependencyService.Get<Interface.IPdfSave>().Save(document, "SinglePage.pdf");
                 // The email is sent only when the save returned a path to an existing file;
-                // otherwise nothing happens and no message is shown.
+                // otherwise the user is told the note was not sent.
                 if (!string.IsNullOrEmpty(filePath) && File.Exists(filePath))
                 {
                     EmailDefault email = new EmailDefault();
@@ -86,15 +86,19 @@ namespace POS_FORMS.Pdfs
                     email.Body = "<b>Gracias por su compra, a continuacion se le adjuntara un archivo pdf con la nota de venta.</b>";
 
                     Globals.Dialog.ShowLoading("Enviando correo...");
-                    await email.Send(filePath);
+                    bool sent = await email.Send(filePath);
                     Globals.Dialog.HideLoading();
+                    if (sent)
+                        return;
                 }
+                await DisplayAlert("Error", "No fue posible enviar la nota por correo.", "OK");
             }
             catch (Exception)
             {
-                // Closes the loading dialog if Send threw after ShowLoading; any exception is
-                // swallowed here, so the user gets no error message.
+                // Closes the loading dialog if Send threw after ShowLoading, and tells the user
+                // the note was not sent.
                 Globals.Dialog.HideLoading();
+                await DisplayAlert("Error", "No fue posible enviar la nota por correo.", "OK");
             }
         }
 
