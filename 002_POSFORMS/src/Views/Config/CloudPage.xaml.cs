@@ -199,9 +199,8 @@ namespace POS_FORMS.Views.Config
                         try
                         {
                             // The open database connection is closed before the file is
-                            // overwritten and reopened afterwards. If an exception is thrown after
-                            // Close, Open is skipped, and the loading dialog is still hidden
-                            // below.
+                            // overwritten and reopened afterwards; if the copy throws, the catch
+                            // reopens it and the failure is shown below.
                             ManagerDB.Close();
                             // Overwrites the live database with the restored copy. Screens that
                             // already hold data keep the old values, so the user is asked to
@@ -219,15 +218,16 @@ namespace POS_FORMS.Views.Config
                         }
                         catch (Exception)
                         {
-
+                            ManagerDB.Open();
                         }
                     }
                     
                 }
             }
             // This is reached on every failed branch: no zip, failed unzip, no extracted file, or
-            // a copy error. The loading dialog is always dismissed, but no message is shown.
+            // a copy error. The loading dialog is dismissed and the user is told.
             Globals.Dialog.HideLoading();
+            await DisplayAlert("Restauracion", "No fue posible restaurar la base de datos.", "OK");
         }
         void onProcess(object sender, DownloadProgressChangedEventArgs e)
         {
