@@ -22,6 +22,8 @@ namespace POS_FORMS
 
         public static void Open()
         {
+            // The connection opened before (at start or by an earlier Open) is closed, not left open.
+            conn.Close();
             conn = new SQLiteConnection(Preferences.DBFile);
         }
 
@@ -2410,7 +2412,7 @@ namespace POS_FORMS
                     ("SELECT * FROM Movimiento WHERE Fecha = date(?) AND Consepto=?", date, consepto.ToString())
                     .Find(x => x.Fecha == date);
 
-                if (result.Consepto == 1)
+                if (result.Consepto == consepto)
                 {
                     System.Console.WriteLine("Exist: " + true);
                     return true;
@@ -2451,7 +2453,7 @@ namespace POS_FORMS
             try
             {
                 var r = conn.Query<Movimiento>
-                    ("SELECT * FROM Movimiento WHERE Fecha = id(?)", ID.ToString())
+                    ("SELECT * FROM Movimiento WHERE ID = ?", ID)
                     .FirstOrDefault();
 
                 return r;
