@@ -75,11 +75,7 @@ namespace POSFORMS.Tests
             TestApp.Tap(Shop.Carrito(sale), POS_FORMS.Views.Phone.SellPagePhone.SellItems[0]);
             var units = Assert.IsType<POS_FORMS.Popups.ItemUnitsPage>(PopupNavigation.Instance.PopupStack.Last());
             TestApp.Press(units, "+");
-            ((IButtonController)TestApp.Descendants(units).OfType<Button>().Single(b => b.Text.EndsWith("0.00"))).SendClicked();
-            var pad = Assert.IsType<POS_FORMS.Popups.NumberPadPage>(PopupNavigation.Instance.PopupStack.Last());
-            TestApp.Press(pad, "1");
-            TestApp.Press(pad, "0");
-            pad.onAcceptCommand.Execute(null);
+            Shop.EnterDiscount(units, "10");
             TestApp.Press(units, "Guardar y Cerrar");
             await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
             Shop.Pay(await Shop.Charge(sale), "90");

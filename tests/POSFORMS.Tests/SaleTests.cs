@@ -21,6 +21,18 @@ namespace POSFORMS.Tests
     /// </summary>
     public static class Shop
     {
+        /// <summary>
+        /// The units popup's discount button, then the amount on the number pad.
+        /// </summary>
+        public static void EnterDiscount(ItemUnitsPage units, string amount)
+        {
+            ((IButtonController)TestApp.Descendants(units).OfType<Button>().Single(b => b.Text.EndsWith("0.00"))).SendClicked();
+            var pad = Assert.IsType<NumberPadPage>(PopupNavigation.Instance.PopupStack.Last());
+            foreach (var digit in amount)
+                TestApp.Press(pad, digit.ToString());
+            pad.onAcceptCommand.Execute(null);
+        }
+
         public static Categorias Category(string name)
         {
             var category = new Categorias { Name = name, Color = "#007AFE", Active = true };
@@ -228,18 +240,6 @@ namespace POSFORMS.Tests
             Assert.True(MesssageView.window.IsVisible);
         }
 
-        /// <summary>
-        /// The units popup's discount button, then the amount on the number pad.
-        /// </summary>
-        static void EnterDiscount(ItemUnitsPage units, string amount)
-        {
-            ((IButtonController)TestApp.Descendants(units).OfType<Button>().Single(b => b.Text.EndsWith("0.00"))).SendClicked();
-            var pad = Assert.IsType<NumberPadPage>(PopupNavigation.Instance.PopupStack.Last());
-            foreach (var digit in amount)
-                TestApp.Press(pad, digit.ToString());
-            pad.onAcceptCommand.Execute(null);
-        }
-
         [Fact]
         public async Task ChangingUnitsGivingADiscountAndRemovingALineUpdateTheTotal()
         {
@@ -252,7 +252,7 @@ namespace POSFORMS.Tests
             TestApp.Tap(carrito, SellPagePhone.SellItems[0]);
             var units = Assert.IsType<ItemUnitsPage>(PopupNavigation.Instance.PopupStack.Last());
             TestApp.Press(units, "+");
-            EnterDiscount(units, "10");
+            Shop.EnterDiscount(units, "10");
             TestApp.Press(units, "Guardar y Cerrar");
             await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
             Assert.Equal(190m, Shop.Sale(page).CurrentTotal);
@@ -297,7 +297,7 @@ namespace POSFORMS.Tests
 
             TestApp.Tap(Shop.Carrito(page), SellPagePhone.SellItems[1]);
             var units = Assert.IsType<ItemUnitsPage>(PopupNavigation.Instance.PopupStack.Last());
-            EnterDiscount(units, "10");
+            Shop.EnterDiscount(units, "10");
             TestApp.Press(units, "Guardar y Cerrar");
             await TestApp.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
             var pay = await Shop.Charge(page);
