@@ -59,6 +59,18 @@ namespace POSFORMS.Tests
             TestApp.Press(sale, "Cobrar");
         }
 
+        /// <summary>
+        /// Opens the table, adds the demo articles and posts the order, back on the tables.
+        /// </summary>
+        static async Task PostOrder(TablesView page, Tables table, params int[] demos)
+        {
+            var sale = await Open(page, table);
+            foreach (var demo in demos)
+                await Shop.AddArticle(sale, Shop.Demo(demo));
+            Sell(sale, posponer: true);
+            await TestApp.Until(() => TestApp.Front == page);
+        }
+
         [Fact]
         public async Task TablesAreAddedAndTheLastOneDeletedButNotWhileItIsBusy()
         {
@@ -96,10 +108,7 @@ namespace POSFORMS.Tests
             await AddTable(page);
             var mesa = page.Items[0];
 
-            var sale = await Open(page, mesa);
-            await Shop.AddArticle(sale, Shop.Demo(1));
-            Sell(sale, posponer: true);
-            await TestApp.Until(() => TestApp.Front == page);
+            await PostOrder(page, mesa, 1);
 
             var saved = ManagerDB.GetTables().Single();
             Assert.True(saved.Bussy);
@@ -115,12 +124,9 @@ namespace POSFORMS.Tests
             var page = await OpenTables();
             await AddTable(page);
             await AddTable(page);
-            var sale = await Open(page, page.Items[0]);
-            await Shop.AddArticle(sale, Shop.Demo(1));
-            Sell(sale, posponer: true);
-            await TestApp.Until(() => TestApp.Front == page);
+            await PostOrder(page, page.Items[0], 1);
 
-            sale = await Open(page, page.Items[1]);
+            var sale = await Open(page, page.Items[1]);
 
             Assert.Empty(SellPagePhone.SellItems);
             Assert.Equal(0m, Shop.Sale(sale).CurrentTotal);
@@ -134,13 +140,9 @@ namespace POSFORMS.Tests
             var page = await OpenTables();
             await AddTable(page);
             var mesa = page.Items[0];
-            var sale = await Open(page, mesa);
-            await Shop.AddArticle(sale, Shop.Demo(1));
-            await Shop.AddArticle(sale, Shop.Demo(2));
-            Sell(sale, posponer: true);
-            await TestApp.Until(() => TestApp.Front == page);
+            await PostOrder(page, mesa, 1, 2);
 
-            sale = await Open(page, mesa);
+            var sale = await Open(page, mesa);
             Assert.Equal(new[] { "Articulo demo1", "Articulo demo2" }, SellPagePhone.SellItems.Select(i => i.Description));
             Sell(sale, posponer: false);
             await TestApp.Until(() => TestApp.Front is SelectPayPage);
