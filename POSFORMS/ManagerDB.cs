@@ -1231,9 +1231,9 @@ namespace POS_FORMS
         {
             try
             {
-                var user = conn.Table<Clients>().FirstOrDefault(x => x.ClientID == UserID);
+                var client = conn.Table<Clients>().FirstOrDefault(x => x.ClientID == UserID);
 
-                return user;
+                return client;
             } 
             catch (Exception)
             {
@@ -1246,9 +1246,9 @@ namespace POS_FORMS
         {
             try
             {
-                var user = conn.Table<Clients>().FirstOrDefault(x => x.ID == UserID);
+                var client = conn.Table<Clients>().FirstOrDefault(x => x.ID == UserID);
 
-                return user;
+                return client;
             }
             catch (Exception)
             {
@@ -1394,9 +1394,9 @@ namespace POS_FORMS
         {
             try
             {
-                var user = conn.Get<Inventario>(id);
+                var item = conn.Get<Inventario>(id);
 
-                return user;
+                return item;
             }
             catch (Exception)
             {
@@ -2563,12 +2563,12 @@ namespace POS_FORMS
 
         public static ReportsCategory GetReportCategory(int id)
         {
-            var rID = conn.Table<ReportsCategory>()
+            var category = conn.Table<ReportsCategory>()
                 .FirstOrDefault(x => x.CategoryID == id);
 
-            if (rID != null)
+            if (category != null)
             {
-                return rID;
+                return category;
             }
 
             return new ReportsCategory();
