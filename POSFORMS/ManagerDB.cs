@@ -500,7 +500,7 @@ namespace POS_FORMS
                     item.Iva = 16;
                     item.Inventariar = true;
                     item.TypeImpuesto = 0;
-                    item.TypeUnit = 0;
+                    item.TypeUnit = (int)TypeUnits.Default;
 
                     conn.Insert(item);
 
@@ -517,7 +517,7 @@ namespace POS_FORMS
                     item.Iva = 16;
                     item.Inventariar = true;
                     item.TypeImpuesto = 0;
-                    item.TypeUnit = 0;
+                    item.TypeUnit = (int)TypeUnits.Default;
 
                     conn.Insert(item);
 
@@ -534,7 +534,7 @@ namespace POS_FORMS
                     item.Iva = 16;
                     item.Inventariar = true;
                     item.TypeImpuesto = 0;
-                    item.TypeUnit = 0;
+                    item.TypeUnit = (int)TypeUnits.Default;
 
                     conn.Insert(item);
                     
@@ -551,7 +551,7 @@ namespace POS_FORMS
                     item.Iva = 16;
                     item.Inventariar = true;
                     item.TypeImpuesto = 0;
-                    item.TypeUnit = 0;
+                    item.TypeUnit = (int)TypeUnits.Default;
 
                     conn.Insert(item);
 
@@ -568,7 +568,7 @@ namespace POS_FORMS
                     item.Iva = 16;
                     item.Inventariar = true;
                     item.TypeImpuesto = 0;
-                    item.TypeUnit = 0;
+                    item.TypeUnit = (int)TypeUnits.Default;
 
                     conn.Insert(item);
 
@@ -585,7 +585,7 @@ namespace POS_FORMS
                     item.Iva = 16;
                     item.Inventariar = true;
                     item.TypeImpuesto = 0;
-                    item.TypeUnit = 0;
+                    item.TypeUnit = (int)TypeUnits.Default;
 
                     conn.Insert(item);
 
@@ -602,7 +602,7 @@ namespace POS_FORMS
                     item.Iva = 16;
                     item.Inventariar = true;
                     item.TypeImpuesto = 0;
-                    item.TypeUnit = 0;
+                    item.TypeUnit = (int)TypeUnits.Default;
 
                     conn.Insert(item);
                 }
