@@ -4,7 +4,7 @@ namespace POS_FORMS.Views.Phone
 {
     public partial class SellPagePhone
     {
-        // Built by the code UI in SellPagePhone.2.
+        // Built by the code UI in SellPagePhone.Layout.
         ListView Categorias, Articulos, Carrito;
         Grid ItemsContent;
 
