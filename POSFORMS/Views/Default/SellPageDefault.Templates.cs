@@ -4,7 +4,7 @@ namespace POS_FORMS.Views.Default
 {
     public partial class SellPageDefault
     {
-        // Built by the code UI in SellPageDefault.2.
+        // Built by the code UI in SellPageDefault.Layout.
         ListView Categorias, Articulos, Carrito;
         Grid ItemsContent;
 
