@@ -305,7 +305,7 @@ namespace POS_FORMS.Views.Default
             var item = e.Item as Inventario;
             if (item != null)
             {
-                if (item.TypeUnit == 0)
+                if (item.TypeUnit == (int)TypeUnits.Default)
                 {
                     await ItemToSell(item);
                 }
@@ -331,16 +331,16 @@ namespace POS_FORMS.Views.Default
                 _item.Units = val;
                 switch (_item.TypeUnit)
                 {
-                    case 1:
-                        // Weighed prices are per 1000 units for types 1 and 2 and per 100 units
-                        // for type 4. A price of 20 per 1000 at 250 units gives 5. Other types
+                    case (int)TypeUnits.Kilos:
+                        // Weighed prices are per 1000 units for Kilos and Litros and per 100 units
+                        // for ConBascula. A price of 20 per 1000 at 250 units gives 5. Other types
                         // keep their price unchanged.
                         _item.Price = _item.Price / 1000 * _item.Units;
                         break;
-                    case 2:
+                    case (int)TypeUnits.Litros:
                         _item.Price = _item.Price / 1000 * _item.Units;
                         break;
-                    case 4:
+                    case (int)TypeUnits.ConBascula:
                         _item.Price = _item.Price / 100 * _item.Units;
                         break;
                 }
@@ -362,9 +362,9 @@ namespace POS_FORMS.Views.Default
             var _item = new Inventario();
             _item.Copy(item);
             _item.Units = units;
-            // Grouped items (type 3) are chosen in their own popup. Nothing is added to the cart
+            // Grouped items (Grupo) are chosen in their own popup. Nothing is added to the cart
             // or the totals here.
-            if (_item.TypeUnit == 3)
+            if (_item.TypeUnit == (int)TypeUnits.Grupo)
             {
                 var page = new ItemGroupSelectPage(item);
                 await PopupNavigation.Instance.PushAsync(page);

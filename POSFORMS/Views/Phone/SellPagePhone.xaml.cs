@@ -568,9 +568,9 @@ namespace POS_FORMS.Views.Phone
 
             CurrentItem.Units = units;
 
-            // Group items (TypeUnit 3) never go to the cart directly; the group selection popup
+            // Group items (TypeUnits.Grupo) never go to the cart directly; the group selection popup
             // handles them.
-            if (CurrentItem.TypeUnit == 3)
+            if (CurrentItem.TypeUnit == (int)TypeUnits.Grupo)
             {
                 var popup = new ItemGroupSelectPage(item);
                 await PopupNavigation.Instance.PushAsync(popup);
