@@ -522,7 +522,7 @@ namespace POS_FORMS.Views.Default
                     {
                         // TypeImpuesto 1 items carry tax on top of Price: at Iva 16 and a price of
                         // 100 this adds 16. It is not rounded, unlike TaxIncluido.
-                        tax = tax + (Convert.ToDecimal((item.Iva / 100) * item.Price));
+                        tax = tax + (item.Iva / 100) * item.Price;
                     }
                 }
             }
@@ -601,9 +601,9 @@ namespace POS_FORMS.Views.Default
                                                 // covers the line's units, so 3 units at 10 (a price
                                                 // of 30) at 25 adds 7.5.
                                                 if (promo.Total.ToString().Length == 1)
-                                                    prom = prom + Convert.ToDecimal(item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString()));
+                                                    prom = prom + item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString());
                                                 else
-                                                    prom = prom + Convert.ToDecimal(item.Price * Convert.ToDecimal("0." + promo.Total.ToString()));
+                                                    prom = prom + item.Price * Convert.ToDecimal("0." + promo.Total.ToString());
                                                 // Stops after the first matching ID, so a listed ID
                                                 // counts once per cart line.
                                                 break;

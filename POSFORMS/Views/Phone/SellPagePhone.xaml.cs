@@ -744,7 +744,7 @@ namespace POS_FORMS.Views.Phone
                     {
                         // Added tax is charged on top of the price. At Iva 16 on a price of 100 it
                         // adds 16.
-                        value = value + Convert.ToDecimal((item.Iva / 100) * item.Price);
+                        value = value + (item.Iva / 100) * item.Price;
                     }
                 }
             }
@@ -819,11 +819,11 @@ namespace POS_FORMS.Views.Phone
                                         // once, because of the break after the first matching id.
                                         if (promo.Total.ToString().Length == 1)
                                         {
-                                            count += Convert.ToDecimal(item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString()));
+                                            count += item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString());
                                         }
                                         else
                                         {
-                                            count += Convert.ToDecimal(item.Price * Convert.ToDecimal("0." + promo.Total.ToString()));
+                                            count += item.Price * Convert.ToDecimal("0." + promo.Total.ToString());
                                         }
                                         break;
                                     }
