@@ -130,7 +130,7 @@ namespace POS_FORMS.Views
             buttons.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             buttons.Children.Add(ActionButton("Nueva Venta", Color.FromHex("#007AFE"), 15, semiboldFont, onNewSell), 0, 0);
             buttons.Children.Add(ActionButton("Imprimir Nota", Color.FromHex("#30D058"), 15, semiboldFont, onPrint), 1, 0);
-            buttons.Children.Add(ActionButton("Comanda", Color.FromHex("#FF3B30"), 16, semiboldFont, onEmail), 2, 0);
+            buttons.Children.Add(ActionButton("Comanda", Color.FromHex("#FF3B30"), 16, semiboldFont, onPrintComanda), 2, 0);
             var buttonsFrame = new Frame
             {
                 IsClippedToBounds = true,

@@ -34,16 +34,16 @@ namespace POS_FORMS.Views
         /// <summary>
         /// Each command is created on first access and then reused.
         /// </summary>
-        public Command onMenu1Command => this._onMenu1Command ?? (this._onMenu1Command = new Command(async () => await this.onMenu1()));
+        public Command onMenu1Command => this._onMenu1Command ?? (this._onMenu1Command = new Command(async () => await this.onViewNote()));
 
-        private async Task onMenu1()
+        private async Task onViewNote()
         {
             await Navigation.PushAsync(new POS_FORMS.Views.Note.InvoiceInfoPage(invoice));
         }
 
-        public Command onMenu2Command => this._onMenu2Command ?? (this._onMenu2Command = new Command(async () => await this.onMenu2()));
+        public Command onMenu2Command => this._onMenu2Command ?? (this._onMenu2Command = new Command(async () => await this.onPrinters()));
 
-        private async Task onMenu2()
+        private async Task onPrinters()
         {
             await Navigation.PushAsync(new POS_FORMS.Views.Config.PrintersPage());
         }
@@ -170,7 +170,7 @@ namespace POS_FORMS.Views
             }
         }
 
-        private async void onEmail(object sender, EventArgs e)
+        private async void onPrintComanda(object sender, EventArgs e)
         {
             WaitPage.layout.IsVisible = true;
             PrintComanda print = new PrintComanda(invoice);
