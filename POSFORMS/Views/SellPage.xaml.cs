@@ -31,7 +31,7 @@ namespace POS_FORMS.Views
 
         Command _onMenu2Command;
         public Command onMenu2Command =>
-            _onMenu2Command != null ? _onMenu2Command : (_onMenu2Command = new Command(async () => await onMenu2()));
+            _onMenu2Command != null ? _onMenu2Command : (_onMenu2Command = new Command(async () => await onItemSearch()));
 
         Command _onSetPendingCommand;
         public Command onSetPendingCommand =>
@@ -211,7 +211,7 @@ namespace POS_FORMS.Views
         {
             await Application.Current.MainPage.DisplayAlert("Deshabilitado", "Esta opción se encuentra temporalmente desactivada.", "Ok");
         }
-        private async Task onMenu2()
+        private async Task onItemSearch()
         {
             ItemSearchPage page = new ItemSearchPage();
             page.CallBack += onitemSearchBack;
