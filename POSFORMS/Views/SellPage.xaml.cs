@@ -180,7 +180,7 @@ namespace POS_FORMS.Views
                 // A code starting with "C" in either case is a client code, and the rest of it is
                 // the client key. For example, "C123" looks up client "123". An unknown client
                 // code is ignored without a message.
-                if (codigo.Substring(0, 1).ToUpper().ToUpper() == "C")
+                if (codigo.Substring(0, 1).ToUpper() == "C")
                 {
                     var mcliente = ManagerDB.GetClientByCode(codigo.Substring(1));
                     if(mcliente != null && SellPagePhone.window != null)
