@@ -140,10 +140,10 @@ namespace POS_FORMS.Views.Phone
 
         private void AddClient_Callback(object sender, object e)
         {
-            var set = e as Clients;
-            if (set != null)
+            var client = e as Clients;
+            if (client != null)
             {
-                Client = set;
+                Client = client;
             }
         }
 
