@@ -75,8 +75,7 @@ namespace POS_FORMS.Views.Default
             rootGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             rootGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-            var messsageView = new MesssageView();
-            rootGrid.Children.Add(messsageView);
+            rootGrid.Children.Add(new MesssageView());
 
             var headerGrid = new Grid
             {
@@ -428,7 +427,7 @@ namespace POS_FORMS.Views.Default
             Grid.SetColumn(lbl_customer, 0);
             customerGrid.Children.Add(lbl_customer);
 
-            var lbl_name2 = new Label
+            var lbl_customer_name = new Label
             {
                 Margin = new Thickness(0, 0, 10, 0),
                 TextColor = Color.Black,
@@ -436,9 +435,9 @@ namespace POS_FORMS.Views.Default
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.End
             };
-            Grid.SetColumn(lbl_name2, 1);
-            lbl_name2.SetBinding(Label.TextProperty, "Client.Name");
-            customerGrid.Children.Add(lbl_name2);
+            Grid.SetColumn(lbl_customer_name, 1);
+            lbl_customer_name.SetBinding(Label.TextProperty, "Client.Name");
+            customerGrid.Children.Add(lbl_customer_name);
             summaryGrid.Children.Add(customerGrid);
             footerGrid.Children.Add(summaryGrid);
 
