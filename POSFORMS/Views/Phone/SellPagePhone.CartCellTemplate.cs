@@ -11,7 +11,7 @@ namespace POS_FORMS.Views.Phone
 {
 	public partial class SellPagePhone : ContentView, INotifyPropertyChanged
 	{
-		public DataTemplate LoadDataTemplate()
+		public DataTemplate CreateCartCellTemplate()
 		{
 			// The factory runs once per realized cell, so every row gets its own views, menu item
 			// and row/column definitions; definitions cannot be shared between grids.

@@ -32,7 +32,7 @@ namespace POS_FORMS.Views.Phone
 
             public object LoadDataTemplate()
             {
-                return root.LoadDataTemplate().CreateContent();
+                return root.CreateCartCellTemplate().CreateContent();
             }
         }
 
