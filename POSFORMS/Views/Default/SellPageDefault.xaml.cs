@@ -131,8 +131,7 @@ namespace POS_FORMS.Views.Default
 
         private void onclientSearchBack(object sender, object e)
         {
-            var client = e as Clients;
-            Client = client;
+            Client = e as Clients;
         }
 
         public Command UserDeleteCommand => _userDeleteCommand ?? (_userDeleteCommand = new Command(async () => await onUserDelete()));

@@ -166,14 +166,11 @@ namespace POS_FORMS.Views.Phone
 
 				// ContextActions is how the swipe (or long-press) "Eliminar" action is attached to
 				// each cell.
-				var cell = new ViewCell
+				return new ViewCell
 				{
 					View = frameGrid,
 					ContextActions = { MenuEliminarArt }
 				};
-
-				return cell;
-
 			});
 		}
 

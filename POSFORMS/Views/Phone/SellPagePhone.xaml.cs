@@ -172,8 +172,7 @@ namespace POS_FORMS.Views.Phone
 
         private void onclientSearchBack(object sender, object e)
         {
-            Clients item = e as Clients;
-            Client = item;
+            Client = e as Clients;
         }
 
         private Command _userDeleteCommand;
