@@ -153,12 +153,12 @@ namespace POS_FORMS.Views
             Content = new SellPagePhone(null);
             BindingContext = this;
         }
-        public SellPage(Tables item)
+        public SellPage(Tables table)
         {
             InitializeComponent();
             window = this;
-            Table = item;
-            Content = new SellPagePhone(item);
+            Table = table;
+            Content = new SellPagePhone(table);
             BindingContext = this;
         }
 
