@@ -31,7 +31,7 @@ namespace POS_FORMS.Views
 
         Command _onMenu2Command;
         public Command onMenu2Command =>
-            _onMenu2Command != null ? _onMenu2Command : (_onMenu2Command = new Command(async () => await onMenu2()));
+            _onMenu2Command != null ? _onMenu2Command : (_onMenu2Command = new Command(async () => await onItemSearch()));
 
         Command _onSetPendingCommand;
         public Command onSetPendingCommand =>
@@ -153,12 +153,12 @@ namespace POS_FORMS.Views
             Content = new SellPagePhone(null);
             BindingContext = this;
         }
-        public SellPage(Tables item)
+        public SellPage(Tables table)
         {
             InitializeComponent();
             window = this;
-            Table = item;
-            Content = new SellPagePhone(item);
+            Table = table;
+            Content = new SellPagePhone(table);
             BindingContext = this;
         }
 
@@ -180,7 +180,7 @@ namespace POS_FORMS.Views
                 // A code starting with "C" in either case is a client code, and the rest of it is
                 // the client key. For example, "C123" looks up client "123". An unknown client
                 // code is ignored without a message.
-                if (codigo.Substring(0, 1).ToUpper().ToUpper() == "C")
+                if (codigo.Substring(0, 1).ToUpper() == "C")
                 {
                     var mcliente = ManagerDB.GetClientByCode(codigo.Substring(1));
                     if(mcliente != null && SellPagePhone.window != null)
@@ -211,7 +211,7 @@ namespace POS_FORMS.Views
         {
             await Application.Current.MainPage.DisplayAlert("Deshabilitado", "Esta opción se encuentra temporalmente desactivada.", "Ok");
         }
-        private async Task onMenu2()
+        private async Task onItemSearch()
         {
             ItemSearchPage page = new ItemSearchPage();
             page.CallBack += onitemSearchBack;

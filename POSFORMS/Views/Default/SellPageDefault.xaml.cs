@@ -131,8 +131,7 @@ namespace POS_FORMS.Views.Default
 
         private void onclientSearchBack(object sender, object e)
         {
-            var client = e as Clients;
-            Client = client;
+            Client = e as Clients;
         }
 
         public Command UserDeleteCommand => _userDeleteCommand ?? (_userDeleteCommand = new Command(async () => await onUserDelete()));
@@ -305,7 +304,7 @@ namespace POS_FORMS.Views.Default
             var item = e.Item as Inventario;
             if (item != null)
             {
-                if (item.TypeUnit == 0)
+                if (item.TypeUnit == (int)TypeUnits.Default)
                 {
                     await ItemToSell(item);
                 }
@@ -331,16 +330,16 @@ namespace POS_FORMS.Views.Default
                 _item.Units = val;
                 switch (_item.TypeUnit)
                 {
-                    case 1:
-                        // Weighed prices are per 1000 units for types 1 and 2 and per 100 units
-                        // for type 4. A price of 20 per 1000 at 250 units gives 5. Other types
+                    case (int)TypeUnits.Kilos:
+                        // Weighed prices are per 1000 units for Kilos and Litros and per 100 units
+                        // for ConBascula. A price of 20 per 1000 at 250 units gives 5. Other types
                         // keep their price unchanged.
                         _item.Price = _item.Price / 1000 * _item.Units;
                         break;
-                    case 2:
+                    case (int)TypeUnits.Litros:
                         _item.Price = _item.Price / 1000 * _item.Units;
                         break;
-                    case 4:
+                    case (int)TypeUnits.ConBascula:
                         _item.Price = _item.Price / 100 * _item.Units;
                         break;
                 }
@@ -362,9 +361,9 @@ namespace POS_FORMS.Views.Default
             var _item = new Inventario();
             _item.Copy(item);
             _item.Units = units;
-            // Grouped items (type 3) are chosen in their own popup. Nothing is added to the cart
+            // Grouped items (Grupo) are chosen in their own popup. Nothing is added to the cart
             // or the totals here.
-            if (_item.TypeUnit == 3)
+            if (_item.TypeUnit == (int)TypeUnits.Grupo)
             {
                 var page = new ItemGroupSelectPage(item);
                 await PopupNavigation.Instance.PushAsync(page);
@@ -522,7 +521,7 @@ namespace POS_FORMS.Views.Default
                     {
                         // TypeImpuesto 1 items carry tax on top of Price: at Iva 16 and a price of
                         // 100 this adds 16. It is not rounded, unlike TaxIncluido.
-                        tax = tax + (Convert.ToDecimal((item.Iva / 100) * item.Price));
+                        tax = tax + (item.Iva / 100) * item.Price;
                     }
                 }
             }
@@ -601,9 +600,9 @@ namespace POS_FORMS.Views.Default
                                                 // covers the line's units, so 3 units at 10 (a price
                                                 // of 30) at 25 adds 7.5.
                                                 if (promo.Total.ToString().Length == 1)
-                                                    prom = prom + Convert.ToDecimal(item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString()));
+                                                    prom = prom + item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString());
                                                 else
-                                                    prom = prom + Convert.ToDecimal(item.Price * Convert.ToDecimal("0." + promo.Total.ToString()));
+                                                    prom = prom + item.Price * Convert.ToDecimal("0." + promo.Total.ToString());
                                                 // Stops after the first matching ID, so a listed ID
                                                 // counts once per cart line.
                                                 break;

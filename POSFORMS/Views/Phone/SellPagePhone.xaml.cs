@@ -140,10 +140,10 @@ namespace POS_FORMS.Views.Phone
 
         private void AddClient_Callback(object sender, object e)
         {
-            var set = e as Clients;
-            if (set != null)
+            var client = e as Clients;
+            if (client != null)
             {
-                Client = set;
+                Client = client;
             }
         }
 
@@ -172,8 +172,7 @@ namespace POS_FORMS.Views.Phone
 
         private void onclientSearchBack(object sender, object e)
         {
-            Clients item = e as Clients;
-            Client = item;
+            Client = e as Clients;
         }
 
         private Command _userDeleteCommand;
@@ -568,9 +567,9 @@ namespace POS_FORMS.Views.Phone
 
             CurrentItem.Units = units;
 
-            // Group items (TypeUnit 3) never go to the cart directly; the group selection popup
+            // Group items (TypeUnits.Grupo) never go to the cart directly; the group selection popup
             // handles them.
-            if (CurrentItem.TypeUnit == 3)
+            if (CurrentItem.TypeUnit == (int)TypeUnits.Grupo)
             {
                 var popup = new ItemGroupSelectPage(item);
                 await PopupNavigation.Instance.PushAsync(popup);
@@ -744,7 +743,7 @@ namespace POS_FORMS.Views.Phone
                     {
                         // Added tax is charged on top of the price. At Iva 16 on a price of 100 it
                         // adds 16.
-                        value = value + Convert.ToDecimal((item.Iva / 100) * item.Price);
+                        value = value + (item.Iva / 100) * item.Price;
                     }
                 }
             }
@@ -819,11 +818,11 @@ namespace POS_FORMS.Views.Phone
                                         // once, because of the break after the first matching id.
                                         if (promo.Total.ToString().Length == 1)
                                         {
-                                            count += Convert.ToDecimal(item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString()));
+                                            count += item.Price * Convert.ToDecimal("0.0" + promo.Total.ToString());
                                         }
                                         else
                                         {
-                                            count += Convert.ToDecimal(item.Price * Convert.ToDecimal("0." + promo.Total.ToString()));
+                                            count += item.Price * Convert.ToDecimal("0." + promo.Total.ToString());
                                         }
                                         break;
                                     }
