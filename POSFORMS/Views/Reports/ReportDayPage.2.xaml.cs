@@ -10,7 +10,7 @@ namespace POS_FORMS.Views.Reports
     public partial class ReportDayPage : ContentPage
     {
 		/// <summary>
-		/// Built in code rather than XAML; its row template, via iv, receives this list and its
+		/// Built in code rather than XAML; its row template, via NoteCellTemplate, receives this list and its
 		/// enclosing views as parent values.
 		/// </summary>
 		private ListView Notas;
@@ -238,7 +238,7 @@ namespace POS_FORMS.Views.Reports
 			mainGrid.Children.Add(headerGrid);
 			mainGrid.Children.Add(Notas);
 
-			var noteTemplateLoader = new iv { root = this };
+			var noteTemplateLoader = new NoteCellTemplate { root = this };
 			var noteTemplate = new DataTemplate(noteTemplateLoader.LoadDataTemplate);
 			noteTemplateLoader.parentValues = new object[] { noteTemplate, Notas, mainGrid, this };
 			Notas.ItemTemplate = noteTemplate;

@@ -2,7 +2,7 @@ using Xamarin.Forms;
 
 namespace POS_FORMS.Views.Reports {
     public partial class ReportDayPage : ContentPage {
-        private sealed partial class iv {
+        private sealed partial class NoteCellTemplate {
             internal ReportDayPage root;
             internal object[] parentValues;
 
@@ -11,10 +11,10 @@ namespace POS_FORMS.Views.Reports {
             /// BindingContext.
             /// </summary>
             internal object LoadDataTemplate() {
-                var @add = new ViewCell();
+                var cell = new ViewCell();
                 // The fixed 40 height with clipping cuts off text that wraps instead of letting
                 // the row grow.
-                var to = new Frame {
+                var frame = new Frame {
                     IsClippedToBounds = true,
                     HasShadow = false,
                     Margin = new Thickness(5.0, 2.0, 5.0, 2.0),
@@ -23,78 +23,73 @@ namespace POS_FORMS.Views.Reports {
                     HeightRequest = 40.0,
                     CornerRadius = 5f
                 };
-                var @or = new Grid {
+                var grid = new Grid {
                     Margin = new Thickness(0.0),
                     Padding = new Thickness(0.0),
                     VerticalOptions = LayoutOptions.Center
                 };
                 // Four equal star columns each take a quarter of the row width, matching the four
                 // labels placed in columns 0 to 3.
-                var b = new ColumnDefinition { Width = GridLength.Star };
-                var e = new ColumnDefinition { Width = GridLength.Star };
-                var h = new ColumnDefinition { Width = GridLength.Star };
-                var i = new ColumnDefinition { Width = GridLength.Star };
-                @or.ColumnDefinitions.Add(b);
-                @or.ColumnDefinitions.Add(e);
-                @or.ColumnDefinitions.Add(h);
-                @or.ColumnDefinitions.Add(i);
+                var priceColumn = new ColumnDefinition { Width = GridLength.Star };
+                var taxColumn = new ColumnDefinition { Width = GridLength.Star };
+                var codeColumn = new ColumnDefinition { Width = GridLength.Star };
+                var totalColumn = new ColumnDefinition { Width = GridLength.Star };
+                grid.ColumnDefinitions.Add(priceColumn);
+                grid.ColumnDefinitions.Add(taxColumn);
+                grid.ColumnDefinitions.Add(codeColumn);
+                grid.ColumnDefinitions.Add(totalColumn);
 
-                var w = new Label();
-                Grid.SetColumn(w, 0);
+                var priceLabel = new Label();
+                Grid.SetColumn(priceLabel, 0);
                 // "{0:C}" formats with the current culture's currency symbol and decimals, so the
                 // same value shows differently per device locale.
-                BindingBase cat = new Binding("PriceUnit", stringFormat: "{0:C}");
-                w.SetBinding(Label.TextProperty, cat);
-                w.TextColor = Color.Black;
+                priceLabel.SetBinding(Label.TextProperty, new Binding("PriceUnit", stringFormat: "{0:C}"));
+                priceLabel.TextColor = Color.Black;
                 // A missing "RegularFont" resource leaves the FontFamily null, which falls back to
                 // the platform default font; a resource of another type makes this cast throw.
-                w.FontFamily = (string) FindResource("RegularFont");
-                w.HorizontalOptions = LayoutOptions.Center;
-                w.VerticalOptions = LayoutOptions.Center;
-                w.FontSize = 14.0;
-                @or.Children.Add(w);
+                priceLabel.FontFamily = (string) FindResource("RegularFont");
+                priceLabel.HorizontalOptions = LayoutOptions.Center;
+                priceLabel.VerticalOptions = LayoutOptions.Center;
+                priceLabel.FontSize = 14.0;
+                grid.Children.Add(priceLabel);
 
-                var @as = new Label();
-                Grid.SetColumn(@as, 1);
-                BindingBase cnz = new Binding("Impuesto", stringFormat: "{0:C}");
-                @as.SetBinding(Label.TextProperty, cnz);
-                @as.TextColor = new Color(1.0, 0.23137255012989044, 0.1882352977991104, 1.0);
-                @as.FontFamily = (string) FindResource("RegularFont");
-                @as.HorizontalOptions = LayoutOptions.Center;
-                @as.VerticalOptions = LayoutOptions.Center;
-                @as.FontSize = 14.0;
-                @or.Children.Add(@as);
+                var taxLabel = new Label();
+                Grid.SetColumn(taxLabel, 1);
+                taxLabel.SetBinding(Label.TextProperty, new Binding("Impuesto", stringFormat: "{0:C}"));
+                taxLabel.TextColor = new Color(1.0, 0.23137255012989044, 0.1882352977991104, 1.0);
+                taxLabel.FontFamily = (string) FindResource("RegularFont");
+                taxLabel.HorizontalOptions = LayoutOptions.Center;
+                taxLabel.VerticalOptions = LayoutOptions.Center;
+                taxLabel.FontSize = 14.0;
+                grid.Children.Add(taxLabel);
 
-                var id = new Label();
-                Grid.SetColumn(id, 2);
-                BindingBase coh = new Binding("InvoiceCode");
-                id.SetBinding(Label.TextProperty, coh);
-                id.FontFamily = (string) FindResource("RegularFont");
-                id.TextColor = Color.Black;
-                id.HorizontalOptions = LayoutOptions.Center;
-                id.VerticalOptions = LayoutOptions.Center;
-                id.FontSize = 14.0;
-                @or.Children.Add(id);
+                var codeLabel = new Label();
+                Grid.SetColumn(codeLabel, 2);
+                codeLabel.SetBinding(Label.TextProperty, new Binding("InvoiceCode"));
+                codeLabel.FontFamily = (string) FindResource("RegularFont");
+                codeLabel.TextColor = Color.Black;
+                codeLabel.HorizontalOptions = LayoutOptions.Center;
+                codeLabel.VerticalOptions = LayoutOptions.Center;
+                codeLabel.FontSize = 14.0;
+                grid.Children.Add(codeLabel);
 
-                var on = new Label();
-                Grid.SetColumn(on, 3);
-                BindingBase cop = new Binding("Total", stringFormat: "{0:C}");
-                on.SetBinding(Label.TextProperty, cop);
+                var totalLabel = new Label();
+                Grid.SetColumn(totalLabel, 3);
+                totalLabel.SetBinding(Label.TextProperty, new Binding("Total", stringFormat: "{0:C}"));
                 // The total's colour follows InvoiceType and not the amount. If
                 // "ReportColorToConvert" is not found, the binding has no converter and the raw
                 // InvoiceType value is applied to TextColor.
-                BindingBase cou = new Binding("InvoiceType", converter: (IValueConverter) FindResource("ReportColorToConvert"));
-                on.SetBinding(Label.TextColorProperty, cou);
-                on.FontFamily = (string) FindResource("SemiboldFont");
-                on.FontAttributes = FontAttributes.Bold;
-                on.HorizontalOptions = LayoutOptions.Center;
-                on.VerticalOptions = LayoutOptions.Center;
-                on.FontSize = 14.0;
-                @or.Children.Add(on);
+                totalLabel.SetBinding(Label.TextColorProperty, new Binding("InvoiceType", converter: (IValueConverter) FindResource("ReportColorToConvert")));
+                totalLabel.FontFamily = (string) FindResource("SemiboldFont");
+                totalLabel.FontAttributes = FontAttributes.Bold;
+                totalLabel.HorizontalOptions = LayoutOptions.Center;
+                totalLabel.VerticalOptions = LayoutOptions.Center;
+                totalLabel.FontSize = 14.0;
+                grid.Children.Add(totalLabel);
 
-                to.Content = @or;
-                @add.View = to;
-                return @add;
+                frame.Content = grid;
+                cell.View = frame;
+                return cell;
             }
 
             /// <summary>
