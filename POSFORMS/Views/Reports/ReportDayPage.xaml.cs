@@ -204,27 +204,27 @@ namespace POS_FORMS.Views.Reports
                 sheet.CreateRow(1).CreateCell(2).value = dateSelect.ToString("dddd, dd MMMM yyyy");
 
 
-                IRow row1 = sheet.CreateRow(2);
-                row1.CreateCell(1).value = "#Nota";
-                row1.CreateCell(2).value = "Precio unitario";
-                row1.CreateCell(3).value = "Impuesto";
-                row1.CreateCell(4).value = "Descuento";
-                row1.CreateCell(5).value = "Total";
+                IRow headerRow = sheet.CreateRow(2);
+                headerRow.CreateCell(1).value = "#Nota";
+                headerRow.CreateCell(2).value = "Precio unitario";
+                headerRow.CreateCell(3).value = "Impuesto";
+                headerRow.CreateCell(4).value = "Descuento";
+                headerRow.CreateCell(5).value = "Total";
                 decimal total = 0;
                 decimal prom = 0;
                 decimal imp = 0;
                 decimal unidad = 0;
                 foreach (var item in Items)
                 {
-                    var rowx = sheet.CreateRow(rowIndex);
-                    rowx.CreateCell(1).value = item.InvoiceCode;
-                    rowx.CreateCell(2).value = string.Format("{0:C}", item.PriceUnit);
+                    var itemRow = sheet.CreateRow(rowIndex);
+                    itemRow.CreateCell(1).value = item.InvoiceCode;
+                    itemRow.CreateCell(2).value = string.Format("{0:C}", item.PriceUnit);
                     unidad += item.PriceUnit;
-                    rowx.CreateCell(3).value = string.Format("{0:C}", item.Impuesto);
+                    itemRow.CreateCell(3).value = string.Format("{0:C}", item.Impuesto);
                     imp += item.Impuesto;
-                    rowx.CreateCell(4).value = string.Format("{0:C}", item.Promocion);
+                    itemRow.CreateCell(4).value = string.Format("{0:C}", item.Promocion);
                     prom += item.Promocion;
-                    rowx.CreateCell(5).value = string.Format("{0:C}", item.Total);
+                    itemRow.CreateCell(5).value = string.Format("{0:C}", item.Total);
                     total += item.Total;
                     rowIndex++;
                 }
@@ -279,21 +279,21 @@ namespace POS_FORMS.Views.Reports
             {
                 Console.WriteLine("Money: " + invoice.Moneys);
                 // Moneys holds payments separated by '|', each written as "currency;type;amount".
-                // A trailing '|' leaves an empty last segment, so strs2[1] throws on it. The inner
+                // A trailing '|' leaves an empty last segment, so fields[1] throws on it. The inner
                 // catch logs that segment and skips it, and the remaining segments are still
                 // counted.
-                var strs = invoice.Moneys.Split('|');
+                var paids = invoice.Moneys.Split('|');
                 // The change is given back in cash, once per note.
                 Totalmoney -= invoice.Change;
 
-                for (int i = 0; i < strs.Length; i++)
+                for (int i = 0; i < paids.Length; i++)
                 {
                     try
                     {
-                        var strs2 = strs[i].Split(';');
+                        var fields = paids[i].Split(';');
                         MoneyItem money = new MoneyItem();
-                        money.Type = (PayType)Convert.ToInt32(strs2[1]);
-                        money.Total = Convert.ToDecimal(strs2[2]);
+                        money.Type = (PayType)Convert.ToInt32(fields[1]);
+                        money.Total = Convert.ToDecimal(fields[2]);
 
 
 
@@ -350,8 +350,8 @@ namespace POS_FORMS.Views.Reports
                 {
                     Console.WriteLine("InvoiceID: " + item.InvoiceID + " | Fecha: " + item.Date);
                     // Because && binds tighter than ||, this reads as Paid == 0, or Paid == 1
-                    // together with InvoiceType == 5.
-                    if (invoice.Paid == 0 || invoice.Paid == 1 && invoice.InvoiceType == 5)
+                    // together with InvoiceType.Abono.
+                    if (invoice.Paid == 0 || invoice.Paid == 1 && invoice.InvoiceType == (int)InvoiceType.Abono)
                     {
                         // Each instalment is valued as its share of the note. An instalment of 250
                         // on a note totalling 1000 gives p = 25, so a quarter of the note's unit
@@ -364,7 +364,7 @@ namespace POS_FORMS.Views.Reports
                         // The synthetic instalment row uses the same "currency;type;amount|"
                         // layout that GetPayeds parses. Type 0 sends it to the default branch of
                         // that switch, and the amount is the instalment itself.
-                        Items.Add(new Invoice() { InvoiceCode = "[ABONO]", InvoiceType = 5, CopyNumber = item.id, Date = item.Date, PriceUnit = unidad, Fecha = item.Date, Paid = 1, ID = item.InvoiceID, Description = "Nota: " + item.InvoiceID.ToString("000000"), Ganancia = ganancia, Impuesto = impuesto, Total = item.abono, isAbono = false, AsAbono = true, Moneys = "MXN;0;" + (item.abono).ToString() + "|" });
+                        Items.Add(new Invoice() { InvoiceCode = "[ABONO]", InvoiceType = (int)InvoiceType.Abono, CopyNumber = item.id, Date = item.Date, PriceUnit = unidad, Fecha = item.Date, Paid = 1, ID = item.InvoiceID, Description = "Nota: " + item.InvoiceID.ToString("000000"), Ganancia = ganancia, Impuesto = impuesto, Total = item.abono, isAbono = false, AsAbono = true, Moneys = "MXN;0;" + (item.abono).ToString() + "|" });
                         Console.WriteLine("Abonos agregado a la nota: " + item.InvoiceID);
                     }
                 }
@@ -501,9 +501,9 @@ namespace POS_FORMS.Views.Reports
 
         void onBackMovimientoDelete(object sender, Users e)
         {
-            // The movement is deleted only when the confirming user's Access is 3. After a
+            // The movement is deleted only when the confirming user's Access is Administrador. After a
             // successful delete the page reloads so the totals drop the removed row.
-            if (e.Access == 3)
+            if (e.Access == (int)UserAccess.Administrador)
             {
                 if (ManagerDB.DelMovimiento(_itemSelect.ID))
                 {
