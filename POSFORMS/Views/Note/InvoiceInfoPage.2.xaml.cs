@@ -10,7 +10,7 @@ namespace POS_FORMS.Views.Note
     public partial class InvoiceInfoPage : ContentPage, INotifyPropertyChanged
     {
         #region Listview
-        private sealed partial class ku
+        private sealed partial class ItemCellTemplate
         {
             internal object[] parentValues;
             internal InvoiceInfoPage root;

@@ -15,7 +15,7 @@ namespace POS_FORMS.Views.Note
         public static InvoiceInfoPage window { get; private set; }
 
         private Invoice _invoice;
-        private Command _onMenu6Command = null;
+        private Command _onSeeAnotationsCommand = null;
         private Command _onPrintItemCommand = null;
         private Command _onMapCommand = null;
         private Command _onAbonos = null;
@@ -26,9 +26,9 @@ namespace POS_FORMS.Views.Note
         /// Each command is created on first access and then cached, so the bindings always get the
         /// same instance.
         /// </summary>
-        public Command onMenu6Command
+        public Command onSeeAnotationsCommand
         {
-            get { return _onMenu6Command != null ? _onMenu6Command : _onMenu6Command = new Command(async () => { await onSeeAnotations();}); }
+            get { return _onSeeAnotationsCommand != null ? _onSeeAnotationsCommand : _onSeeAnotationsCommand = new Command(async () => { await onSeeAnotations();}); }
         }
 
         public Invoice invoice
@@ -99,8 +99,8 @@ namespace POS_FORMS.Views.Note
 
         async void onBackAcessFacturar(object sender, Users e)
         {
-            // Access levels below 2 are rejected even after a valid code has been entered.
-            if (e.Access < 2)
+            // Access levels below Supervisor are rejected even after a valid code has been entered.
+            if (e.Access < (int)UserAccess.Supervisor)
             {
                 await DisplayAlert("Permiso denegado", "Solo un Supervisor o Administrador puede facturar.", "Ok");
                 return;
@@ -199,7 +199,7 @@ namespace POS_FORMS.Views.Note
         public InvoiceInfoPage(Invoice item)
         {
             InitializeComponent();
-            Data.ItemTemplate = new DataTemplate(new ku { parentValues = new object[] { Data, this }, root = this }.LoadDataTemplate);
+            Data.ItemTemplate = new DataTemplate(new ItemCellTemplate { parentValues = new object[] { Data, this }, root = this }.LoadDataTemplate);
             // The page keeps a static reference to the newest instance.
             window = this;
             invoice = item;
