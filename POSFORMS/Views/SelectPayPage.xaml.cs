@@ -259,9 +259,9 @@ namespace POS_FORMS.Views
             {
                 for (int i = 0; i < current.Count(); i++)
                 {
-                    MoneyItem aux0 = current[i];
-                    total += aux0.Total;
-                    Items.Remove(aux0);
+                    MoneyItem existing = current[i];
+                    total += existing.Total;
+                    Items.Remove(existing);
                 }
                 item.Total += total;
 
@@ -565,10 +565,9 @@ namespace POS_FORMS.Views
 
                             if (!string.IsNullOrEmpty(PromoInvoiceID))
                             {
-                                string InvoiceSavedID = PromoInvoiceID;
                                 if (promo != null)
                                 {
-                                    promo.Tickets = promo.Tickets + InvoiceSavedID + "|";
+                                    promo.Tickets = promo.Tickets + PromoInvoiceID + "|";
                                     updatePromo = ManagerDB.UpdatePromocion(promo);
                                     System.Console.WriteLine("Promo Status: " + updatePromo.ToString());
                                 }
@@ -623,14 +622,14 @@ namespace POS_FORMS.Views
         /// </summary>
         private void onNumber(object sender, EventArgs e)
         {
-            Button temp = sender as Button;
-            if (temp as Button != null)
+            Button button = sender as Button;
+            if (button != null)
             {
                 if (!String.IsNullOrEmpty(Numbers) && Numbers.Length == 1 && Numbers.Substring(0, 1) == "0")
                 {
                     Numbers = "";
                 }
-                Numbers += temp.Text;
+                Numbers += button.Text;
             }
 
         }
