@@ -27,8 +27,8 @@ namespace POS_FORMS.Views.Reports
             // Pushes no second popup while one ReportCalendarPage is registered.
             if(Popups.ReportCalendarPage.window == null)
             {
-                var ioptions = new Popups.ReportCalendarPage();
-                await PopupNavigation.Instance.PushAsync(ioptions);
+                var popup = new Popups.ReportCalendarPage();
+                await PopupNavigation.Instance.PushAsync(popup);
             }
         }
 

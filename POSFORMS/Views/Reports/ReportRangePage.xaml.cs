@@ -116,11 +116,11 @@ namespace POS_FORMS.Views.Reports
                     foreach (var item in movimientos)
                     {
                         // Expense entries are wrapped as Invoice rows so the shared item template
-                        // can show them. InvoiceType 4 is the value the colour converter receives
+                        // can show them. InvoiceType.Gasto is the value the colour converter receives
                         // for these rows.
                         Items.Add(new Invoice
                         {
-                            InvoiceType = 4,
+                            InvoiceType = (int)InvoiceType.Gasto,
                             InvoiceCode = Strings.ConseptoName[item.Consepto],
                             Date = item.Fecha,
                             Fecha = item.Fecha,
@@ -147,7 +147,7 @@ namespace POS_FORMS.Views.Reports
         {
             // ToList passes a copy of the current rows, so later reloads do not alter a print in
             // progress.
-            var print = new POS_FORMS.Print.PrintReportRange(indexSelect, StartDate, EndDate, Items.ToList(), Total);;
+            var print = new POS_FORMS.Print.PrintReportRange(indexSelect, StartDate, EndDate, Items.ToList(), Total);
             await print.Print();
         }
     }
