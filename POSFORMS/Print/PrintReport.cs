@@ -107,7 +107,7 @@ namespace POS_FORMS.Print
             // [Reembolso] even if it also has a discount.
             foreach (var item in items)
             {
-                if (item.Paid == 3 && item.InvoiceType == 0)
+                if (item.Paid == 3 && item.InvoiceType == (int)InvoiceType.Venta)
                 {
                     await Printer.PrintTotal("[Reembolso]", item.Total.ToString(), true);
                 }
@@ -115,7 +115,7 @@ namespace POS_FORMS.Print
                 {
                     await Printer.PrintTotal("[DES] " + item.InvoiceCode, item.Total.ToString(), true);
                 }
-                else if (item.InvoiceType == 5 && item.Paid== 1)
+                else if (item.InvoiceType == (int)InvoiceType.Abono && item.Paid== 1)
                 {
                     await Printer.PrintTotal("[ABO] " + item.InvoiceCode, item.Total.ToString(), true);
                 }
@@ -126,7 +126,7 @@ namespace POS_FORMS.Print
 
                 if (!item.Hide)
                 {
-                    if (item.InvoiceType == 0)
+                    if (item.InvoiceType == (int)InvoiceType.Venta)
                     {
                         if (item.Paid == 1)
                         {
@@ -172,20 +172,20 @@ namespace POS_FORMS.Print
 
                     }
 
-                    // Expense invoices (types 3 and 4) count only with Paid 3.
-                    if (item.InvoiceType == 3 && item.Paid == 3)
+                    // Expense invoices (Compra and Gasto) count only with Paid 3.
+                    if (item.InvoiceType == (int)InvoiceType.Compra && item.Paid == 3)
                     {
                         Gastos = Gastos + item.Total;
                     }
-                    if (item.InvoiceType == 4 && item.Paid == 3)
+                    if (item.InvoiceType == (int)InvoiceType.Gasto && item.Paid == 3)
                     {
                         Gastos = Gastos + item.Total;
                     }
-                    // A payment (type 5) adds its full amount to both ventas and Total with no
+                    // A payment (Abono) adds its full amount to both ventas and Total with no
                     // discount taken off. Cash is capped at the invoice total, so change is not
                     // counted: with MoneyMN 80, 10 USD at 20 and Total 200, 80 + 200 = 280 exceeds
                     // 200, so 200 is added. efectivo is only summed here and is not printed.
-                    if (item.InvoiceType == 5 && item.Paid == 1) // ABONOS
+                    if (item.InvoiceType == (int)InvoiceType.Abono && item.Paid == 1) // ABONOS
                     {
                         Total = Total + item.Total;
                         ventas = ventas + item.Total;
@@ -226,7 +226,7 @@ namespace POS_FORMS.Print
 
             if (Globals.Reports[11])
             {
-                await Printer.PrintTotal("Pendiente", Pendiente.ToString(), true); ;
+                await Printer.PrintTotal("Pendiente", Pendiente.ToString(), true);
             }
             if (Globals.Reports[1])
             {
@@ -302,10 +302,10 @@ namespace POS_FORMS.Print
                 {
                     try
                     {
-                        string[] temp = paids[i].Split(';');
+                        string[] fields = paids[i].Split(';');
                         MoneyItem money = new MoneyItem();
-                        money.Type = (PayType)Convert.ToInt32(temp[1]);
-                        money.Total = Convert.ToDecimal(temp[2]);
+                        money.Type = (PayType)Convert.ToInt32(fields[1]);
+                        money.Total = Convert.ToDecimal(fields[2]);
 
                         switch (money.Type)
                         {
