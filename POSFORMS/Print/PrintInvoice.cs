@@ -182,19 +182,19 @@ namespace POS_FORMS.Print
 
             foreach (var item in historial)
             {
-                // Types 0, 1 and 2 print the same way. An item of any other type prints no line of
-                // its own, but its discount still prints.
-                if(item.TypeUnit == 0)
+                // Default, Kilos and Litros print the same way. An item of any other type prints no
+                // line of its own, but its discount still prints.
+                if(item.TypeUnit == (int)TypeUnits.Default)
                 {
                     await PrintItem(item);                 
                 }
 
-                if (item.TypeUnit == 1)
+                if (item.TypeUnit == (int)TypeUnits.Kilos)
                 {
                     await PrintItem(item);
                 }
 
-                if (item.TypeUnit == 2)
+                if (item.TypeUnit == (int)TypeUnits.Litros)
                 {
                     await PrintItem(item);
                 }
@@ -440,53 +440,53 @@ namespace POS_FORMS.Print
                 }
 
 
-                var vals = Moneys.Split('|');
+                var entries = Moneys.Split('|');
 
-                System.Console.WriteLine("Money: " + vals.Length.ToString());
+                System.Console.WriteLine("Money: " + entries.Length.ToString());
 
                 decimal Efectivo = 0;
                 decimal Tarjeta = 0;
                 decimal Transfer = 0;
 
-                for (int j = 0; j < vals.Length; j++)
+                for (int j = 0; j < entries.Length; j++)
                 {
                     // A malformed entry is skipped on its own, so the other entries are still
                     // totalled.
                     try
                     {
-                        System.Console.WriteLine("Money: " + vals[j]);
+                        System.Console.WriteLine("Money: " + entries[j]);
 
-                        var vama = vals[j].Split(';');
+                        var fields = entries[j].Split(';');
 
-                        var mon = new MoneyItem();
+                        var money = new MoneyItem();
 
-                        mon.Currency = null;
-                        mon.Type = (PayType)Convert.ToInt32(vama[1]);
-                        mon.Exchange = 0;
+                        money.Currency = null;
+                        money.Type = (PayType)Convert.ToInt32(fields[1]);
+                        money.Exchange = 0;
                         // The amount is parsed with the current culture, so a decimal point may be
                         // read differently on some locales.
-                        mon.Total = Convert.ToDecimal(vama[2]);
+                        money.Total = Convert.ToDecimal(fields[2]);
 
-                        switch (mon.Type)
+                        switch (money.Type)
                         {
                             case PayType.Money:
-                                Efectivo += mon.Total;
+                                Efectivo += money.Total;
                                 break;
                             case PayType.CreditCard:
-                                mon.Flag = "cc";
-                                Tarjeta += mon.Total;
+                                money.Flag = "cc";
+                                Tarjeta += money.Total;
                                 break;
                             case PayType.Voucher:
-                                mon.Flag = "vh";
-                                Transfer += mon.Total;
+                                money.Flag = "vh";
+                                Transfer += money.Total;
                                 break;
                             // An unknown pay type is counted as cash.
                             default:
-                                Efectivo += mon.Total;
+                                Efectivo += money.Total;
                                 break;
                         }
 
-                        System.Console.WriteLine("Money: Type: " + mon.Type + ",  total: " + string.Format("{0:C}", mon.Total));
+                        System.Console.WriteLine("Money: Type: " + money.Type + ",  total: " + string.Format("{0:C}", money.Total));
                     }
                     catch (Exception)
                     {
@@ -563,7 +563,7 @@ namespace POS_FORMS.Print
         async Task PrintItem(Historial item)
         {
 
-            string il = string.Empty;
+            string line = string.Empty;
             string vSpace = string.Empty;
             string vSpace2 = string.Empty;
             string vSpace3 = string.Empty;
@@ -602,19 +602,19 @@ namespace POS_FORMS.Print
                 vSpace3 += " ";
             }
 
-            // Only type 0 shows a unit price. Other types fill that space with blanks so the total
+            // Only Default shows a unit price. Other types fill that space with blanks so the total
             // stays in its column.
-            if(item.TypeUnit == 0)
+            if(item.TypeUnit == (int)TypeUnits.Default)
             {
-                il = Units + vSpace + Precio + vSpace2 + Total;
+                line = Units + vSpace + Precio + vSpace2 + Total;
             }else
             {
-                il = Units + vSpace + vSpace2 + vSpace3 + Total;
+                line = Units + vSpace + vSpace2 + vSpace3 + Total;
             }
 
             await Bluetooth.Printer.PrintText(item.Item);
            
-            await Bluetooth.Printer.PrintText(il);
+            await Bluetooth.Printer.PrintText(line);
 
             if (!string.IsNullOrEmpty(item.Nota))
             {
