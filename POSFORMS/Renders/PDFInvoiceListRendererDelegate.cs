@@ -37,40 +37,40 @@ namespace POS_FORMS.Renders
 
                 // TemplatedItems is read through reflection to reach the realised cells and their
                 // labels.
-                var temTems = listView.GetType().GetRuntimeProperties().FirstOrDefault(info => info.Name == "TemplatedItems");
-                if (temTems != null)
+                var templatedItemsProperty = listView.GetType().GetRuntimeProperties().FirstOrDefault(info => info.Name == "TemplatedItems");
+                if (templatedItemsProperty != null)
                 {
-                    var cells = temTems.GetValue(listView) as ITemplatedItemsList<Cell>;
+                    var cells = templatedItemsProperty.GetValue(listView) as ITemplatedItemsList<Cell>;
                     foreach (ViewCell cell in cells)
                     {
                         if (cell.BindingContext != null && cell.BindingContext is Historial)
                         {                           
                             var labels = (cell.View as Grid).Children.OfType<Label>().ToList();
                             var i = 0;
-                            foreach (Label odlLabel in labels)
+                            foreach (Label label in labels)
                             {
-                                if (odlLabel != null)
+                                if (label != null)
                                 {
-                                    var hBind = odlLabel.BindingContext as Historial;
+                                    var labelHistorial = label.BindingContext as Historial;
                                     // Only labels bound to this row's item are drawn; i counts the
                                     // matched labels and picks each one's column.
-                                    if (historial == hBind)
+                                    if (historial == labelHistorial)
                                     {
-                                        var font = new XFont(odlLabel.FontFamily ?? GlobalFontSettings.FontResolver.DefaultFontName,
-                                             odlLabel.FontSize * scaleFactor);
+                                        var font = new XFont(label.FontFamily ?? GlobalFontSettings.FontResolver.DefaultFontName,
+                                             label.FontSize * scaleFactor);
 
                                         // Color.Default is treated as black on the page.
-                                        var color = (odlLabel.TextColor != default(Color)) ? odlLabel.TextColor : Color.Black;
+                                        var color = (label.TextColor != default(Color)) ? label.TextColor : Color.Black;
                                         // bounds is already this row's box.
                                         var elementBounds = new XRect(bounds.X + (unit * i),
                                             bounds.Y, unit, 20);
 
-                                        page.DrawString(odlLabel.Text, font, color.ToXBrush(),
+                                        page.DrawString(label.Text, font, color.ToXBrush(),
                                                             elementBounds,
                                                             new XStringFormat
                                                             {
-                                                                Alignment = odlLabel.HorizontalTextAlignment.ToXStringAlignment(),
-                                                                LineAlignment = odlLabel.VerticalTextAlignment.ToXLineAlignment()
+                                                                Alignment = label.HorizontalTextAlignment.ToXStringAlignment(),
+                                                                LineAlignment = label.VerticalTextAlignment.ToXLineAlignment()
                                                             }
                                                         );
 
@@ -84,8 +84,8 @@ namespace POS_FORMS.Renders
                 }
 
                 // Count-1 is the index of the last row. Reaching it latches isRenderCells.
-                var rown = (listView.ItemsSource as ObservableCollection<Historial>).Count-1;
-                if (rown == row)
+                var lastRow = (listView.ItemsSource as ObservableCollection<Historial>).Count-1;
+                if (lastRow == row)
                 {
                     isRenderCells = true;
                 }
