@@ -124,8 +124,7 @@ namespace POS_FORMS.Views
 
         void onChangeMoney()
         {
-            string newMoneyString = Functions.MoneytoString(Items.ToList());
-            this.Invoice.Moneys = newMoneyString;
+            this.Invoice.Moneys = Functions.MoneytoString(Items.ToList());
 
             // Paid is set to 1 once the amounts cover the total, and back to 0 when deleting an
             // amount leaves a balance owed.
@@ -332,8 +331,7 @@ namespace POS_FORMS.Views
                     return;
                 }
 
-                string newMoneyString = Functions.MoneytoString(Items.ToList());
-                this.Invoice.Moneys = newMoneyString;
+                this.Invoice.Moneys = Functions.MoneytoString(Items.ToList());
 
                 if (Recibido >= CurrentTotal)
                 {
