@@ -83,8 +83,8 @@ namespace POS_FORMS.Views
 
         private async System.Threading.Tasks.Task onPrint()
         {
-            var p = new Print.PrintAbono(Invoice);
-            await p.Print();
+            var print = new Print.PrintAbono(Invoice);
+            await print.Print();
         }
 
         public List<Historial> historial = new List<Historial>();

@@ -225,8 +225,8 @@ namespace POS_FORMS.Views.Note
         async System.Threading.Tasks.Task onPrint()
         {
             WaitPage.layout.IsVisible = true;
-            PrintInvoice p = new PrintInvoice(invoice);
-            await p.Print(false);
+            PrintInvoice print = new PrintInvoice(invoice);
+            await print.Print(false);
             WaitPage.layout.IsVisible = false;
         }
 

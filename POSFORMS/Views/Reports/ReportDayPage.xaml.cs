@@ -517,8 +517,8 @@ namespace POS_FORMS.Views.Reports
         {
             // The printer receives Items as it stands after createChart, which includes the
             // instalment and movement rows.
-            var t = new PrintReport(dateSelect, Items);
-            await t.Print();
+            var print = new PrintReport(dateSelect, Items);
+            await print.Print();
         }
     }
 }
