@@ -106,7 +106,7 @@ namespace POS_FORMS.Print
 
             string vSpace = string.Empty;
 
-            int MaxChars = 45;
+            int padding = 45;
 
             string Units = string.Format("[{0}] ", (item.MinUnits - item.Units));
 
@@ -117,14 +117,14 @@ namespace POS_FORMS.Print
             {
                 // A null Description throws here. If the text is longer than the width, it is
                 // printed without padding.
-                MaxChars = 45 - Units.Length -item.Description.Length;
+                padding = 45 - Units.Length -item.Description.Length;
             }
             else
             {
-                MaxChars = 32 - Units.Length - item.Description.Length;
+                padding = 32 - Units.Length - item.Description.Length;
             }
 
-            for (int i = 0; i < MaxChars; i++)
+            for (int i = 0; i < padding; i++)
             {
                 vSpace += " ";
             }
