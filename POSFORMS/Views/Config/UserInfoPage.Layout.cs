@@ -16,10 +16,10 @@ namespace POS_FORMS.Views.Config
         /// stay null until it runs.
         /// </summary>
         private Picker PickerLevel;
-        private Grid Content1;
-        private Entry TxtPassword0;
-        private Entry TxtPassword1;
-        private Entry TxtPassword2;
+        private Grid PreviousPasswordRow;
+        private Entry TxtPreviousPassword;
+        private Entry TxtNewPassword;
+        private Entry TxtRepeatPassword;
         private Button BtnAction;
 
         /// <summary>
@@ -129,32 +129,32 @@ namespace POS_FORMS.Views.Config
             form.Children.Add(accessRow);
 
             // Previous password
-            Content1 = CreateFieldRow(4, defaultMargin);
-            Content1.StyleId = "Content1";
-            Content1.Children.Add(CreateFieldLabel("Contraseña anterior", regular));
-            TxtPassword0 = CreateFieldEntry(regular);
-            TxtPassword0.StyleId = "TxtPassword0";
-            TxtPassword0.IsPassword = true;
-            TxtPassword0.Text = "";
-            Content1.Children.Add(TxtPassword0);
-            form.Children.Add(Content1);
+            PreviousPasswordRow = CreateFieldRow(4, defaultMargin);
+            PreviousPasswordRow.StyleId = "PreviousPasswordRow";
+            PreviousPasswordRow.Children.Add(CreateFieldLabel("Contraseña anterior", regular));
+            TxtPreviousPassword = CreateFieldEntry(regular);
+            TxtPreviousPassword.StyleId = "TxtPreviousPassword";
+            TxtPreviousPassword.IsPassword = true;
+            TxtPreviousPassword.Text = "";
+            PreviousPasswordRow.Children.Add(TxtPreviousPassword);
+            form.Children.Add(PreviousPasswordRow);
 
             // New password
             var newPasswordRow = CreateFieldRow(5, new Thickness(10, 15, 10, 5));
             newPasswordRow.Children.Add(CreateFieldLabel("Nueva contraseña", regular));
-            TxtPassword1 = CreateFieldEntry(regular);
-            TxtPassword1.StyleId = "TxtPassword1";
-            TxtPassword1.IsPassword = true;
-            newPasswordRow.Children.Add(TxtPassword1);
+            TxtNewPassword = CreateFieldEntry(regular);
+            TxtNewPassword.StyleId = "TxtNewPassword";
+            TxtNewPassword.IsPassword = true;
+            newPasswordRow.Children.Add(TxtNewPassword);
             form.Children.Add(newPasswordRow);
 
             // Repeat password
             var repeatPasswordRow = CreateFieldRow(6, defaultMargin);
             repeatPasswordRow.Children.Add(CreateFieldLabel("Repetir contraseña", regular));
-            TxtPassword2 = CreateFieldEntry(regular);
-            TxtPassword2.StyleId = "TxtPassword2";
-            TxtPassword2.IsPassword = true;
-            repeatPasswordRow.Children.Add(TxtPassword2);
+            TxtRepeatPassword = CreateFieldEntry(regular);
+            TxtRepeatPassword.StyleId = "TxtRepeatPassword";
+            TxtRepeatPassword.IsPassword = true;
+            repeatPasswordRow.Children.Add(TxtRepeatPassword);
             form.Children.Add(repeatPasswordRow);
 
             // Code

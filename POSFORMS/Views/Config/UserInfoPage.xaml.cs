@@ -36,13 +36,13 @@ namespace POS_FORMS.Views.Config
                 Title = "Agregar usuario";
                 isnew = true;
                 BtnAction.Text = "Agregar usuario";
-                Content1.IsVisible = false;
+                PreviousPasswordRow.IsVisible = false;
             }
             else
             {
                 Title = "Editar usuario";
                 isnew = false;
-                Content1.IsVisible = true;
+                PreviousPasswordRow.IsVisible = true;
             }
 
             // Bound after the null case is replaced, so the form is never bound to null.
@@ -67,15 +67,15 @@ namespace POS_FORMS.Views.Config
             // Only an admin account that already has a password may leave both fields empty; it
             // then keeps that password.
             if (User.Access != Preferences.AdminAcess || string.IsNullOrEmpty(User.Password)
-                || !string.IsNullOrEmpty(TxtPassword1.Text) || !string.IsNullOrEmpty(TxtPassword2.Text))
+                || !string.IsNullOrEmpty(TxtNewPassword.Text) || !string.IsNullOrEmpty(TxtRepeatPassword.Text))
             {
-                if (string.IsNullOrEmpty(TxtPassword1.Text) || string.IsNullOrEmpty(TxtPassword2.Text))
+                if (string.IsNullOrEmpty(TxtNewPassword.Text) || string.IsNullOrEmpty(TxtRepeatPassword.Text))
                 {
                     await DisplayAlert("Requerido", "Debes colocar una contraseña.", "Ok");
                     return;
                 }
 
-                if (TxtPassword1.Text != TxtPassword2.Text)
+                if (TxtNewPassword.Text != TxtRepeatPassword.Text)
                 {
                     await DisplayAlert("Requerido", "La contraseña introducida no coincide.", "Ok");
                     return;
@@ -105,8 +105,8 @@ namespace POS_FORMS.Views.Config
 
             // The password's hash is stored only after every check has passed, so a failed save
             // attempt leaves User.Password as it was; left empty, the old password stays.
-            if (!string.IsNullOrEmpty(TxtPassword1.Text))
-                User.Password = ManagerDB.HashPassword(TxtPassword1.Text);
+            if (!string.IsNullOrEmpty(TxtNewPassword.Text))
+                User.Password = ManagerDB.HashPassword(TxtNewPassword.Text);
 
             // On failure the page stays open so the user can correct and retry.
             if (isnew)
@@ -172,12 +172,12 @@ namespace POS_FORMS.Views.Config
 
         void onCodeChange(object sender, TextChangedEventArgs e)
         {
-            Entry temp = sender as Entry;
+            Entry entry = sender as Entry;
             // Caps the access code at four characters; setting Text again raises this handler once
             // more, but then the length is four and it stops.
             if (e.NewTextValue.Length > 4)
             {
-                temp.Text = temp.Text.Remove(4);
+                entry.Text = entry.Text.Remove(4);
             }
         }
 
