@@ -28,7 +28,7 @@ namespace POS_FORMS.Views
             // page.
             window = this;
 
-            ConfigGroup group1 = new ConfigGroup
+            ConfigGroup generalGroup = new ConfigGroup
             {
                 new ItemConfig
                 {
@@ -60,18 +60,18 @@ namespace POS_FORMS.Views
                 },
             };
 
-            group1.Heading = "General";
+            generalGroup.Heading = "General";
 
 
 
-            ConfigGroup group2 = new ConfigGroup();
-            // The iZettle row is added only on iOS, so group2 is created empty first and the
-            // optional rows are appended after it.
+            ConfigGroup optionalGroup = new ConfigGroup();
+            // The iZettle row is added only on iOS, so optionalGroup is created empty first and
+            // the optional rows are appended after it.
             if(Globals.Platform == PLATFORM.IOS)
             {
                 // This item has useSwitch false, so its Checked value is never shown and never
                 // changes through a switch; it opens a page instead.
-                group2.Add(new ItemConfig
+                optionalGroup.Add(new ItemConfig
                 {
                     ID = 1,
                     Icon = SvgImageSource.FromFile("images/svg/svg_izettle_config.svg"),
@@ -84,7 +84,7 @@ namespace POS_FORMS.Views
             
 
 
-            ConfigGroup group3 = new ConfigGroup{                  
+            ConfigGroup optionalSwitches = new ConfigGroup{                  
                 new ItemConfig
                 {
                     // IDs 3 to 10 select which configuration flag onToggled writes; Checked starts
@@ -155,45 +155,46 @@ namespace POS_FORMS.Views
                 }
             };
 
-            group2.Heading = "Opcionales";
-            // group3 is never added to Items on its own; its rows are copied into group2 so that
-            // they appear under the "Opcionales" heading after the iZettle row.
-            group2.AddRange(group3.ToArray());
+            optionalGroup.Heading = "Opcionales";
+            // optionalSwitches is never added to Items on its own; its rows are copied into
+            // optionalGroup so that they appear under the "Opcionales" heading after the iZettle
+            // row.
+            optionalGroup.AddRange(optionalSwitches.ToArray());
 
             //Dispositivos
-            ConfigGroup group4 = new ConfigGroup{
+            ConfigGroup devicesGroup = new ConfigGroup{
                 new ItemConfig{Icon = SvgImageSource.FromFile("images/svg/svg_printers_config.svg"), Title = "Impresora Térmica (58/88mm)", useSwitch=false, command = new Command(onPrinterT)},
                 new ItemConfig{Icon = SvgImageSource.FromFile("images/svg/svg_cloudbackup_config.svg"), Title = "Almacenamiento en la nube", useSwitch = false, command = new Command(onCloud)},
             };
-            group4.Heading = "Dispositivos";
+            devicesGroup.Heading = "Dispositivos";
 
-            ConfigGroup group6 = new ConfigGroup{
+            ConfigGroup helpGroup = new ConfigGroup{
                 new ItemConfig{Icon = SvgImageSource.FromFile("images/svg/svg_report_comment_config.svg"), Title = "Enviar comentarios / Reportar error", useSwitch = false, command = new Command(onContact)},
                 new ItemConfig{Icon = SvgImageSource.FromFile("images/svg/svg_support_config.svg"), Title = "Guía de Inicio y Soporte", useSwitch = false, command = new Command(onSupport)},
             };
-            group6.Heading = "Ayuda";
+            helpGroup.Heading = "Ayuda";
 
-            ConfigGroup group7 = new ConfigGroup
+            ConfigGroup systemGroup = new ConfigGroup
             {
                 new ItemConfig{Icon = SvgImageSource.FromFile("images/svg/svg_history_config.svg"), Title = "Historial de Acciones", useSwitch = false, command = new Command(onHistorial)},
             };
-            group7.Heading = "Sistema";
+            systemGroup.Heading = "Sistema";
 
             // The order of these Add calls sets the order of the sections on screen: General,
             // Opcionales, Dispositivos, Tienda, Ayuda, Sistema.
-            Items.Add(group1);
-            Items.Add(group2);
-            Items.Add(group4);
+            Items.Add(generalGroup);
+            Items.Add(optionalGroup);
+            Items.Add(devicesGroup);
 
-            ConfigGroup group8 = new ConfigGroup{
+            ConfigGroup storeGroup = new ConfigGroup{
                 new ItemConfig{Icon = SvgImageSource.FromFile("images/svg/svg_store_config.svg"), Title = "Obtener versión PRO", useSwitch = false, command = new Command(onPro)},
             };
-            group8.Heading = "Tienda";
+            storeGroup.Heading = "Tienda";
 
-            Items.Add(group8);
+            Items.Add(storeGroup);
 
-            Items.Add(group6);
-            Items.Add(group7);
+            Items.Add(helpGroup);
+            Items.Add(systemGroup);
             // The groups are filled before ItemsSource is set, so the list is built once from the
             // complete collection.
             Data.ItemsSource = Items;
@@ -399,12 +400,12 @@ namespace POS_FORMS.Views
                 // The cell's binding context is the ItemConfig it shows; with RecycleElement the
                 // same Switch is reused for different items, so the item must be read on each
                 // event rather than held.
-                ItemConfig i = s.BindingContext as ItemConfig;
+                ItemConfig item = s.BindingContext as ItemConfig;
 
                 // The switch cases must match the ID values given to the items in the constructor.
                 // Cases 2 and 11 have no item built here, and items with no ID default to 0 and
                 // fall to the default case, while the configuration is still saved afterwards.
-                switch (i.ID)
+                switch (item.ID)
                 {
                     case 1:
                         Globals.Config.UseiZettle = e.Value;
