@@ -84,7 +84,7 @@ namespace POS_FORMS.Views.Inventory
             isEdit = true;
             this.item = item;
 
-            if (item.TypeUnit == 3)
+            if (item.TypeUnit == (int)TypeUnits.Grupo)
                 ItemContent.IsVisible = true;
             else
                 ItemContent.IsVisible = false;
@@ -132,9 +132,9 @@ namespace POS_FORMS.Views.Inventory
             // SelectedIndex set by onLoadCategories does not overwrite item.Category.
             if (isLoaded)
             {
-                var itm = (sender as Picker).SelectedItem as Categorias;
-                if (itm != null)
-                    item.Category = itm.Id;
+                var category = (sender as Picker).SelectedItem as Categorias;
+                if (category != null)
+                    item.Category = category.Id;
             }
         }
 
@@ -153,9 +153,9 @@ namespace POS_FORMS.Views.Inventory
                 if (selected != null)
                     item.TypeUnit = selected.SelectedIndex;
 
-                // Unit type 3 is the only one that shows the ItemContent section. The edit
+                // Unit type Grupo is the only one that shows the ItemContent section. The edit
                 // constructor applies the same rule when it loads an article.
-                if (item.TypeUnit == 3)
+                if (item.TypeUnit == (int)TypeUnits.Grupo)
                     ItemContent.IsVisible = true;
                 else
                     ItemContent.IsVisible = false;
