@@ -15,8 +15,8 @@ namespace POS_FORMS.Views.Inventory
     {
         Inventario item;
         Command _onMenu1Command;
-        public Command onMenu1Command => _onMenu1Command ?? (_onMenu1Command = new Command(async () => await onMenu1() ));
-        async Task onMenu1()
+        public Command onMenu1Command => _onMenu1Command ?? (_onMenu1Command = new Command(async () => await onNewItem() ));
+        async Task onNewItem()
         {
             // A null second argument opens the popup for adding; editing passes the chosen
             // sub-item.
@@ -61,26 +61,26 @@ namespace POS_FORMS.Views.Inventory
         }
         async void onEditar(object sender, EventArgs e)
         {
-            Inventario item = (sender as MenuItem).BindingContext as Inventario;
-            if (item != null)
+            Inventario subItem = (sender as MenuItem).BindingContext as Inventario;
+            if (subItem != null)
             {
-                var page = new ArticleSubPage(this.item, item);
+                var page = new ArticleSubPage(this.item, subItem);
                 page.CallBack += onAddSubItem;
                 await PopupNavigation.Instance.PushAsync(page);
             }
         }
         async void onDelete(object sender, EventArgs e)
         {
-            Inventario item = (sender as MenuItem).BindingContext as Inventario;
-            if (item != null)
+            Inventario subItem = (sender as MenuItem).BindingContext as Inventario;
+            if (subItem != null)
             {
                 if (await DisplayAlert("Confirmacion","¿Deseas eliminar este articulo?", "SI", "NO") )
                 {
                     // The database row is deleted only if the item was still in the list; Remove
                     // also updates the bound ListView.
-                    if (Items.Remove(item))
+                    if (Items.Remove(subItem))
                     {
-                        ManagerDB.DelArticulo(item.Id);
+                        ManagerDB.DelArticulo(subItem.Id);
                     }
                 }
             }
