@@ -52,12 +52,12 @@ namespace POS_FORMS.Views.Client
         async void onItemCommand(object sender, ItemTappedEventArgs e)
         {
             // Guards against a tap on anything that is not an Invoice; such taps are ignored.
-            if (!(e.Item is Invoice objc))
+            if (!(e.Item is Invoice invoice))
             {
                 return;
             }
 
-            await Navigation.PushAsync(new InvoiceInfoPage(objc));
+            await Navigation.PushAsync(new InvoiceInfoPage(invoice));
         }
     }
 

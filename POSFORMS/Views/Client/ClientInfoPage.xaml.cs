@@ -29,10 +29,10 @@ namespace POS_FORMS.Views.Client
         private Command _onMenu1Command;
         public Command onMenu1Command
         {
-            get { return _onMenu1Command ?? (_onMenu1Command = new Command(async () => await onMenu1())); }
+            get { return _onMenu1Command ?? (_onMenu1Command = new Command(async () => await onShowNotes())); }
         }
 
-        private async System.Threading.Tasks.Task onMenu1()
+        private async System.Threading.Tasks.Task onShowNotes()
         {
             await this.Navigation.PushAsync(new ClientInfoNotes(client));
         }
