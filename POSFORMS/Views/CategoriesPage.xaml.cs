@@ -41,9 +41,9 @@ namespace POS_FORMS.Views
             // inventory page from being pushed.
             if (InventoryPage.window == null)
             {
-                var xe = e.Item as Categorias;
-                if (xe != null)
-                    await Navigation.PushAsync(new InventoryPage(xe));
+                var category = e.Item as Categorias;
+                if (category != null)
+                    await Navigation.PushAsync(new InventoryPage(category));
 
                 // Clearing the selection lets the same row be tapped again.
                 Data.SelectedItem = null;
@@ -51,9 +51,9 @@ namespace POS_FORMS.Views
         }
         private async void onNewItem(object sender, EventArgs e)
         {
-            var add = new Inventory.CategoryInfoPage();
-            add.CallBack += onAddCallBack;
-            await Navigation.PushAsync(add);
+            var page = new Inventory.CategoryInfoPage();
+            page.CallBack += onAddCallBack;
+            await Navigation.PushAsync(page);
         }
         private void onAddCallBack(object sender, Categorias e)
         {
@@ -67,9 +67,9 @@ namespace POS_FORMS.Views
             // separate callback.
             itemSelect = (sender as MenuItem).BindingContext as Categorias;
 
-            var u = new AccessPage("Codigo de acceso", UserAccess.Administrador);
-            u.CallBack += onBackDelete;
-            await PopupNavigation.Instance.PushAsync(u);
+            var accessPage = new AccessPage("Codigo de acceso", UserAccess.Administrador);
+            accessPage.CallBack += onBackDelete;
+            await PopupNavigation.Instance.PushAsync(accessPage);
         }
         private async void onBackDelete(object sender, Users e)
         {
