@@ -120,9 +120,9 @@ namespace POS_FORMS.Views
         /// </summary>
         async void Scanner_Return(object sender, ZXing.Result e)
         {
-            var response = e.Text;
+            var code = e.Text;
 
-            var client = ManagerDB.GetClientByCode(response);
+            var client = ManagerDB.GetClientByCode(code);
 
 			var page = new Views.SellPage();
 

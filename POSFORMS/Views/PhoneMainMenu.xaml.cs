@@ -143,8 +143,8 @@ namespace POS_FORMS.Views
         {
             if (e != null)
             {
-                CalendarPage window = new CalendarPage();
-                await Navigation.PushAsync(window, true);
+                CalendarPage calendarPage = new CalendarPage();
+                await Navigation.PushAsync(calendarPage, true);
             }
         }
 
@@ -195,8 +195,8 @@ namespace POS_FORMS.Views
         {
             if (e != null)
             {
-                ConfigPage window = new ConfigPage();
-                await Navigation.PushAsync(window, true);
+                ConfigPage configPage = new ConfigPage();
+                await Navigation.PushAsync(configPage, true);
             }
         }
 

@@ -161,9 +161,9 @@ namespace POS_FORMS.Views.Config
             bool resp = await DisplayAlert("Confirmar", "¿Esta seguro que desea restaurar la base de datos de sus sistema?","SI","NO");
             if (resp)
             {
-                AuthServicePage auth = new AuthServicePage();
-                auth.Return += onRestaurarBack;
-                await PopupNavigation.Instance.PushAsync(auth);
+                AuthServicePage authPage = new AuthServicePage();
+                authPage.Return += onRestaurarBack;
+                await PopupNavigation.Instance.PushAsync(authPage);
             }
         }
 
