@@ -7,7 +7,7 @@ namespace POS_FORMS.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WaitPage : ContentView
     {
-        static int timer = 0;
+        static int ticks = 0;
 
         public static ContentView layout { get; private set; }
 
@@ -23,7 +23,7 @@ namespace POS_FORMS.Views
         {
             base.OnParentSet();
 
-            timer = 1;
+            ticks = 1;
             layout.IsVisible = false;
 
             ret = true;
@@ -35,9 +35,9 @@ namespace POS_FORMS.Views
         {
             // The counter starts at 1 and rises once per visible tick, so the fifth tick hides the
             // overlay and stops the timer.
-            if (timer >= 5 && layout.IsVisible == true)
+            if (ticks >= 5 && layout.IsVisible == true)
             {
-                timer = 1;
+                ticks = 1;
                 layout.IsVisible = false;
 
                 ret = false;
@@ -48,7 +48,7 @@ namespace POS_FORMS.Views
             {
                 // The overlay was hidden elsewhere, or was still hidden at the first tick, so the
                 // timer stops here.
-                timer = 1;
+                ticks = 1;
                 ret = false;
 
                 return false;
@@ -57,7 +57,7 @@ namespace POS_FORMS.Views
             {
                 layout.IsVisible = true;
 
-                timer++;
+                ticks++;
             }
 
             return ret;
