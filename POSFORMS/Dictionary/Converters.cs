@@ -205,7 +205,7 @@ namespace POS_FORMS.Dictionary
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             int type = System.Convert.ToInt32(value ?? 0);
-            return type == 3 || type == 4 ? Color.FromHex("#FF3B30") : Color.FromHex("#30D058");
+            return type == (int)InvoiceType.Compra || type == (int)InvoiceType.Gasto ? Color.FromHex("#FF3B30") : Color.FromHex("#30D058");
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
