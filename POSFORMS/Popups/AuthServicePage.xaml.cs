@@ -59,11 +59,11 @@ namespace POS_FORMS.Popups
         /// </summary>
         private async void onLogin(object sender, EventArgs e)
         {
-            Service s = new Service();
-            UserAuth c = await s.Login(Account, Password);
-            if(c != null)
+            Service service = new Service();
+            UserAuth user = await service.Login(Account, Password);
+            if(user != null)
             {
-                if (c.status)
+                if (user.status)
                 {
                     // The popup closes only when a Return handler is attached; without one, a
                     // successful login leaves it open.
@@ -79,7 +79,7 @@ namespace POS_FORMS.Popups
                     }
                 }
                 else
-                    await DisplayAlert(c.message, "Login Error", "OK");
+                    await DisplayAlert(user.message, "Login Error", "OK");
             }
         }
     }
