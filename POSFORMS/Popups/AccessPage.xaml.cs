@@ -134,13 +134,13 @@ namespace POS_FORMS.Popups
 
         void onNumber(object sender, EventArgs e)
         {
-            Button b = (sender as Button);
+            Button button = (sender as Button);
 
-            if (b != null)
+            if (button != null)
             {
                 // Numbers starts null. Concatenating null with "5" gives "5", so the first digit
                 // needs no special case.
-                Numbers += b.Text;
+                Numbers += button.Text;
                 onChangePassword();
             }
         }
@@ -265,11 +265,11 @@ namespace POS_FORMS.Popups
         {
             if (!string.IsNullOrEmpty(Numbers) && Numbers.Length > 0)
             {
-                string p = Numbers.Substring(0, Numbers.Length - 1);
+                string newNumbers = Numbers.Substring(0, Numbers.Length - 1);
 
-                if (!string.IsNullOrEmpty(p))
+                if (!string.IsNullOrEmpty(newNumbers))
                 {
-                    Numbers = p;
+                    Numbers = newNumbers;
                 }
                 else
                 {

@@ -111,9 +111,9 @@ namespace POS_FORMS.Popups
 
         private void onNumber(object sender, EventArgs e)
         {
-            Button b = sender as Button;
+            Button button = sender as Button;
 
-            if (b is object)
+            if (button is object)
             {
                 // A lone "0" is replaced so that typing 5 shows "5", not "05". "0." is kept
                 // because its length is 2.
@@ -122,7 +122,7 @@ namespace POS_FORMS.Popups
                     Numbers = "";
                 }
 
-                Numbers += b.Text;
+                Numbers += button.Text;
             }
         }
 

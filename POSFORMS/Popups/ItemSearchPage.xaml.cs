@@ -24,11 +24,11 @@ namespace POS_FORMS.Popups
 
         private async void onSearchBar(object sender, EventArgs e)
         {
-            SearchBar b = sender as SearchBar;
+            SearchBar searchBar = sender as SearchBar;
             // Empty or null search text keeps the current list rather than querying.
-            if (b != null && !string.IsNullOrEmpty(b.Text))
+            if (searchBar != null && !string.IsNullOrEmpty(searchBar.Text))
             {
-                items = ManagerDB.FilterArticulo(b.Text);
+                items = ManagerDB.FilterArticulo(searchBar.Text);
                 Data.ItemsSource = items;
             }
         }

@@ -76,8 +76,8 @@ namespace POS_FORMS.Popups
 
         private void onNumber(object sender, EventArgs e)
         {
-            var b = sender as Button;
-            if (b != null)
+            var button = sender as Button;
+            if (button != null)
             {
                 if (!string.IsNullOrEmpty(Numbers))
                 {
@@ -89,7 +89,7 @@ namespace POS_FORMS.Popups
                     }
                 }
 
-                Numbers += b.Text;
+                Numbers += button.Text;
             }
         }
 

@@ -25,12 +25,12 @@ namespace POS_FORMS.Popups
 
         async void onSearch(object sender, System.EventArgs e)
         {
-            SearchBar b = sender as SearchBar;
-            if (b != null)
+            SearchBar searchBar = sender as SearchBar;
+            if (searchBar != null)
             {
                 // Runs on the UI thread with no await, so a slow query blocks the popup until it
                 // returns.
-                items = new ObservableCollection<Invoice>(ManagerDB.GetFilterInvoice(b.Text));
+                items = new ObservableCollection<Invoice>(ManagerDB.GetFilterInvoice(searchBar.Text));
                 Data.ItemsSource = items;
             }
         }
