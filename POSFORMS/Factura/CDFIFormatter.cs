@@ -129,26 +129,26 @@ namespace POS_FORMS.Factura
             var _fiscalSelected = CatalogoRegimen.Catalogo().FirstOrDefault(x => x.Clave == _fiscalClave);
 
             // Productos
-            foreach (var i in histories)
+            foreach (var history in histories)
             {
 
                 Inventario art = null;
                 // Any lookup failure is swallowed. A null article falls back to product code
                 // 01010101, unit "ACT" and the item ID.
-                try { art = ManagerDB.GetArticuloByItemID(i.itemID); }
+                try { art = ManagerDB.GetArticuloByItemID(history.itemID); }
                 catch { art = null; }
 
 
                 // Iva is read as a whole percent padded to two digits: 16 becomes 0.16 and 8
                 // becomes 0.08. Zero or below means no VAT line is added.
-                var ivaRate = i.Iva > 0 ? Convert.ToDecimal("0." + i.Iva.ToString().PadLeft(2, '0')) : 0;
+                var ivaRate = history.Iva > 0 ? Convert.ToDecimal("0." + history.Iva.ToString().PadLeft(2, '0')) : 0;
                 // The discount, like Total, includes VAT and is backed out the same way, so the
                 // line still comes to what was charged: 100.00 at 16% less 10.00 gives Importe
                 // 86.21, Descuento 8.62, a VAT base of 77.59, VAT 12.41 and 90.00.
-                var discount = Math.Round(i.Descuento / (1 + ivaRate), 2);
+                var discount = Math.Round(history.Descuento / (1 + ivaRate), 2);
 
                 //Valor base (sin IVA)
-                var totalValue = i.Total > 0 ? Math.Round(i.Total / (1 + ivaRate), 2) : 0;
+                var totalValue = history.Total > 0 ? Math.Round(history.Total / (1 + ivaRate), 2) : 0;
 
 
                 // Tasa de retención ISR (1.25%)
@@ -160,21 +160,21 @@ namespace POS_FORMS.Factura
                 if (_fiscalSelected?.PuedeTenerISR == true)
                 {
                     decimal _coutaISR = 0.0125m; // Base considerando la retención ISR (1.25%)
-                    totalValue = i.Total > 0 ? Math.Round(i.Total / (1 + ivaRate - _coutaISR), 2) : 0;
-                    discount = Math.Round(i.Descuento / (1 + ivaRate - _coutaISR), 2);
+                    totalValue = history.Total > 0 ? Math.Round(history.Total / (1 + ivaRate - _coutaISR), 2) : 0;
+                    discount = Math.Round(history.Descuento / (1 + ivaRate - _coutaISR), 2);
                 }
 
                 // UnitPrice keeps six decimals so that price × quantity stays close to the
                 // two-decimal subtotal. Zero units give a price of 0.
-                var items = new Item
+                var item = new Item
                 {
                     ProductCode = !string.IsNullOrEmpty(art?.ClaveProdServ) ? art.ClaveProdServ : "01010101",
                     UnitCode = !string.IsNullOrEmpty(art?.ClaveUnidad) ? art.ClaveUnidad : "ACT",
-                    Description = i.Item,
-                    IdentificationNumber = art?.Codigo ?? i.itemID.ToString(),
-                    Quantity = Math.Round(i.Units, 2),
+                    Description = history.Item,
+                    IdentificationNumber = art?.Codigo ?? history.itemID.ToString(),
+                    Quantity = Math.Round(history.Units, 2),
                     Discount = discount,
-                    UnitPrice = i.Units > 0 ? Math.Round(totalValue / i.Units, 6) : 0,
+                    UnitPrice = history.Units > 0 ? Math.Round(totalValue / history.Units, 6) : 0,
                     Subtotal = Math.Round(totalValue, 2),
                     TaxObject = "02",
                     Taxes = new List<Tax>()
@@ -187,7 +187,7 @@ namespace POS_FORMS.Factura
                     // ISR is withheld on the same base as VAT (Importe − Descuento). isrRate must
                     // match _coutaISR above, or the line total drifts from the stored sale total.
                     var isrAmount = Math.Round((totalValue - discount) * isrRate, 2);
-                    items.Taxes.Add(new Tax
+                    item.Taxes.Add(new Tax
                     {
                         Name = "ISR",
                         IsRetention = true,
@@ -202,7 +202,7 @@ namespace POS_FORMS.Factura
                 {
                     
                     var ivaAmount = Math.Round((totalValue - discount) * ivaRate, 2);
-                    items.Taxes.Add(new Tax
+                    item.Taxes.Add(new Tax
                     {
                         Name = "IVA",
                         IsRetention = false,
@@ -214,19 +214,19 @@ namespace POS_FORMS.Factura
                 }
 
                 // 🔹 Total final del concepto (Subtotal - Descuento - ISR + IVA)
-                var totalRetenciones = items.Taxes.Where(t => t.IsRetention).Sum(t => Convert.ToDecimal(t.Total));
+                var totalRetenciones = item.Taxes.Where(t => t.IsRetention).Sum(t => Convert.ToDecimal(t.Total));
                 // Sums the formatted tax strings, so the line total uses exactly the cent values
                 // sent in each tax.
-                var totalTraslados = items.Taxes.Where(t => !t.IsRetention).Sum(t => Convert.ToDecimal(t.Total));
+                var totalTraslados = item.Taxes.Where(t => !t.IsRetention).Sum(t => Convert.ToDecimal(t.Total));
                 
 
-                decimal totalConceptoCalc = items.Subtotal - items.Discount + totalTraslados - totalRetenciones;
+                decimal totalConceptoCalc = item.Subtotal - item.Discount + totalTraslados - totalRetenciones;
                 
                 // Retentions subtract and transfers add. The result is sent as a fixed two-decimal
                 // string.
-                items.Total = Math.Round(totalConceptoCalc, 2, MidpointRounding.AwayFromZero).ToString("0.00");
+                item.Total = Math.Round(totalConceptoCalc, 2, MidpointRounding.AwayFromZero).ToString("0.00");
 
-                result.Items.Add(items);
+                result.Items.Add(item);
             }
 
             return result;
