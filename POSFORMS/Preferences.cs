@@ -58,8 +58,8 @@ namespace POS_FORMS
         /// <summary>
         /// Nivel de acceso de Administrador
         /// </summary>
-        public static int AdminAcess = 3;
-        public static int AccessUser = 1;
+        public static int AdminAcess = (int)POS_FORMS.UserAccess.Administrador;
+        public static int AccessUser = (int)POS_FORMS.UserAccess.Usuario;
 
         public static void Path_Init()
         {
