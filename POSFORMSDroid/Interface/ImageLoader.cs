@@ -44,11 +44,11 @@ namespace POS_FORMS.Droid.Interface
                     int green = (clr & 0x0000ff00) >> 8;
                     int blue = (clr & 0x000000ff);
 
-                    byte v = RGB2Gray(red, green, blue);
+                    byte dot = RGB2Gray(red, green, blue);
                     // Bits are packed most significant first: pixel j = 10 sets bit 7 - 2 = 5 of
                     // the row's second byte.
                     bytes[widthBytes * i + j / 8 + 4] =
-                        (byte)(bytes[widthBytes * i + j / 8 + 4] | (v << (7 - j % 8)));
+                        (byte)(bytes[widthBytes * i + j / 8 + 4] | (dot << (7 - j % 8)));
                 }
             }
             return bytes;
