@@ -313,7 +313,7 @@ namespace POS_FORMS.Factura
 
     #endregion
 
-    #region RESPUESTA CDFI
+    #region RESPUESTA CFDI
     /// <summary>
     /// Stamped invoice returned by the service. The JSON names are pinned by attribute, so renaming
     /// a property does not change parsing.
