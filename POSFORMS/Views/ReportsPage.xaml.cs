@@ -22,8 +22,8 @@ namespace POS_FORMS.Views
         Command _calendarioCommand;
         public Command CalendarioCommand => _calendarioCommand ?? (_calendarioCommand = new Command(async () => await onCalendario()));
 
-        Command _ToSellCommand;
-        public Command ToSellCommand => _ToSellCommand ?? (_ToSellCommand = new Command(async () => await onTopSell()));
+        Command _TopSellCommand;
+        public Command TopSellCommand => _TopSellCommand ?? (_TopSellCommand = new Command(async () => await onTopSell()));
         /// <summary>
         /// Like every report handler except the calendar, this only shows the disabled notice; the
         /// task finishes when the alert is dismissed.

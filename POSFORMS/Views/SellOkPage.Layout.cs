@@ -37,8 +37,8 @@ namespace POS_FORMS.Views
             NavigationPage.SetHasBackButton(this, false);
             Title = "Venta Completada";
 
-            ToolbarItems.Add(MenuToolbarItem("Ver Nota", 0, "onMenu1Command"));
-            ToolbarItems.Add(MenuToolbarItem("Impresoras", 1, "onMenu2Command"));
+            ToolbarItems.Add(MenuToolbarItem("Ver Nota", 0, "onViewNoteCommand"));
+            ToolbarItems.Add(MenuToolbarItem("Impresoras", 1, "onPrintersCommand"));
             ToolbarItems.Add(MenuToolbarItem("Enviar por Correo", 1, "onSendEmailCommand"));
             ToolbarItems.Add(MenuToolbarItem("Salir", 2, "onExitCommand"));
 

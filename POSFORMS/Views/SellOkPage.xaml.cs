@@ -14,8 +14,8 @@ namespace POS_FORMS.Views
         private bool _isAskFactura = false;
 
         #region Commands
-        private Command _onMenu1Command;
-        private Command _onMenu2Command;
+        private Command _onViewNoteCommand;
+        private Command _onPrintersCommand;
         private Command _onSendEmailCommand;
         private Command _onExitCommand;
         #endregion
@@ -34,14 +34,14 @@ namespace POS_FORMS.Views
         /// <summary>
         /// Each command is created on first access and then reused.
         /// </summary>
-        public Command onMenu1Command => this._onMenu1Command ?? (this._onMenu1Command = new Command(async () => await this.onViewNote()));
+        public Command onViewNoteCommand => this._onViewNoteCommand ?? (this._onViewNoteCommand = new Command(async () => await this.onViewNote()));
 
         private async Task onViewNote()
         {
             await Navigation.PushAsync(new POS_FORMS.Views.Note.InvoiceInfoPage(invoice));
         }
 
-        public Command onMenu2Command => this._onMenu2Command ?? (this._onMenu2Command = new Command(async () => await this.onPrinters()));
+        public Command onPrintersCommand => this._onPrintersCommand ?? (this._onPrintersCommand = new Command(async () => await this.onPrinters()));
 
         private async Task onPrinters()
         {

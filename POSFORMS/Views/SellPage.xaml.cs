@@ -29,9 +29,9 @@ namespace POS_FORMS.Views
         public Command onMenu1Command =>
             _onMenu1Command != null ? _onMenu1Command : (_onMenu1Command = new Command(async () => await onMenu1()));
 
-        Command _onMenu2Command;
-        public Command onMenu2Command =>
-            _onMenu2Command != null ? _onMenu2Command : (_onMenu2Command = new Command(async () => await onItemSearch()));
+        Command _onItemSearchCommand;
+        public Command onItemSearchCommand =>
+            _onItemSearchCommand != null ? _onItemSearchCommand : (_onItemSearchCommand = new Command(async () => await onItemSearch()));
 
         Command _onSetPendingCommand;
         public Command onSetPendingCommand =>

@@ -118,7 +118,7 @@ namespace POSFORMS.Tests
             await TestApp.Until(() => Listed(page, "Ana") != null);
             var info = await Open(page, Listed(page, "Ana"));
 
-            info.onMenu1Command.Execute(null);
+            info.onShowNotesCommand.Execute(null);
             await TestApp.Until(() => TestApp.Front is ClientInfoNotes);
             var notes = TestApp.Descendants(TestApp.Front).OfType<ListView>().Single();
             await TestApp.Until(() => notes.ItemsSource != null);

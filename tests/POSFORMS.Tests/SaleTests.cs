@@ -208,7 +208,7 @@ namespace POSFORMS.Tests
             await TestApp.Start(freshDatabase: true);
             var page = await Shop.OpenSale();
 
-            page.onMenu2Command.Execute(null);
+            page.onItemSearchCommand.Execute(null);
             var search = Assert.IsType<ItemSearchPage>(PopupNavigation.Instance.PopupStack.Last());
             TestApp.Search(search, "demo2");
             var found = TestApp.Descendants(search).OfType<ListView>().First();

@@ -34,7 +34,7 @@ namespace POS_FORMS.Views.Client {
                 IconImageSource = "images/toolbar/toolbar_eye.png",
                 Order = ToolbarItemOrder.Primary
             };
-            toolbarItem.SetBinding(MenuItem.CommandProperty, "onMenu1Command");
+            toolbarItem.SetBinding(MenuItem.CommandProperty, "onShowNotesCommand");
             ToolbarItems.Add(toolbarItem);
 
             var root = new Grid();

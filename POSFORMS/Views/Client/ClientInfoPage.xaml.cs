@@ -26,10 +26,10 @@ namespace POS_FORMS.Views.Client
             set { _client = value; OnPropertyChanged(nameof(client)); }
         }
 
-        private Command _onMenu1Command;
-        public Command onMenu1Command
+        private Command _onShowNotesCommand;
+        public Command onShowNotesCommand
         {
-            get { return _onMenu1Command ?? (_onMenu1Command = new Command(async () => await onShowNotes())); }
+            get { return _onShowNotesCommand ?? (_onShowNotesCommand = new Command(async () => await onShowNotes())); }
         }
 
         private async System.Threading.Tasks.Task onShowNotes()

@@ -14,8 +14,8 @@ namespace POS_FORMS.Views.Inventory
     public partial class ArticlesSubPage : ContentPage
     {
         Inventario item;
-        Command _onMenu1Command;
-        public Command onMenu1Command => _onMenu1Command ?? (_onMenu1Command = new Command(async () => await onNewItem() ));
+        Command _onNewItemCommand;
+        public Command onNewItemCommand => _onNewItemCommand ?? (_onNewItemCommand = new Command(async () => await onNewItem() ));
         async Task onNewItem()
         {
             // A null second argument opens the popup for adding; editing passes the chosen
