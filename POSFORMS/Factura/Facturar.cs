@@ -27,7 +27,7 @@ namespace POS_FORMS.Factura
     {
         /// <summary>
         /// Gives the note the next invoice folio (never below Business.StartFacturas), posts the
-        /// request CDFIFormat builds and, once stamped, saves the stamp into the note.
+        /// request CFDIFormat builds and, once stamped, saves the stamp into the note.
         /// </summary>
         public static async Task<FacturaResultado> Start(Invoice invoice, Clients client)
         {
@@ -36,7 +36,7 @@ namespace POS_FORMS.Factura
                 int last = ManagerDB.GetInvoices().Where(x => x.Facturado != 0 && int.TryParse(x.FacturaCode, out _)).Select(x => int.Parse(x.FacturaCode)).DefaultIfEmpty(0).Max();
                 invoice.FacturaCode = (Math.Max(last, Globals.Business.StartFacturas) + 1).ToString(Globals.FormatNotes);
 
-                string request = JsonConvert.SerializeObject(CDFIFormat.Generate(invoice));
+                string request = JsonConvert.SerializeObject(CFDIFormat.Generate(invoice));
                 string body;
                 using (var http = new HttpClient())
                 {
@@ -48,7 +48,7 @@ namespace POS_FORMS.Factura
                     }
                 }
 
-                var cfdi = JsonConvert.DeserializeObject<CDFIResponse>(body);
+                var cfdi = JsonConvert.DeserializeObject<CFDIResponse>(body);
                 var stamp = cfdi.Complement.TaxStamp;
                 invoice.Facturado = 1;
                 invoice.Factura_id = cfdi.Id;

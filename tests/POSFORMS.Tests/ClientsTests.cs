@@ -63,7 +63,7 @@ namespace POSFORMS.Tests
             Field(info, "Teléfono").Text = "6461234567";
             Field(info, "Correo electrónico").Text = "juan@example.com";
             var pickers = TestApp.Descendants(info).OfType<Picker>().ToList();
-            pickers[0].SelectedIndex = CatalogoUsoCDFI.Catalogo().FindIndex(u => u.Clave == "G01");
+            pickers[0].SelectedIndex = CatalogoUsoCFDI.Catalogo().FindIndex(u => u.Clave == "G01");
             pickers[1].SelectedIndex = CatalogoRegimen.Catalogo().FindIndex(r => r.Clave == 612);
             await Confirm(info, "Agregar", page);
 

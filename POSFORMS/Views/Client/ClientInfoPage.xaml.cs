@@ -63,7 +63,7 @@ namespace POS_FORMS.Views.Client
         private void LoadCatalogos()
         {
             // Uso CFDI
-            var usosCFDI = CatalogoUsoCDFI.Catalogo();
+            var usosCFDI = CatalogoUsoCFDI.Catalogo();
             PickerUsoCFDI.ItemsSource = usosCFDI;
             // An empty UsoCFDI preselects "G03". A key not found in the catalog falls back to the
             // first entry, so this picker always shows a selection.

@@ -15,7 +15,7 @@ namespace POS_FORMS.Factura
     /// <summary>
     /// Fixed list of invoice-use codes, grouped by letter prefix: G, I, D, P and S.
     /// </summary>
-    public static class CatalogoUsoCDFI
+    public static class CatalogoUsoCFDI
     {
         /// <summary>
         /// A fresh list per call; filter on isFisica or isMoral to match the receiver type.

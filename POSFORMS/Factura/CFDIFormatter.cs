@@ -5,13 +5,13 @@ using Newtonsoft.Json;
 
 namespace POS_FORMS.Factura
 {
-    public static class CDFIFormat
+    public static class CFDIFormat
     {
         /// <summary>
         /// Builds the request from the stored invoice, its lines and its client. A missing client
         /// or business leaves the matching receiver or issuer fields null.
         /// </summary>
-        public static CDFIModel Generate(Invoice invoice)
+        public static CFDIModel Generate(Invoice invoice)
         {
             var histories = ManagerDB.GetItemsInvoice(invoice.ID);
             var cliente = ManagerDB.GetClientByID(invoice.UserID);
@@ -74,7 +74,7 @@ namespace POS_FORMS.Factura
             }
 
             // Encabezado
-            var result = new CDFIModel
+            var result = new CFDIModel
             {
                 Folio = invoice.FacturaCode,
                 CfdiType = "I",
@@ -239,7 +239,7 @@ namespace POS_FORMS.Factura
     /// Request body for stamping. Generate never sets Serie, PaymentConditions or
     /// globalInformation.
     /// </summary>
-    public class CDFIModel
+    public class CFDIModel
     {
         public string Serie { get; set; }
         public string Currency { get; set; }
@@ -318,7 +318,7 @@ namespace POS_FORMS.Factura
     /// Stamped invoice returned by the service. The JSON names are pinned by attribute, so renaming
     /// a property does not change parsing.
     /// </summary>
-    public class CDFIResponse
+    public class CFDIResponse
     {
         [JsonProperty("Id")]
         public string Id { get; set; }
