@@ -21,7 +21,7 @@ namespace POS_FORMS.Views {
         /// command names) are only paths, so they resolve against whatever BindingContext the page
         /// gets later. A misspelt path shows nothing and throws no exception.
         /// </summary>
-        private void /// UI Load
+        private void
             InitializeComponent() {
             #region Variables
 
