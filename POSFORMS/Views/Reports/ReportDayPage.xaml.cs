@@ -501,9 +501,9 @@ namespace POS_FORMS.Views.Reports
 
         void onBackMovimientoDelete(object sender, Users e)
         {
-            // The movement is deleted only when the confirming user's Access is Administrador. After a
+            // The movement is deleted only when the confirming user passes Globals.IsAccess. After a
             // successful delete the page reloads so the totals drop the removed row.
-            if (e.Access == (int)UserAccess.Administrador)
+            if (Globals.IsAccess(e))
             {
                 if (ManagerDB.DelMovimiento(_itemSelect.ID))
                 {
